@@ -1,0 +1,392 @@
+using System;
+using System.Windows.Forms;
+using FunzioniComuni;
+using Microsoft.VisualBasic;
+using NetOffice.WordApi.Enums;
+using NetOffice.WordApi;
+using Configurazioni.ClassConstants;
+using System.Drawing;
+using System.Collections.Generic;
+using Configurazioni;
+using Reports;
+
+namespace WordExport
+{
+    public enum constExportFormat
+    {
+        Word,
+        Pdf
+    }
+
+    public enum constExportTemplate
+    {
+        EstrattoConto = 0,
+        Certificazioni = 1,
+        AttoNotorieta = 2,
+        DipendentiTesserino = 3
+    }
+
+    public class ExportToWord
+    {
+        public delegate void IniziaElaborazioneEventHandler(int MaxRecord);
+        private IniziaElaborazioneEventHandler IniziaElaborazioneEvent;
+        public event IniziaElaborazioneEventHandler IniziaElaborazione
+        {
+            add
+            {
+                IniziaElaborazioneEventHandler iniziaElaborazioneEvent = IniziaElaborazioneEvent;
+                IniziaElaborazioneEventHandler iniziaElaborazioneEventHandler;
+                do
+                {
+                    iniziaElaborazioneEventHandler = iniziaElaborazioneEvent;
+                    IniziaElaborazioneEventHandler value2 = (IniziaElaborazioneEventHandler)System.Delegate.Combine(iniziaElaborazioneEventHandler, value);
+                    iniziaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref IniziaElaborazioneEvent, value2, iniziaElaborazioneEventHandler);
+                }
+                while ((object)iniziaElaborazioneEvent != iniziaElaborazioneEventHandler);
+            }
+            remove
+            {
+                IniziaElaborazioneEventHandler iniziaElaborazioneEvent = IniziaElaborazioneEvent;
+                IniziaElaborazioneEventHandler iniziaElaborazioneEventHandler;
+                do
+                {
+                    iniziaElaborazioneEventHandler = iniziaElaborazioneEvent;
+                    IniziaElaborazioneEventHandler value2 = (IniziaElaborazioneEventHandler)System.Delegate.Remove(iniziaElaborazioneEventHandler, value);
+                    iniziaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref IniziaElaborazioneEvent, value2, iniziaElaborazioneEventHandler);
+                }
+                while ((object)iniziaElaborazioneEvent != iniziaElaborazioneEventHandler);
+            }
+        }
+
+        public delegate void ContinuaElaborazioneEventHandler(string ExecuteRecord);
+        private ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent;
+        public event ContinuaElaborazioneEventHandler ContinuaElaborazione
+        {
+            add
+            {
+                ContinuaElaborazioneEventHandler continuaElaborazioneEvent = ContinuaElaborazioneEvent;
+                ContinuaElaborazioneEventHandler continuaElaborazioneEventHandler;
+                do
+                {
+                    continuaElaborazioneEventHandler = continuaElaborazioneEvent;
+                    ContinuaElaborazioneEventHandler value2 = (ContinuaElaborazioneEventHandler)System.Delegate.Combine(continuaElaborazioneEventHandler, value);
+                    continuaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref ContinuaElaborazioneEvent, value2, continuaElaborazioneEventHandler);
+                }
+                while ((object)continuaElaborazioneEvent != continuaElaborazioneEventHandler);
+            }
+            remove
+            {
+                ContinuaElaborazioneEventHandler continuaElaborazioneEvent = ContinuaElaborazioneEvent;
+                ContinuaElaborazioneEventHandler continuaElaborazioneEventHandler;
+                do
+                {
+                    continuaElaborazioneEventHandler = continuaElaborazioneEvent;
+                    ContinuaElaborazioneEventHandler value2 = (ContinuaElaborazioneEventHandler)System.Delegate.Remove(continuaElaborazioneEventHandler, value);
+                    continuaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref ContinuaElaborazioneEvent, value2, continuaElaborazioneEventHandler);
+                }
+                while ((object)continuaElaborazioneEvent != continuaElaborazioneEventHandler);
+            }
+        }
+
+        public delegate void ElaborazioneTerminataEventHandler();
+        private ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent;
+        public event ElaborazioneTerminataEventHandler ElaborazioneTerminata
+        {
+            add
+            {
+                ElaborazioneTerminataEventHandler elaborazioneTerminataEvent = ElaborazioneTerminataEvent;
+                ElaborazioneTerminataEventHandler elaborazioneTerminataEventHandler;
+                do
+                {
+                    elaborazioneTerminataEventHandler = elaborazioneTerminataEvent;
+                    ElaborazioneTerminataEventHandler value2 = (ElaborazioneTerminataEventHandler)System.Delegate.Combine(elaborazioneTerminataEventHandler, value);
+                    elaborazioneTerminataEvent = System.Threading.Interlocked.CompareExchange(ref ElaborazioneTerminataEvent, value2, elaborazioneTerminataEventHandler);
+                }
+                while ((object)elaborazioneTerminataEvent != elaborazioneTerminataEventHandler);
+            }
+            remove
+            {
+                ElaborazioneTerminataEventHandler elaborazioneTerminataEvent = ElaborazioneTerminataEvent;
+                ElaborazioneTerminataEventHandler elaborazioneTerminataEventHandler;
+                do
+                {
+                    elaborazioneTerminataEventHandler = elaborazioneTerminataEvent;
+                    ElaborazioneTerminataEventHandler value2 = (ElaborazioneTerminataEventHandler)System.Delegate.Remove(elaborazioneTerminataEventHandler, value);
+                    elaborazioneTerminataEvent = System.Threading.Interlocked.CompareExchange(ref ElaborazioneTerminataEvent, value2, elaborazioneTerminataEventHandler);
+                }
+                while ((object)elaborazioneTerminataEvent != elaborazioneTerminataEventHandler);
+            }
+        }
+
+
+
+
+
+
+        private ConfigurazioniSoftware _ConfigurazioniSoftware;
+        private readonly GestioneFiles FunzioniFiles;
+
+        public ExportToWord()
+        {
+            FunzioniFiles = new GestioneFiles();
+            ImportiFormat = "#,##0";
+            _ExportFormat = constExportFormat.Word;
+            objWord = new NetOffice.WordApi.Application();
+        }
+
+        public ConfigurazioniSoftware ConfigurazioniSoftware
+        {
+            get
+            {
+                return _ConfigurazioniSoftware;
+            }
+
+            set
+            {
+                _ConfigurazioniSoftware = value;
+            }
+        }
+
+        private string ImportiFormat;
+        private constExportFormat _ExportFormat;
+
+        public constExportFormat ExportFormat
+        {
+            get { return _ExportFormat; }
+            set { _ExportFormat = value; }
+        }
+
+        private readonly NetOffice.WordApi.Application objWord;
+
+
+
+        public void DipendentiTesserinoRun(List<int> IDDipendenti, string SavingPath)
+        {
+            Configurazioni.Dipendenti ConfigDipendenti = new Configurazioni.Dipendenti();
+            ConfigDipendenti.ConfigurazioniSoftware = ConfigurazioniSoftware;
+
+            IniziaElaborazioneEvent?.Invoke(IDDipendenti.Count);
+
+            try
+            {
+                NetOffice.WordApi.Document objDoc;
+                NetOffice.WordApi.Document SaveDoc;
+                objDoc = objWord.Documents.Open(ConfigurazioniSoftware.PercorsoFilesDoc + ConfigurazioniSoftware.CurrentOptions.DipendentiTesserino_Template);
+
+                foreach (int IDDipendente in IDDipendenti)
+                {
+
+                    DipendenteClass Dipendente = ConfigDipendenti.GetDipendente_ByID(IDDipendente);
+
+
+                    ContinuaElaborazioneEvent?.Invoke(Dipendente.NomeCompleto);
+
+                    if (Dipendente.Codice > 0)
+                    {
+
+                        SaveDoc = objWord.Documents.Add();
+                        objDoc.Activate();
+                        objWord.Selection.WholeStory();
+                        objWord.Selection.Copy();
+
+
+                        SaveDoc.Activate();
+                        objWord.Selection.PasteAndFormat(WdRecoveryType.wdPasteDefault);
+
+
+
+                        List<GenericListClass> GenericList = new List<GenericListClass>();
+                        GenericListClass objGenericList = new GenericListClass();
+
+                        objGenericList.Key = "<<Dipendente_Nome>>";
+                        objGenericList.Descrizione = Dipendente.NomeCompleto;
+                        GenericList.Add(objGenericList);
+
+
+
+                        objGenericList = new GenericListClass();
+                        objGenericList.Key = "<<Societa_RagioneSociale>>";
+                        objGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
+                        GenericList.Add(objGenericList);
+
+                        objGenericList = new GenericListClass();
+                        objGenericList.Key = "<<Societa_RagioneSociale>>";
+                        objGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
+                        GenericList.Add(objGenericList);
+
+
+                        objGenericList = new GenericListClass();
+                        objGenericList.Key = "<<Data_Oggi>>";
+                        objGenericList.Descrizione = DateAndTime.Now.Date.ToShortDateString();
+                        GenericList.Add(objGenericList);
+
+                        objGenericList = new GenericListClass();
+                        objGenericList.Key = "<<Societa_Indirizzo>>";
+                        objGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.Indirizzo;
+                        GenericList.Add(objGenericList);
+
+                        objGenericList = new GenericListClass();
+                        objGenericList.Key = "<<Societa_Citta>>";
+                        objGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.CAP + " " + ConfigurazioniSoftware.CurrentUser.Citta + " (" + ConfigurazioniSoftware.CurrentUser.Provincia + ")";
+                        GenericList.Add(objGenericList);
+
+
+                        ReplaceTemplateText(GenericList);
+
+
+                        objWord.Selection.GoTo(WdGoToItem.wdGoToPage, WdGoToDirection.wdGoToPrevious, 0);
+
+
+
+                        if (objWord.ActiveDocument.Shapes.Count > 0)
+                        {
+
+                            foreach (NetOffice.WordApi.Shape item in objWord.ActiveDocument.Shapes)
+                            {
+                                item.Select();
+
+                                List<GenericListClass> GenericList1 = new List<GenericListClass>();
+                                GenericListClass objGenericList1 = new GenericListClass();
+
+
+                                objGenericList1.Key = "<<Societa_RagioneSociale>>";
+                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
+                                GenericList1.Add(objGenericList1);
+
+                                objGenericList1 = new GenericListClass();
+                                objGenericList1.Key = "<<Societa_Indirizzo>>";
+                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.Indirizzo;
+                                GenericList1.Add(objGenericList1);
+
+                                objGenericList1 = new GenericListClass();
+                                objGenericList1.Key = "<<Societa_Citta>>";
+                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.CAP + " " + ConfigurazioniSoftware.CurrentUser.Citta + " (" + ConfigurazioniSoftware.CurrentUser.Provincia + ")";
+                                GenericList1.Add(objGenericList1);
+
+
+                                objGenericList1 = new GenericListClass();
+                                objGenericList1.Key = "<<Societa_Piva>>";
+                                objGenericList1.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[DescrizioniInLingua.PartitaIva] + ": " + ConfigurazioniSoftware.CurrentUser.PartitaIva;
+                                GenericList1.Add(objGenericList1);
+
+
+
+                                objGenericList1 = new GenericListClass();
+                                objGenericList1.Key = "<<Tes_Dip>>";
+                                objGenericList1.Descrizione = Dipendente.NomeCompleto;
+                                GenericList1.Add(objGenericList1);
+
+                                objGenericList1 = new GenericListClass();
+                                objGenericList1.Key = "<<Tes_DataNascita>>";
+                                objGenericList1.Descrizione = Dipendente.DataNascita.ToShortDateString();
+                                GenericList1.Add(objGenericList1);
+
+                                objGenericList1 = new GenericListClass();
+                                objGenericList1.Key = "<<Tes_DataAss>>";
+                                objGenericList1.Descrizione = Dipendente.DataAssunzione.ToShortDateString();
+                                GenericList1.Add(objGenericList1);
+
+                                objGenericList1 = new GenericListClass();
+                                objGenericList1.Key = "<<Tes_Matricola>>";
+                                objGenericList1.Descrizione = Dipendente.Matricola;
+                                GenericList1.Add(objGenericList1);
+
+
+
+                                ReplaceTemplateText(GenericList1);
+
+
+                                if (objWord.Selection.Bookmarks.Count > 0)
+                                    if (objWord.Selection.Bookmarks.Exists("Tes_Foto"))
+                                    {
+                                        objWord.Selection.Bookmarks["Tes_Foto"].Select();
+
+                                        ImageClass immagineProva = new ImageClass(ConfigurazioniSoftware.PercorsoFilesFoto + Dipendente.Foto);
+
+                                        if (immagineProva.Image is Image)
+                                            objWord.Selection.InlineShapes.AddPicture(ConfigurazioniSoftware.PercorsoFilesFoto + Dipendente.Foto, false, true);
+                                        else
+                                            objWord.Selection.Text = string.Empty;
+                                    }
+
+                            }
+                        }
+
+
+                        objWord.Selection.GoTo(WdGoToItem.wdGoToPage, WdGoToDirection.wdGoToPrevious, 0);
+
+                        string SaveFileName = FunzioniFiles.File.GetValidName(Dipendente.NomeCompleto.ToLower());
+
+                        if (SaveFileName.Length > 40)
+                            SaveFileName = SaveFileName.Substring(0, 40) + ".doc";
+                        else
+                            SaveFileName += ".doc";
+
+                        SaveDoc.SaveAs(SavingPath + SaveFileName);
+
+                        SaveDoc.Close(WdSaveOptions.wdDoNotSaveChanges);
+                        SaveDoc.Dispose();
+
+                    }
+                }
+
+
+
+                objDoc.Close();
+                objDoc.Dispose();
+                objDoc = null;
+                objWord.Quit();
+                objWord.Dispose();
+            }
+            catch (System.Exception ex)
+            {
+                objWord.Quit();
+                objWord.Dispose();
+
+                MessageBox.Show(ex.ToString(), ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            finally
+            {
+                System.GC.Collect();
+                System.GC.WaitForPendingFinalizers();
+
+
+
+
+
+                ElaborazioneTerminataEvent?.Invoke();
+            }
+
+        }
+
+
+
+        private void ReplaceTemplateText(List<GenericListClass> ElementsList)
+        {
+            NetOffice.WordApi.Selection objSelection = objWord.Selection;
+
+            foreach (GenericListClass RowElement in ElementsList)
+            { 
+                NetOffice.WordApi.Find objFind = objSelection.Find;
+
+                objFind.ClearFormatting();
+                objFind.Replacement.ClearFormatting();
+                objFind.Forward = true;
+                objFind.Wrap = WdFindWrap.wdFindContinue;
+                objFind.Format = false;
+                objFind.MatchCase = false;
+                objFind.MatchWholeWord = false;
+                objFind.MatchWildcards = false;
+                objFind.MatchSoundsLike = false;
+                objFind.MatchAllWordForms = false;
+                objFind.Text = RowElement.Key;
+                if (RowElement.Descrizione is string)
+                    objFind.Replacement.Text = RowElement.Descrizione;
+                else
+                    objFind.Replacement.Text = string.Empty;
+
+                objFind.Execute(Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, WdReplace.wdReplaceAll);
+            }
+        }
+    }
+}

@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+
+namespace FunzioniComuni.GestioneDB
+{
+    public class DefinizioneCampiSql
+    {
+        private GestioneDati FunzioniDb;
+        public DefinizioneCampiSql()
+        {
+            FunzioniDb = new GestioneDati();
+        }
+
+        /// <summary>
+        /// Maps the DATA_TYPE value that sp_columns returns to a DbType. If no row comes back, nID
+        /// stays 0, which matches no group, so the result is Object.
+        /// </summary>
+        public System.Data.DbType TipoCampo(ref System.Data.SqlClient.SqlConnection Conn, string Tabella, string Campo)
+
+        {
+            
+            System.Data.DbType tmpDatoVariant = default;
+            System.Data.SqlClient.SqlDataReader rstDati;
+            
+            double nID = default;
+
+            System.Data.SqlClient.SqlConnection CONN = new System.Data.SqlClient.SqlConnection();
+
+
+            try
+            {
+                CONN.ConnectionString = Conn.ConnectionString;
+                CONN.Open();
+            }
+            catch (System.Data.SqlClient.SqlException ex)
+            {
+                
+            }
+
+            var ParametriSql = new List<ParametroSql>();
+            var Parametro = new ParametroSql();
+
+            Parametro.Nome = "@SqlCommand";
+            // Names are embedded as string literals, so single quotes are doubled: O'Brien becomes
+            // 'O''Brien'.
+            Parametro.Valore = "sp_columns @column_name = '" + Campo.Replace("'", "''") + "', @table_name = '" + Tabella.Replace("'", "''") + "'";
+            ParametriSql.Add(Parametro);
+            string argstrSP = "usp_GenericSP";
+            rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref argstrSP, ref ParametriSql);
+            var downref = rstDati;
+            if (rstDati.Read())
+            {
+                nID = Conversions.ToDouble(rstDati["DATA_TYPE"]);
+            }
+
+            downref.Close();
+            downref.Dispose();
+            CONN.Close();
+            CONN.Dispose();
+            var argswitch_expr = nID;
+            // Codes are grouped into String, Date, Double and Boolean. Any code not listed yields
+            // Object.
+            if (argswitch_expr == -8d || argswitch_expr == -1d || argswitch_expr == 1d || argswitch_expr == 10d || argswitch_expr == 12d)
+            {
+                tmpDatoVariant = System.Data.DbType.String;
+            }
+            else if (argswitch_expr == -2d || argswitch_expr == 93d || argswitch_expr == 11d)
+            {
+                tmpDatoVariant = System.Data.DbType.Date;
+            }
+            else if (argswitch_expr == -4d || argswitch_expr == -5d || argswitch_expr == -6d || argswitch_expr == -10d || argswitch_expr == 4d || argswitch_expr == 5d|| argswitch_expr == 7d || argswitch_expr == 8d)
+            {
+                tmpDatoVariant = System.Data.DbType.Double;
+            }
+            else if (argswitch_expr == -7d)
+            {
+                tmpDatoVariant = System.Data.DbType.Boolean;
+            }
+            else
+            {
+                tmpDatoVariant = System.Data.DbType.Object;
+            }
+
+            return tmpDatoVariant;
+        }
+
+        /// <summary>
+        /// Declared size of a column. An empty table name returns 50 without querying, and a Date
+        /// column returns 10. Otherwise COL_LENGTH is used, which counts bytes, so nvarchar(20)
+        /// gives 40.
+        /// </summary>
+        public int Dimensione(ref System.Data.SqlClient.SqlConnection Conn, string Tabella, string Campo)
+
+        {
+            int DimensioneRet = default;
+            if (Tabella.Length == 0)
+            {
+                DimensioneRet = 50;
+            }
+            else
+            {
+                System.Data.SqlClient.SqlConnection CONN = new System.Data.SqlClient.SqlConnection();
+                System.Data.SqlClient.SqlDataReader rstDati;
+
+                string strQuery;
+
+                try
+                {
+                    CONN.ConnectionString = Conn.ConnectionString;
+                    CONN.Open();
+                }
+                catch (System.Data.SqlClient.SqlException ex)
+                {
+                    
+                }
+
+                // TipoCampo opens its own connection from Conn, so CONN is not used for the type
+                // lookup.
+                switch (TipoCampo(ref Conn, Tabella, Campo))
+                {
+                    case System.Data.DbType.Date:
+                        {
+                            DimensioneRet = 10;
+                            CONN.Close();
+                            CONN.Dispose();
+                            return DimensioneRet;
+                        }
+
+                    default:
+                        {
+                            strQuery = "SELECT COL_LENGTH('" + Tabella.Replace("'", "''") + "','" + Campo.Replace("'", "''") + "') AS [Lunghezza]";
+                            break;
+                        }
+                }
+
+                var ParametriSql = new List<ParametroSql>();
+                var Parametro = new ParametroSql();
+
+                Parametro.Nome = "@SqlCommand";
+                Parametro.Valore = strQuery;
+                ParametriSql.Add(Parametro);
+                string argstrSP = "usp_GenericSP";
+                rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref argstrSP, ref ParametriSql);
+                var downref = rstDati;
+                // A SELECT without FROM always returns exactly one row, so the result of Read is
+                // not checked.
+                rstDati.Read();
+                if (rstDati["Lunghezza"] != System.DBNull.Value)
+                {
+                    DimensioneRet = Conversions.ToInteger(rstDati["Lunghezza"]);
+                }
+                else
+                {
+                    DimensioneRet = -1;
+                }
+
+                // A NULL result (no such column) and -1 both become 5000.
+                if (DimensioneRet == -1)
+                {
+                    DimensioneRet = 5000;
+                }
+
+                downref.Close();
+                downref.Dispose();
+                CONN.Close();
+                CONN.Dispose();
+            }
+
+            return DimensioneRet;
+        }
+
+
+
+
+        /// <summary>
+        /// Longest value actually stored for string columns, using MAX(LEN(...)), which ignores
+        /// trailing spaces. Date returns 10, Double returns 9, and other types return COL_LENGTH.
+        /// </summary>
+        public int DimensioneMAX(ref System.Data.SqlClient.SqlConnection Conn, string Tabella, string Campo)
+
+        {
+            int DimensioneMAXRet = default;
+            System.Data.SqlClient.SqlConnection CONN = new System.Data.SqlClient.SqlConnection();
+            System.Data.SqlClient.SqlDataReader rstDati;
+            string strQuery;
+
+            System.Data.DbType tipocampo;
+
+            try
+            {
+                CONN.ConnectionString = Conn.ConnectionString;
+                CONN.Open();
+            }
+            catch (System.Data.SqlClient.SqlException ex)
+            {
+                
+            }
+
+            // TipoCampo reads only the connection string of the connection it is given and opens a
+            // separate one.
+            tipocampo = TipoCampo(ref CONN, Tabella, Campo);
+
+            switch (tipocampo)
+            {
+                case System.Data.DbType.Date:
+                    {
+                        DimensioneMAXRet = 10;
+                        CONN.Close();
+                        CONN.Dispose();
+                        return DimensioneMAXRet;
+                    }
+
+                case System.Data.DbType.Double:
+                    {
+                        DimensioneMAXRet = 9;
+                        CONN.Close();
+                        CONN.Dispose();
+                        return DimensioneMAXRet;
+                    }
+
+                default:
+                    {
+                        switch (tipocampo)
+                        {
+                            case System.Data.DbType.String:
+                                {
+                                    // Names go inside brackets here, so "]" is doubled: a]b
+                                    // becomes [a]]b].
+                                    strQuery = "SELECT MAX(Len([" + Campo.Replace("]", "]]") + "])) AS [Lunghezza] FROM [" + Tabella.Replace("]", "]]") + "]";
+                                    break;
+                                }
+
+                            default:
+                                {
+                                    strQuery = "SELECT COL_LENGTH('" + Tabella.Replace("'", "''") + "','" + Campo.Replace("'", "''") + "') AS [Lunghezza]";
+                                    break;
+                                }
+                        }
+
+                        break;
+                    }
+            }
+
+            var ParametriSql = new List<ParametroSql>();
+            var Parametro = new ParametroSql();
+
+            Parametro.Nome = "@SqlCommand";
+            Parametro.Valore = strQuery;
+            ParametriSql.Add(Parametro);
+            string argstrSP = "usp_GenericSP";
+            rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref argstrSP, ref ParametriSql);
+            var downref = rstDati;
+            rstDati.Read();
+            if (rstDati["Lunghezza"] != System.DBNull.Value)
+            {
+                DimensioneMAXRet = Conversions.ToInteger(rstDati["Lunghezza"]);
+            }
+            else
+            {
+                // MAX over an empty table returns NULL, so this falls back to the declared size
+                // from Dimensione, which opens its own connections.
+                DimensioneMAXRet = Dimensione(ref CONN, Tabella, Campo);
+            }
+
+            downref.Close();
+            downref.Dispose();
+            CONN.Close();
+            CONN.Dispose();
+
+            return DimensioneMAXRet;
+        }
+    }
+}

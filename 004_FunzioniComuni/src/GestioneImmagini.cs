@@ -1,0 +1,42 @@
+using System.Drawing;
+
+namespace FunzioniComuni
+{
+    public class GestioneImmagini
+    {
+
+        public GestioneImmagini()
+        {
+        }
+
+        /// <summary>
+        /// Rotates 90° clockwise or mirrors horizontally, then saves to FileNameNew. Other enum
+        /// values save an unchanged copy. The Bitmap keeps ImageFile locked until disposed, so
+        /// FileNameNew must be a different path.
+        /// </summary>
+        public void Rotate(string ImageFile, RotationTypeEnum RotationType, string FileNameNew)
+        {
+            var MyImage = new Bitmap(ImageFile);
+            using (var withBlock = MyImage)
+            {
+                switch (RotationType)
+                {
+                    case RotationTypeEnum.Rotate90:
+                        {
+                            withBlock.RotateFlip(RotateFlipType.Rotate90FlipNone);
+                            break;
+                        }
+
+                    case RotationTypeEnum.RotateOnX:
+                        {
+                            withBlock.RotateFlip(RotateFlipType.RotateNoneFlipX);
+                            break;
+                        }
+                }
+
+                withBlock.Save(FileNameNew);
+                withBlock.Dispose();
+            }
+        }
+    }
+}

@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+
+namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
+{
+	[Serializable]
+	public class ServerInfo
+	{
+		public string ServerName { get; set; }
+		public string ServicePort { get; set; }
+		public bool UseTargetPath { get; set; }
+		public bool UseAllContentUrls { get; set; }
+		public string RemoteDebuggerLogin { get; set; }
+		public byte[] RemoteDebuggerPassword { get; set; }
+		public bool RecycleAppPoolsBeforeCopyToGAC { get; set; }
+		public bool UseCertificate { get; set; }
+		public string CertificateFileName { get; set; }
+		public byte[] CertificateFilePassword { get; set; }
+		public string IdentityDnsName { get; set; }
+
+		public ServerInfo()
+		{
+			ServerName = string.Empty;
+			ServicePort = "9000";
+			UseTargetPath = true;
+			UseAllContentUrls = true;
+			RecycleAppPoolsBeforeCopyToGAC = true;
+			UseCertificate = false;
+			CertificateFileName = string.Empty;
+			IdentityDnsName = string.Empty;
+		}
+
+		public string GetRemoteDebuggerPassword()
+		{
+			if (RemoteDebuggerPassword == null) return string.Empty;
+
+			var str = Utils.Crypto.DecryptStringFromBytes_AES(RemoteDebuggerPassword, Config.key, Config.iv);
+			return string.IsNullOrEmpty(str) ? string.Empty : str;
+		}
+
+		public void SetRemoteDebuggerPassword(string str)
+		{
+			var bytes = string.IsNullOrEmpty(str) ? null : Utils.Crypto.EncryptStringToBytes_AES(str, Config.key, Config.iv);
+			RemoteDebuggerPassword = bytes;
+		}
+
+		public string GetCertificateFilePassword()
+		{
+			if (CertificateFilePassword == null) return string.Empty;
+
+			var str = Utils.Crypto.DecryptStringFromBytes_AES(CertificateFilePassword, Config.key, Config.iv);
+			return string.IsNullOrEmpty(str) ? string.Empty : str;
+		}
+
+		public void SetCertificateFilePassword(string str)
+		{
+			var bytes = string.IsNullOrEmpty(str) ? null : Utils.Crypto.EncryptStringToBytes_AES(str, Config.key, Config.iv);
+			CertificateFilePassword = bytes;
+		}
+	}
+
+	public class Config
+	{
+		private const string fileName = "wssdeploy.config.xml";
+		private static string fullFileName;
+
+		public static byte[] key = new byte[16];
+		public static byte[] iv = new byte[16];
+
+		private ServerInfo ActiveServerInfo;
+		private string _activeServerName;
+
+		public string ServerName
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.ServerName : "Invalid server name"; }
+		}
+
+		public string ServicePort
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.ServicePort : "Invalid server port"; }
+		}
+
+		public bool UseTargetPath
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.UseTargetPath : false; }
+		}
+
+		public bool UseAllContentUrls
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.UseAllContentUrls : false; }
+		}
+
+		public string RemoteDebuggerLogin
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.RemoteDebuggerLogin : string.Empty; }
+		}
+
+		public string RemoteDebuggerPassword
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.GetRemoteDebuggerPassword() : string.Empty; }
+		}
+
+		public bool RecycleAppPoolsBeforeCopyToGAC
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.RecycleAppPoolsBeforeCopyToGAC : true; }
+		}
+
+		public bool UseCertificate
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.UseCertificate : false; }
+		}
+
+		public string CertificateFileName
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.CertificateFileName : string.Empty; }
+		}
+
+		public string CertificateFilePassword
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.GetCertificateFilePassword() : string.Empty; }
+		}
+
+		public string IdentityDnsName
+		{
+			get { return ActiveServerInfo != null ? ActiveServerInfo.IdentityDnsName : string.Empty; }
+		}
+
+		#region Factory Methods
+
+		public static Config Values(string configPath)
+		{
+			return Create(configPath);
+		}
+
+		#endregion
+
+		#region Properties
+
+		public List<ServerInfo> ServerList { get; set; }
+
+		public string ActiveServerName
+		{
+			get { return _activeServerName; }
+			set
+			{
+				_activeServerName = value;
+				ActiveServerInfo = GetActiveServerInfo();
+			}
+		}
+
+		#endregion
+
+		#region Constructors
+
+		private Config()
+		{
+			ServerList = new List<ServerInfo>();
+		}
+
+		#endregion
+
+		#region Methods
+
+		private static Config NewConfig()
+		{
+			var config = new Config();
+
+			var item = new ServerInfo();
+			config.ServerList.Add(item);
+			config.ActiveServerName = item.ServerName;
+
+			return config;
+		}
+
+		public static Config Create(string path)
+		{
+			fullFileName = Path.Combine(path, fileName);
+
+			try
+			{
+				using (var stream = new FileStream(fullFileName, FileMode.Open))
+				{
+					var xmlSerializer = new XmlSerializer(typeof (Config));
+					return (Config) xmlSerializer.Deserialize(stream);
+				}
+			}
+			catch
+			{
+				return NewConfig();
+			}
+		}
+
+		public void Save()
+		{
+			using (var stream = new FileStream(fullFileName, FileMode.Create))
+			{
+				var xmlSerializer = new XmlSerializer(typeof (Config));
+				xmlSerializer.Serialize(stream, this);
+			}
+		}
+
+		private ServerInfo GetActiveServerInfo()
+		{
+			foreach (var item in ServerList)
+			{
+				if (item.ServerName == ActiveServerName)
+				{
+					return item;
+				}
+			}
+			return new ServerInfo();
+		}
+
+		public static bool Exists(string projectPath)
+		{
+			return File.Exists(Path.Combine(projectPath, fileName));
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,8 @@
+namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
+{
+	internal interface IWdCmd
+	{
+		void Execute();
+
+	}
+}

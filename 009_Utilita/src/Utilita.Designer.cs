@@ -1,0 +1,694 @@
+using System;
+
+namespace Utilita
+{
+    using Configurazioni;
+
+    using FunzioniComuni;
+
+    using Microsoft.VisualBasic;
+
+    using Microsoft.VisualBasic.CompilerServices;
+
+    using System;
+
+
+    using System.ComponentModel;
+
+    using System.Diagnostics;
+
+    using System.Drawing;
+
+    using System.IO;
+
+    using System.Runtime.CompilerServices;
+
+    using System.Threading;
+
+    using System.Windows.Forms;
+    [DesignerGenerated]
+    public class Utilita : MyForm
+    {
+
+        // Form esegue l'override del metodo Dispose per pulire l'elenco dei componenti.
+        [DebuggerNonUserCode]
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components is not null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        // Richiesto da Progettazione Windows Form
+        private IContainer components;
+
+        private ConfigurazioniSoftware _ConfigurazioniSoftware;
+
+        public ConfigurazioniSoftware ConfigurazioniSoftware
+        {
+            get => _ConfigurazioniSoftware;
+
+            set => _ConfigurazioniSoftware = value;
+        }
+
+        private readonly FormattaStringhe FunzioniStringhe = new();
+
+        private readonly GestioneFiles FunzioniFiles = new();
+
+        private readonly GestioneWeb FunzioniWeb = new();
+
+        private readonly MyLabel lblDipendenti = new(1.0);
+
+        private readonly MyLabel lblOrari = new(1.0);
+
+        private readonly MyLabel lblOrariAll = new(1.0);
+
+        private readonly MyLabel lblOrariAnno = new(1.0);
+
+        private readonly MyLabel lblOrariMese = new(1.0);
+        private MyCheckBox chkDipendenti
+        {
+            get => _chkDipendenti;
+
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            set
+            {
+                EventHandler obj = chkDipendenti_CheckStateChanged;
+                if (_chkDipendenti is not null)
+                {
+                    _chkDipendenti.CheckStateChanged -= obj;
+                }
+
+                _chkDipendenti = value;
+
+                if (_chkDipendenti is not null)
+                {
+                    _chkDipendenti.CheckStateChanged += obj;
+                }
+            }
+        }
+
+        private MyCheckBox _chkDipendenti;
+
+        private readonly MyPanel panelOrari = new();
+        private MyCheckBox chkOrariAll
+        {
+            get => _chkOrariAll;
+
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            set
+            {
+                EventHandler obj = chkOrariAll_CheckStateChanged;
+                if (_chkOrariAll is not null)
+                {
+                    _chkOrariAll.CheckStateChanged -= obj;
+                }
+
+                _chkOrariAll = value;
+
+                if (_chkOrariAll is not null)
+                {
+                    _chkOrariAll.CheckStateChanged += obj;
+                }
+            }
+        }
+
+        private MyCheckBox _chkOrariAll;
+
+        private readonly MyNumericBox txtOrariAnno = new();
+
+        private readonly MyComboBox cmbOrariMese = new(1.0);
+
+        private readonly MyButton btnBackup = new(1.0);
+
+        private readonly MyButton btnRestore = new(1.0);
+
+        private readonly MyButton btnInvioArchivio = new(1.0);
+
+        private readonly MyButton btnOK = new(1.0);
+
+        private readonly MyButton btnAnnulla = new(1.0);
+        private MyToolBar tlbStandard
+        {
+            get => _tlbStandard;
+
+            [MethodImpl(MethodImplOptions.Synchronized)]
+            set => _tlbStandard = value;
+        }
+
+        private MyToolBar _tlbStandard;
+
+        private readonly MyToolBarButton tlbBtnHelp = new();
+
+        // Required by the Windows Form Designer
+
+        [DebuggerStepThrough]
+        private void InitializeComponent()
+        {
+            components = new Container();
+            AutoScaleMode = AutoScaleMode.Font;
+            Text = "Eliminazione";
+        }
+
+        public Utilita()
+        {
+            Load += Utilita_Load;
+            KeyPress += Utilita_KeyPress;
+            KeyDown += Utilita_KeyDown;
+            FormClosing += Utilita_FormClosing;
+            chkDipendenti = new MyCheckBox();
+            chkOrariAll = new MyCheckBox();
+            tlbStandard = new MyToolBar();
+            InitializeComponent();
+        }
+
+        private void Utilita_Load(object sender, EventArgs e)
+        {
+            Utilita_Load_EventHandler();
+        }
+
+        private void Utilita_Load_EventHandler()
+        {
+            tlbStandard.ButtonClick += tlbStandard_ButtonClick;
+            btnBackup.Click += btnBackup_Click;
+            btnRestore.Click += btnRestore_Click;
+            btnInvioArchivio.Click += btnInvioArchivio_Click;
+            btnOK.Click += btnOK_Click;
+            btnAnnulla.Click += btnAnnulla_Click;
+
+            Visible = false;
+
+            var DefinizioneOggetto = ConfigurazioniSoftware;
+            DefinizioneOggetto.DefinizioneObjStd(this, "");
+
+            Text = DefinizioneOggetto.DescrizioniInLingua[709] + " (" + DefinizioneOggetto.DescrizioniInLingua[1] + " " + DefinizioneOggetto.Constants.Application.Versione + ")";
+            DefinizioneOggetto = null;
+
+            {
+                var withBlock = tlbStandard;
+                withBlock.Buttons.Add(tlbBtnHelp);
+                withBlock.ImageList = ConfigurazioniSoftware.imlStandard;
+                {
+                    var withBlock1 = tlbBtnHelp;
+                    withBlock1.ImageKey = "HELP";
+                    withBlock1.IndiceDescrizione = 3;
+                    withBlock1.Tag = "HELP";
+                }
+
+                Controls.Add(tlbStandard);
+
+                lblOrari.IndiceDescrizione = 711;
+                Controls.Add(lblOrari);
+
+                panelOrari.PosizioneRiga = 1;
+                Controls.Add(panelOrari);
+
+                {
+                    var withBlock2 = chkDipendenti;
+                    withBlock2.PosizioneRiga = 1;
+                    withBlock2.PosizioneColonna = 1;
+                    panelOrari.Controls.Add(chkDipendenti);
+                }
+
+                {
+                    var withBlock3 = lblDipendenti;
+                    withBlock3.IndiceDescrizione = 710;
+                    withBlock3.PosizioneRiga = chkDipendenti.PosizioneRiga;
+                    panelOrari.Controls.Add(lblDipendenti);
+                }
+
+                {
+                    var withBlock4 = chkOrariAll;
+                    withBlock4.PosizioneRiga = chkDipendenti.PosizioneRiga + 1;
+                    withBlock4.PosizioneColonna = chkDipendenti.PosizioneColonna;
+                    panelOrari.Controls.Add(chkOrariAll);
+                }
+
+                {
+                    var withBlock5 = lblOrariAll;
+                    withBlock5.IndiceDescrizione = 713;
+                    withBlock5.PosizioneRiga = chkOrariAll.PosizioneRiga;
+                    panelOrari.Controls.Add(lblOrariAll);
+                }
+
+                {
+                    var withBlock6 = lblOrariMese;
+                    withBlock6.IndiceDescrizione = 82;
+                    withBlock6.PosizioneRiga = chkOrariAll.PosizioneRiga + 1;
+                    withBlock6.PosizioneColonna = chkOrariAll.PosizioneColonna;
+                    panelOrari.Controls.Add(lblOrariMese);
+                }
+
+                {
+                    var withBlock7 = cmbOrariMese;
+                    withBlock7.PosizioneRiga = lblOrariMese.PosizioneRiga;
+                    withBlock7.PosizioneColonna = lblOrariMese.PosizioneColonna + 1;
+                    withBlock7.DropDownStyle = ComboBoxStyle.DropDownList;
+                    panelOrari.Controls.Add(cmbOrariMese);
+
+                    {
+                        var withBlock8 = cmbOrariMese;
+                        var _GenericListClass = new GenericListClass();
+                        _GenericListClass.ID = 0;
+                        _GenericListClass.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[712];
+                        withBlock8.Items.Add(_GenericListClass);
+                        foreach (GenericListClass item in ConfigurazioniSoftware.GlobalMesi)
+                            withBlock8.Items.Add(item);
+                        withBlock8.ValueMember = "ID";
+                        withBlock8.DisplayMember = "Descrizione";
+                        withBlock8.SelectedIndex = 0;
+                    }
+                }
+
+                {
+                    var withBlock9 = lblOrariAnno;
+                    withBlock9.IndiceDescrizione = 83;
+                    withBlock9.PosizioneRiga = lblOrariMese.PosizioneRiga;
+                    withBlock9.PosizioneColonna = cmbOrariMese.PosizioneColonna + 1;
+                    panelOrari.Controls.Add(lblOrariAnno);
+                }
+
+                {
+                    var withBlock10 = txtOrariAnno;
+                    withBlock10.PosizioneRiga = lblOrariAnno.PosizioneRiga;
+                    withBlock10.PosizioneColonna = lblOrariAnno.PosizioneColonna + 1;
+                    withBlock10.Definisci_Limiti(9999, 2000, 0);
+                    withBlock10.Text = string.Empty;
+                    panelOrari.Controls.Add(txtOrariAnno);
+                }
+
+                btnBackup.IndiceDescrizione = 756;
+                Controls.Add(btnBackup);
+
+                btnRestore.IndiceDescrizione = 757;
+                Controls.Add(btnRestore);
+
+                btnInvioArchivio.IndiceDescrizione = 726;
+                Controls.Add(btnInvioArchivio);
+
+                {
+                    var withBlock11 = btnOK;
+                    withBlock11.IndiceDescrizione = 17;
+                    withBlock11.PosizioneRiga = txtOrariAnno.PosizioneRiga + 1;
+                    panelOrari.Controls.Add(btnOK);
+                }
+
+                btnAnnulla.IndiceDescrizione = 9;
+                Controls.Add(btnAnnulla);
+
+                // inizializzo il form
+                ConfiguraOggetti();
+            }
+
+            Visible = true;
+        }
+
+        private void Utilita_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            if (e.KeyChar == '\r')
+            {
+                SendKeys.Send("\t");
+            }
+        }
+
+        private void Utilita_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == ConfigurazioniSoftware.Constants.Key.Help)
+            {
+                if (ConfigurazioniSoftware.CurrentOptions.LinguaUtente == "ITALIANO")
+                {
+                    ConfigurazioniSoftware.Help_Avvia("Utilità");
+                }
+                else
+                {
+                    ConfigurazioniSoftware.Help_Avvia("Delete File");
+                }
+            }
+        }
+
+        private void Utilita_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            Dispose();
+        }
+
+        private void ConfiguraOggetti()
+        {
+            ConfigurazioniSoftware.ConfigurazioneStandardOggetti(this, null);
+
+            tlbBtnHelp.ToolTipText = tlbBtnHelp.ToolTipText + " (" + ConfigurazioniSoftware.Constants.Key.Help.ToString() + ")";
+
+            lblDipendenti.Left = (int)Math.Round(chkDipendenti.Left + chkDipendenti.Width + 10d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
+            lblOrariAll.Left = (int)Math.Round(chkOrariAll.Left + chkOrariAll.Width + 10d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
+            txtOrariAnno.Text = DateAndTime.Now.Date.Year.ToString();
+
+            {
+                var withBlock = panelOrari;
+                withBlock.Left = (int)Math.Round(20d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
+            }
+
+            {
+                var withBlock1 = btnBackup;
+                withBlock1.Width = panelOrari.Width;
+                withBlock1.Height = btnOK.Height;
+                withBlock1.Top = (int)Math.Round(panelOrari.Top + panelOrari.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+                withBlock1.Left = (int)Math.Round(panelOrari.Left + (panelOrari.Width - withBlock1.Width) / 2d);
+            }
+
+            btnRestore.Width = btnBackup.Width;
+            btnRestore.Height = btnOK.Height;
+
+            btnInvioArchivio.Width = btnBackup.Width;
+            btnInvioArchivio.Height = btnOK.Height;
+
+            btnRestore.Top = (int)Math.Round(btnBackup.Top + btnBackup.Height + 15d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+            btnRestore.Left = btnBackup.Left;
+
+            btnInvioArchivio.Top = (int)Math.Round(btnRestore.Top + btnRestore.Height + 15d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+            btnInvioArchivio.Left = btnBackup.Left;
+
+            {
+                var withBlock2 = btnAnnulla;
+                withBlock2.Top = (int)Math.Round(btnInvioArchivio.Top + btnInvioArchivio.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+                withBlock2.Left = panelOrari.Left + panelOrari.Width - withBlock2.Width;
+            }
+
+            btnOK.Left = (int)Math.Round((double)(panelOrari.Width - btnOK.Width) / 2);
+
+            Width = (int)Math.Round(btnAnnulla.Left + btnAnnulla.Width + 20d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
+            Height = (int)Math.Round(btnAnnulla.Top + btnAnnulla.Height + 45d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+
+            // Inizializzo il form caricando l'immagine di sfondo
+            if (ConfigurazioniSoftware.CurrentOptions.FileSfondo.Length > 0 && FunzioniFiles.File.TestaEsistenza(ConfigurazioniSoftware.CurrentOptions.FileSfondo))
+            {
+                BackgroundImage = Image.FromFile(ConfigurazioniSoftware.CurrentOptions.FileSfondo);
+            }
+
+            // posiziono la barra degli strumenti all'ultimo bottone a destra
+            {
+                var withBlock3 = tlbStandard.ToolTip;
+                withBlock3.Left = Width - withBlock3.Width;
+                withBlock3.Height = tlbStandard.Height;
+            }
+
+            CenterToScreen();
+        }
+
+        private void btnAnnulla_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        private void chkDipendenti_CheckStateChanged(object sender, EventArgs e)
+        {
+            if (chkDipendenti.Checked)
+            {
+                chkOrariAll.Checked = false;
+                chkOrariAll.Enabled = false;
+                txtOrariAnno.Text = string.Empty;
+                txtOrariAnno.Enabled = false;
+                cmbOrariMese.Enabled = false;
+            }
+            else
+            {
+                chkOrariAll.Enabled = true;
+                txtOrariAnno.Text = DateAndTime.Now.Date.Year.ToString();
+                txtOrariAnno.Enabled = true;
+                cmbOrariMese.Enabled = true;
+            }
+
+            cmbOrariMese.SelectedIndex = 0;
+        }
+
+        private void chkOrariAll_CheckStateChanged(object sender, EventArgs e)
+        {
+            if (chkOrariAll.Checked)
+            {
+                txtOrariAnno.Text = string.Empty;
+                txtOrariAnno.Enabled = false;
+                cmbOrariMese.Enabled = false;
+            }
+            else
+            {
+                txtOrariAnno.Text = DateAndTime.Now.Date.Year.ToString();
+                txtOrariAnno.Enabled = true;
+                cmbOrariMese.Enabled = true;
+            }
+
+            cmbOrariMese.SelectedIndex = 0;
+        }
+
+        private void tlbStandard_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
+        {
+            string S = e.Button.Tag.ToString();
+            if (S == "HELP")
+            {
+                if (ConfigurazioniSoftware.CurrentOptions.LinguaUtente == "ITALIANO")
+                {
+                    ConfigurazioniSoftware.Help_Avvia("Utilità");
+                }
+                else
+                {
+                    ConfigurazioniSoftware.Help_Avvia("Delete File");
+                }
+            }
+        }
+
+        private void btnOK_Click(object sender, EventArgs e)
+        {
+            // Cancellazione file
+            int i, Mese;
+            string S;
+
+            // Verifico se l' utente è sicuro di voler agire sui files dati...
+            S = ConfigurazioniSoftware.DescrizioniInLingua[121] + Environment.NewLine + Environment.NewLine;
+            Mese = ((GenericListClass)cmbOrariMese.SelectedItem).ID;
+            if (chkDipendenti.Checked)
+            {
+                S = S + ConfigurazioniSoftware.DescrizioniInLingua[122] + Environment.NewLine;
+            }
+
+            if (chkOrariAll.Checked)
+            {
+                S += ConfigurazioniSoftware.DescrizioniInLingua[126];
+            }
+            else if (txtOrariAnno.Enabled)
+            {
+                S += ConfigurazioniSoftware.DescrizioniInLingua[127];
+                if (Mese > 0)
+                    S = S + " (" + ConfigurazioniSoftware.DescrizioniInLingua[128] + ": " + cmbOrariMese.Text + " - " + txtOrariAnno.Text + ")";
+                else
+                    S = S + " (" + ConfigurazioniSoftware.DescrizioniInLingua[129] + ": " + txtOrariAnno.Text + ")";
+            }
+
+            S += Environment.NewLine;
+            S += Environment.NewLine;
+            S += ConfigurazioniSoftware.DescrizioniInLingua[130];
+
+            // Verifica cancellazione file
+            if (MessageBox.Show(S, ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.No)
+            {
+                if (MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[131] + Environment.NewLine + ConfigurazioniSoftware.DescrizioniInLingua[132], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.No)
+                {
+                    Cursor = Cursors.WaitCursor;
+
+                    // Cancellazione
+                    if (chkDipendenti.Checked)
+                    {
+                        FunzioniFiles.File.Delete(ConfigurazioniSoftware.PercorsoFilesDB + "Dipendenti.xml");
+                        FunzioniFiles.File.Delete(ConfigurazioniSoftware.PercorsoFilesDB + "DipendentiOreStandard.xml");
+                    }
+
+                    if (chkOrariAll.Checked)
+                    {
+                        var Directories = Directory.GetDirectories(ConfigurazioniSoftware.PercorsoFilesDB);
+                        for (i = 0; i <= Directories.Length - 1; i++)
+                        {
+                            var DirPath = Directories[i];
+                            var Files = Directory.GetFiles(DirPath);
+                            for (int j = 0, loopTo = Files.Length - 1; j <= loopTo; j++)
+                            {
+                                var FilePath = Files[j];
+                                if (Path.GetFileName(FilePath).ToUpper().StartsWith("GESTIONEORARI", StringComparison.Ordinal))
+                                {
+                                    FunzioniFiles.File.Delete(FilePath);
+                                }
+                            }
+
+                            if (Directory.GetFiles(DirPath).Length == 0)
+                            {
+                                FunzioniFiles.Directory.Delete(DirPath);
+                            }
+                        }
+                    }
+                    else if (txtOrariAnno.Enabled && FunzioniFiles.Directory.TestaEsistenza(ConfigurazioniSoftware.PercorsoFilesDB + txtOrariAnno.Text))
+                    {
+                        if (Mese > 0)
+                        {
+                            S = ConfigurazioniSoftware.PercorsoFilesDB + txtOrariAnno.Text + "\\GestioneOrari " + FunzioniStringhe.Stringa_Destra("0" + Mese, 2) + ".xml";
+                            FunzioniFiles.File.Delete(S);
+                        }
+                        else
+                        {
+                            for (i = 1; i <= ConfigurazioniSoftware.GlobalMesi.Count; i++)
+                            {
+                                S = ConfigurazioniSoftware.PercorsoFilesDB + txtOrariAnno.Text + "\\GestioneOrari " + FunzioniStringhe.Stringa_Destra("0" + i, 2) + ".xml";
+                                FunzioniFiles.File.Delete(S);
+                            }
+                        }
+
+                        if (Directory.GetFiles(ConfigurazioniSoftware.PercorsoFilesDB + txtOrariAnno.Text).Length == 0)
+                        {
+                            FunzioniFiles.Directory.Delete(ConfigurazioniSoftware.PercorsoFilesDB + txtOrariAnno.Text);
+                        }
+                    }
+
+                    chkDipendenti.Checked = false;
+                    chkOrariAll.Checked = false;
+                    Cursor = Cursors.Default;
+                }
+            }
+        }
+
+        private void btnBackup_Click(object sender, EventArgs e)
+        {
+            Cursor = Cursors.WaitCursor;
+            using var fb = new FolderBrowserDialog();
+            fb.Description = ConfigurazioniSoftware.DescrizioniInLingua[758];
+            if (ConfigurazioniSoftware.CurrentOptions.PercorsoBackup.Length > 0 && FunzioniFiles.Directory.TestaEsistenza(ConfigurazioniSoftware.CurrentOptions.PercorsoBackup))
+            {
+                fb.SelectedPath = ConfigurazioniSoftware.CurrentOptions.PercorsoBackup;
+            }
+
+            if (fb.ShowDialog() == DialogResult.OK)
+            {
+                if (fb.SelectedPath.Length > 0)
+                {
+                    string S = fb.SelectedPath + @"\" + ConfigurazioniSoftware.Constants.Application.NomeSoftware;
+                    if (FunzioniFiles.Directory.TestaEsistenza(S))
+                    {
+                        if (MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[163] + Environment.NewLine + Environment.NewLine + ConfigurazioniSoftware.DescrizioniInLingua[164], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
+                        {
+                            FunzioniFiles.Directory.Delete(S);
+                        }
+                    }
+
+                    if (!FunzioniFiles.Directory.TestaEsistenza(S))
+                    {
+                        FunzioniFiles.Directory.Copy(ConfigurazioniSoftware.PercorsoFilesDB, S);
+                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[165], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        ConfigurazioniSoftware.CurrentOptions.DataUltimoBackup = DateAndTime.Now;
+                        ConfigurazioniSoftware.CurrentOptions.PercorsoBackup = fb.SelectedPath;
+                        ConfigurazioniSoftware.CurrentOptions.Save();
+                    }
+                    else
+                    {
+                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[166], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                }
+            }
+
+            Cursor = Cursors.Default;
+        }
+
+        private void btnRestore_Click(object sender, EventArgs e)
+        {
+            Cursor = Cursors.WaitCursor;
+            using var fb = new FolderBrowserDialog();
+            fb.Description = ConfigurazioniSoftware.DescrizioniInLingua[759];
+            if (ConfigurazioniSoftware.CurrentOptions.PercorsoBackup.Length > 0 && FunzioniFiles.Directory.TestaEsistenza(ConfigurazioniSoftware.CurrentOptions.PercorsoBackup))
+            {
+                fb.SelectedPath = ConfigurazioniSoftware.CurrentOptions.PercorsoBackup;
+            }
+
+            if (fb.ShowDialog() == DialogResult.OK)
+            {
+                if (fb.SelectedPath.Length > 0)
+                {
+                    string S = fb.SelectedPath;
+                    if (FunzioniFiles.Directory.TestaEsistenza(S + @"\" + ConfigurazioniSoftware.Constants.Application.NomeSoftware))
+                        S = S + @"\" + ConfigurazioniSoftware.Constants.Application.NomeSoftware;
+                    if (MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[167], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
+                    {
+                        FunzioniFiles.Directory.Delete(ConfigurazioniSoftware.PercorsoFilesDB);
+                        FunzioniFiles.Directory.Copy(S, ConfigurazioniSoftware.PercorsoFilesDB);
+                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[168], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    else
+                    {
+                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[169], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                }
+            }
+
+            Cursor = Cursors.Default;
+        }
+
+        private void btnInvioArchivio_Click(object sender, EventArgs e)
+        {
+            string S;
+
+            // Verifico se l' utente è sicuro di voler agire sui files dati...
+            S = "Procedendo con l’operazione, verranno inviati, al supporto tecnico di Quasavan, gli archivi per essere testati. Quasavan si impegna a trattare gli archivi secondo le Normative vigenti e a NON conservare gli stessi una volta ritenute risolte le problematiche tecniche oggetto della segnalazione." + Environment.NewLine;
+            S += "In nessun caso Quasavan, i suoi collaboratori e Rivenditori potranno essere ritenuti responsabili per danni di qualsiasi tipo (inclusi danni al sistema, perdita di dati, accessi, benefici o altri vantaggi economici) sorti, o connessi in qualsiasi modo, con questo servizio." + Environment.NewLine + Environment.NewLine;
+            S += "Se ha qualche dubbio sull'identità, abilità tecnica o altro aspetto riguardante la nostra Società, non proceda con l’operazione!" + Environment.NewLine + Environment.NewLine;
+            S += "Vuole quindi procedere con l'operazione?";
+
+            // Verifica  se si vuole procedere con l'operazione
+            if (MessageBox.Show(S, ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) != DialogResult.No)
+            {
+                if (FunzioniWeb.WebSiteIsAvailable())
+                {
+                    Visible = false;
+                    if (ConfigurazioniSoftware.CurrentUser.HasData)
+                    {
+                        S = FunzioniStringhe.Mail_to_String(ConfigurazioniSoftware.CurrentUser.Mail);
+                    }
+                    else
+                    {
+                        S = "trialuser";
+                    }
+
+                    if (FunzioniWeb.ApriFtp("ftp.support.example", "<FTP_USER>", "<FTP_PASSWORD>", 21217))
+                    {
+                        Waiting Wait = new();
+                        Wait.ConfigurazioniSoftware = ConfigurazioniSoftware;
+                        var ob = new Thread(Wait.WaitingStart);
+                        Wait.LastExecutionProgress.Add(60);
+                        Wait.OperationsInProgress.Add(ConfigurazioniSoftware.DescrizioniInLingua[893]); // Invio archivio
+                        ob.Start();
+
+                        var b = FunzioniWeb.Directory.Upload(ConfigurazioniSoftware.PercorsoFilesDB, ConfigurazioniSoftware.Constants.Site.ArchiviPath + "/" + FunzioniWeb.Directory.FindFreePath(ConfigurazioniSoftware.Constants.Site.ArchiviPath, S), "*.xml", false);
+                        FunzioniWeb.Close();
+
+                        Wait.ActiveOperation += 1;
+                        do
+                        {
+                        }
+                        while (Wait.IsAlive);
+
+                        // Messaggio conclusivo
+                        if (b)
+                        {
+                            MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[148], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        }
+                        else
+                        {
+                            MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[149], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
+                    }
+
+                    Close();
+                }
+                else
+                {
+                    {
+                        var withBlock = ConfigurazioniSoftware;
+                        MessageBox.Show(withBlock.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Connessione], withBlock.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace PS_WSSDeploy_Package.Utils
+{
+	public interface Task
+	{
+		void TaskExecute();
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+using System.ComponentModel.Design;
+using System.IO;
+
+using Microsoft.VisualStudio.Shell;
+
+using PS_WSSDeploy_Package.Client;
+using PS_WSSDeploy_Package.Utils;
+
+namespace PS_WSSDeploy_Package.WdCommand
+{
+	class DeployFullCmd : BaseCmd
+	{
+		public static BaseCmd Create(OleMenuCommandService menuCmdService)
+		{
+			var command = new DeployFullCmd();
+			var heheCmdID = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, 261);
+			var heheCmdItem = new MenuCommand(command.Callback, heheCmdID);
+
+			menuCmdService.AddCommand(heheCmdItem);
+
+			return command;
+		}
+
+		public override void DoExecute()
+		{
+			if ( ! File.Exists( WSPFullFileName ) )
+			{
+				AddTask(new BuildCmd());
+			}
+			AddTask(new RecycleAppPoolsCmd());
+			AddTask( new DeployCmd() );
+		}
+        
+        public void TaskExecute()
+        {
+            try
+            {
+                Cc.Deploy(WSPFullFileName);
+                WriteOutput(string.Format(WssDeployResources.DeployFullCmd_DeploySolutionSucceeded, WSPFileName));
+            }
+            catch (Exception ex)
+            {
+                WriteOutput(string.Format(WssDeployResources.DeployFullCmd_DeploySolutionError, WSPFileName, ex.Message));
+            }
+        }
+
+	}
+}
