@@ -45,7 +45,8 @@ namespace ZENRIVAN.WSSDeploy.Client.Tools
         /// <returns></returns>
         public static WSSFile CreateWSSFile(string sharePointRootFolder, FileInfo fi, bool withPath)
         {
-            var filename = withPath ? fi.FullName.Substring(fi.FullName.IndexOf(sharePointRootFolder) + 3) : fi.Name;
+            var rootSegment = Path.DirectorySeparatorChar + sharePointRootFolder + Path.DirectorySeparatorChar;
+            var filename = withPath ? fi.FullName.Substring(fi.FullName.IndexOf(rootSegment) + rootSegment.Length) : fi.Name;
 
             return new WSSFile
             {
