@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using EnvDTE;
 using Microsoft.VisualStudio.SharePoint;
 using ZENRIVAN.WSSDeploy.Client;
 using PS_WSSDeploy_Package.FileAnalyzer;
@@ -7,6 +11,24 @@ using PS_WSSDeploy_Package.Utils;
 
 namespace PS_WSSDeploy_Package.Application
 {
+    public enum WdProjectItemType
+    {
+        File,
+        Folder,
+        Unknown
+    }
+
+    public enum SpFileToken
+    {
+        ProjectAssemblyFullName,
+        ProjectAssemblyFileNameWithoutExtension,
+        ProjectAssemblyPublicKeyToken,
+        FeatureFileName,
+        FeatureFileNameWithoutExtension,
+        FeatureDeploymentPath,
+        FeatureId
+    }
+
     public static class SharePointProjectManager
     {
         private static ISharePointProjectService _service;
@@ -148,5 +170,45 @@ namespace PS_WSSDeploy_Package.Application
                 rootFile.Content = StringUtils.StrToByteArray(contentWithReplacedToken);
             }
         }
+
+        public static List<Feature> GetFeatures(string projectName)
+        {
+            var features = new List<Feature>();
+            var dte = DTEManager.Instance;
+            var project = dte.GetAllProjectOfSolution().First(p => p.UniqueName == projectName);
+
+            var projectPath = project.GetPropertyValue(ProjectProperty.FILE_NAME);
+            foreach (ProjectItem featureItem in project.ProjectItems.Item("Features").ProjectItems)
+            {
+                CollectFeatures(featureItem, projectPath, features);
+            }
+
+            return features;
+        }
+
+        #region Private methods
+
+        private static void CollectFeatures(ProjectItem item, string projectPath, List<Feature> result)
+        {
+            EnvDTE.Properties properties = item.Properties;
+            var folder = (string)properties.Item("FullPath").Value;
+            var files = Directory.GetFiles(folder, "Feature.xml", SearchOption.AllDirectories);
+            if (files.Length > 0)
+            {
+                result.Add(new Feature(Path.Combine(folder, files[0]), projectPath));
+            }
+        }
+
+        private static WdProjectItemType ConvertItemKindToProjectItemType(string itemKind)
+        {
+            if (itemKind.Equals(VsxProjectItemKinds.FILE))
+                return WdProjectItemType.File;
+            if (itemKind.Equals(VsxProjectItemKinds.FOLDER))
+                return WdProjectItemType.Folder;
+
+            return WdProjectItemType.Unknown;
+        }
+      
+        #endregion
     }
 }

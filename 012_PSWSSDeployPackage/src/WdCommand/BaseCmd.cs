@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Design;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -192,13 +193,13 @@ namespace PS_WSSDeploy_Package.WdCommand
 		{
 			get
 			{
-                return !string.IsNullOrEmpty(RootFolder) && ProjectItemPath.Contains( $"\\{RootFolder}\\");
+                return !string.IsNullOrEmpty(RootFolder) && ProjectItemPath.Contains($"{Path.DirectorySeparatorChar}{RootFolder}{Path.DirectorySeparatorChar}");
 			}
 		}
 		
 		protected static bool IsLocatedAtRootFolder(string projectItemPath)
 		{
-            return !string.IsNullOrEmpty(RootFolder) && projectItemPath.Contains($"\\{RootFolder}\\");
+            return !string.IsNullOrEmpty(RootFolder) && projectItemPath.Contains($"{Path.DirectorySeparatorChar}{RootFolder}{Path.DirectorySeparatorChar}");
 		}
 
 		protected static RootFile GetRootFile(string projectItemFullPath)
@@ -322,5 +323,20 @@ namespace PS_WSSDeploy_Package.WdCommand
                 DTEManager.Instance.WriteBuildWindow(string.Format(WssDeployResources.BaseCmd_RunSucceeded, counter.Succeeded, counter.Failed));
             }
         }
+    }
+
+    public interface ICmdResult
+    {
+        void WriteOutput(string msg);
+        void SetSuccess();
+        void SetFailed();
+    }
+
+    /// <summary>
+    /// Command handler
+    /// </summary>
+    interface IWdCmd
+    {
+        void Execute();
     }
 }
