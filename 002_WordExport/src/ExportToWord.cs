@@ -8,7 +8,6 @@ using Configurazioni.ClassConstants;
 using System.Drawing;
 using System.Collections.Generic;
 using Configurazioni;
-using Reports;
 
 namespace WordExport
 {

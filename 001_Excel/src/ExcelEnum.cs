@@ -1,0 +1,30 @@
+namespace Excel
+{
+    public class ExcelEnum
+    {
+        /// <summary>The formats FunzioniExcel.FormatCell gives a cell.</summary>
+        public enum tFormat
+        {
+            AlineamentoVerticale_Centrato,
+            AlineamentoOrizzontale_Sinistra,
+            AlineamentoOrizzontale_Centrato,
+            AlineamentoOrizzontale_Destra,
+            Font_Bold,
+            Format_Text,
+            ACapoAutomatico,
+            Format_Bordato,
+            Format_BordatoGrigio,
+            Format_BordatoLeggero,
+            Linea_Alto,
+            Linea_Alto_Spessa,
+            Linea_Basso,
+            Linea_Basso_Spessa,
+            Linea_Destra,
+            Linea_Destra_Spessa,
+            Linea_Sinistra,
+            Linea_Sinistra_Spessa,
+            Color_Verde,
+            Color_Rosso
+        }
+    }
+}
