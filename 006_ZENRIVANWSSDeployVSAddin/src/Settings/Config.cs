@@ -6,6 +6,8 @@ using System.Xml.Serialization;
 
 namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
 {
+	using Utils = PS_WSSDeploy_Package.Utils;
+
 	[Serializable]
 	public class ServerInfo
 	{

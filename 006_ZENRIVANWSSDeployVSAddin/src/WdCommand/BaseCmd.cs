@@ -122,7 +122,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 
 		protected static bool ProjectItemIsLocatedAtTwelveFolder
 		{
-			get { return ProjectItemPath.Contains("\\12\\"); }
+			get { return ProjectItemPath.Contains(Path.DirectorySeparatorChar + "12" + Path.DirectorySeparatorChar); }
 		}
 
 		protected static string BuildHeader

@@ -64,10 +64,8 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
                 if (!AppConfig.UseTargetPath)
                     sb.Append(string.Format(" -Excludepaths \"{0}\"", Path.GetDirectoryName(ProjectTargetPath)));
                 WSPBuildTask t = new WSPBuildTask(ProjectPath, sb.ToString());
+                // WSPBuildTask counts its own success or failure.
                 t.TaskExecute();
-                // Counted only if the package build returns without throwing; nothing is written
-                // on success.
-                ResultCounter.Succeeded++;
             }
             catch (Exception ex)
             {

@@ -53,7 +53,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
                     throw new ApplicationException("The project item is not located in Twelve Folder");
                 }
 
-                Client.CopyTo12Hive(ProjectItemPath);
+                Client.CopyToRoot("12", ProjectItemPath);
                 DTEManager.Instance.WriteBuildWindow(
                     string.Format("Copy to 12 hive \"{0}\": succeeded", ProjectItemPath));
                 ResultCounter.Succeeded += 1;

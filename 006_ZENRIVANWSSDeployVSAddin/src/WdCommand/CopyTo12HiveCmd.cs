@@ -41,7 +41,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
             {
                 // The same path is echoed in both the success and the error message, so the Build
                 // pane shows which folder was attempted.
-                Client.CopyTo12Hive(TwelveFolderPath);
+                Client.CopyToRoot("12", TwelveFolderPath);
                 DTEManager.Instance.WriteBuildWindow(
                     string.Format("Copy to 12 hive \"{0}\": succeeded", TwelveFolderPath));
                 ResultCounter.Succeeded += 1;

@@ -42,7 +42,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 		{
 			try
 			{
-				Client.Create(WSPFullFileName);
+				Client.Create(null, WSPFullFileName);
 				DTEManager.Instance.WriteBuildWindow(
 					string.Format("Create solution '{0}': succeeded", WSPFileName));
 				ResultCounter.Succeeded++;

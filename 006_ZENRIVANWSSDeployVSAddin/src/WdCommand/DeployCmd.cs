@@ -41,7 +41,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
         {
             try
             {
-                Client.Deploy(WSPFullFileName, AppConfig.UseAllContentUrls);
+                Client.Deploy(WSPFullFileName, new Contract.DeployParams { WspContainsResources = AppConfig.UseAllContentUrls });
                 DTEManager.Instance.WriteBuildWindow(string.Format("Deploy solution '{0}': succeeded", WSPFileName));
                 ResultCounter.Succeeded += 1;
             }

@@ -47,10 +47,10 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 		{
 			try
 			{
-				Client.Create(WSPFullFileName);
+				Client.Create(null, WSPFullFileName);
 				DTEManager.Instance.WriteBuildWindow(
 					string.Format("Create solution '{0}': succeeded", WSPFileName));
-				Client.Deploy(WSPFullFileName, AppConfig.UseAllContentUrls);
+				Client.Deploy(WSPFullFileName, new Contract.DeployParams { WspContainsResources = AppConfig.UseAllContentUrls });
 				DTEManager.Instance.WriteBuildWindow(
 					string.Format("Deploy solution '{0}': succeeded", WSPFileName));
 			}

@@ -41,7 +41,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
             try
             {
                 // On success, one line goes to the Build pane and the success tally rises by one.
-                Client.Uninstall(WSPFullFileName, AppConfig.UseAllContentUrls);
+                Client.Uninstall(WSPFullFileName, new Contract.DeployParams { WspContainsResources = AppConfig.UseAllContentUrls });
                 DTEManager.Instance.WriteBuildWindow(string.Format("Uninstall solution '{0}': succeeded", WSPFileName));
                 ResultCounter.Succeeded += 1;
             }

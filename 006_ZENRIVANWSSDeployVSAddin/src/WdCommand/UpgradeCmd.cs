@@ -54,7 +54,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
             try
             {
                 // Unlike deploy and uninstall, the upgrade takes no UseAllContentUrls setting.
-                Client.Upgrade(WSPFullFileName);
+                Client.Upgrade(null, WSPFullFileName);
                 DTEManager.Instance.WriteBuildWindow(string.Format("Upgrade solution '{0}': succeeded", WSPFileName));
                 ResultCounter.Succeeded += 1;
             }

@@ -1,0 +1,2 @@
+<%@ Page Language="C#" %>
+<html><body>Hello from the sample solution</body></html>
