@@ -490,7 +490,7 @@ namespace Calendario
 
             {
                 var withBlock = gridDipendenti_colDeleteRow;
-                withBlock.Allineamento = MyDataGridTextColumn.valAllineamento.CENTER;
+                withBlock.Allineamento = MyDataGridTextColumn.valAllineamento.Centro;
                 withBlock.Width = (int)Math.Round(MyProject.Computer.Screen.Bounds.Width * 0.03d);
             }
 
