@@ -184,9 +184,9 @@ namespace SqlServer
         /// <summary>The size in bytes that COL_LENGTH gives a declared type; -1 for (max).</summary>
         static int? ByteLength(string type)
         {
-            var m = Regex.Match(type, @"^\s*(\w+)\s*(?:\(\s*(\w+)\s*(?:,\s*\d+\s*)?\))?");
+            var m = Regex.Match(type, @"^\s*(\w+)\s*(?:\(\s*([-\w]+)\s*(?:,\s*\d+\s*)?\))?");
             string size = m.Groups[2].Value.ToLower();
-            int n = size == "max" ? -1 : size.Length > 0 ? int.Parse(size) : 1;
+            int n = size == "max" || size == "-1" ? -1 : size.Length > 0 ? int.Parse(size) : 1;
             switch (m.Groups[1].Value)
             {
                 case "nvarchar": case "nchar": return n < 0 ? -1 : n * 2;
@@ -207,6 +207,7 @@ namespace SqlServer
         string Translate(string sql)
         {
             sql = Regex.Replace(sql, @"\bSET\s+NOCOUNT\s+(ON|OFF)\s*;?", "", Opt);
+            sql = Regex.Replace(sql, @"\(\s*max\s*\)", "(-1)", Opt);
             sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\s*\.\s*ROUTINES\b", "ROUTINES_", Opt);
             sql = Regex.Replace(sql, @"\bIF\s+OBJECT_ID\s*\(\s*N?'([^']*)'\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", "CREATE TABLE IF NOT EXISTS", Opt);
             sql = Regex.Replace(sql, @"\bCOL_LENGTH\s*\(\s*N?'((?:[^']|'')*)'\s*,\s*N?'((?:[^']|'')*)'\s*\)", c =>

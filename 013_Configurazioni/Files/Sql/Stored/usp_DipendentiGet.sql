@@ -1,0 +1,2 @@
+AS
+SELECT Codice, Cognome, Nome, Matricola, Foto, DataNascita, DataAssunzione, DataLicenziamento FROM Dipendenti

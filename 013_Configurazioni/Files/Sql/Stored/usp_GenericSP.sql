@@ -1,0 +1,3 @@
+@SqlCommand nvarchar(max)
+AS
+EXEC (@SqlCommand)

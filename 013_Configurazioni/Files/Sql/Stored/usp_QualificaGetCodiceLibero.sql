@@ -1,0 +1,2 @@
+AS
+SELECT COALESCE(MAX(Codice), 0) + 1 AS Codice FROM Qualifiche

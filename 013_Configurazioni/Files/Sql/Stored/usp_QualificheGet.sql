@@ -1,0 +1,2 @@
+AS
+SELECT Codice, Descrizione FROM Qualifiche ORDER BY Codice

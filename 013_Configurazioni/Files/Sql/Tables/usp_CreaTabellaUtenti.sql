@@ -1,0 +1,6 @@
+AS
+IF OBJECT_ID('Utenti') IS NULL CREATE TABLE Utenti (
+    Cognome nvarchar(100), Nome nvarchar(100), CodiceFiscale nvarchar(16), RagioneSociale nvarchar(200),
+    PartitaIva nvarchar(20), CodiceFiscaleAzienda nvarchar(16), CodiceDestinatario nvarchar(7),
+    Indirizzo nvarchar(200), CAP nvarchar(10), Citta nvarchar(100), Provincia nvarchar(50), Nazione nvarchar(50),
+    Telefono nvarchar(50), Fax nvarchar(50), Mail nvarchar(200), Richieste nvarchar(max), DataPrimoAvvio datetime)
