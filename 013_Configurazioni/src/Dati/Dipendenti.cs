@@ -55,11 +55,22 @@ namespace Configurazioni
             };
         }
 
+        private DataTable TabellaDipendenti(ConnectionTypeClass connectionType)
+        {
+            return connectionType == ConnectionTypeClass.Sql ? ArchivioSql.Leggi(ConfigurazioniSoftware, "usp_DipendentiGet") : Leggi().Tables["Dipendente"];
+        }
+
         /// <summary>The employees that match the filter (a row filter on the fields, empty for all), by surname and name.</summary>
         public List<DipendenteClass> Load(string filter)
         {
+            return Load(filter, (ConnectionTypeClass)ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo);
+        }
+
+        /// <summary>The employees of the local archive or of the SQL one.</summary>
+        public List<DipendenteClass> Load(string filter, ConnectionTypeClass connectionType)
+        {
             var list = new List<DipendenteClass>();
-            foreach (DataRow r in Leggi().Tables["Dipendente"].Select(filter, "Cognome, Nome"))
+            foreach (DataRow r in TabellaDipendenti(connectionType).Select(filter, "Cognome, Nome"))
                 list.Add(Dipendente(r));
             return list;
         }
@@ -67,13 +78,17 @@ namespace Configurazioni
         /// <summary>The employee with the code; an empty one (Codice 0) when there is none.</summary>
         public DipendenteClass GetDipendente_ByID(int id)
         {
-            DataRow[] found = Leggi().Tables["Dipendente"].Select("Codice = " + id);
+            DataRow[] found = TabellaDipendenti((ConnectionTypeClass)ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo).Select("Codice = " + id);
             return found.Length > 0 ? Dipendente(found[0]) : new DipendenteClass();
         }
 
         /// <summary>Adds (Codice 0 or unknown) or changes the employee.</summary>
         public string SaveOne(DipendenteClass dipendente)
         {
+            if (ArchivioSql.Attivo(ConfigurazioniSoftware))
+                return ArchivioSql.Esegui(ConfigurazioniSoftware, "usp_DipendenteSave", "@Codice", dipendente.Codice, "@Cognome", dipendente.Cognome, "@Nome", dipendente.Nome,
+                    "@Matricola", dipendente.Matricola, "@Foto", dipendente.Foto, "@DataNascita", dipendente.DataNascita, "@DataAssunzione", dipendente.DataAssunzione,
+                    "@DataLicenziamento", dipendente.DataLicenziamento);
             try
             {
                 DataSet ds = Leggi();
@@ -102,7 +117,8 @@ namespace Configurazioni
         public List<string> GetQualifiche(ConnectionTypeClass connectionType)
         {
             var list = new List<string>();
-            foreach (DataRow r in Leggi().Tables["Qualifica"].Select(string.Empty, "Codice"))
+            DataTable t = connectionType == ConnectionTypeClass.Sql ? ArchivioSql.Leggi(ConfigurazioniSoftware, "usp_QualificheGet") : Leggi().Tables["Qualifica"];
+            foreach (DataRow r in t.Select(string.Empty, "Codice"))
                 list.Add(Campo(r, "Descrizione", string.Empty));
             return list;
         }
@@ -110,12 +126,16 @@ namespace Configurazioni
         /// <summary>The first code not used by a qualification.</summary>
         public int QualificaGetCodiceLibero()
         {
+            if (ArchivioSql.Attivo(ConfigurazioniSoftware))
+                return Convert.ToInt32(ArchivioSql.Leggi(ConfigurazioniSoftware, "usp_QualificaGetCodiceLibero").Rows[0]["Codice"]);
             return CodiceLibero(Leggi().Tables["Qualifica"], "Codice");
         }
 
         /// <summary>Adds or changes the qualification with the code.</summary>
         public string QualificaSave(int codice, string descrizione)
         {
+            if (ArchivioSql.Attivo(ConfigurazioniSoftware))
+                return ArchivioSql.Esegui(ConfigurazioniSoftware, "usp_QualificaSave", "@Codice", codice, "@Descrizione", descrizione);
             try
             {
                 DataSet ds = Leggi();
