@@ -113,7 +113,7 @@ namespace FunzioniComuni
 			try
 			{
 				//Riscrittura su file temporaneo del file da resizzare
-				string PercorsoAssName = Path.GetDirectoryName(FileNameNew) + "\\";
+				string PercorsoAssName = Path.GetDirectoryName(FileNameNew) + Path.DirectorySeparatorChar;
 
 				if(!Directory.Exists(PercorsoAssName))
 				{
@@ -146,7 +146,7 @@ namespace FunzioniComuni
 
 				//"convert Immagine.png -background -transparent white -gravity center -extent 300x300 ImmagineNew.png"
 
-				string Programma = Microsoft.VisualBasic.FileIO.FileSystem.CurrentDirectory + "\\imagemagik\\convert";
+				string Programma = Path.Combine(Microsoft.VisualBasic.FileIO.FileSystem.CurrentDirectory, "imagemagik", "convert");
 				string Comando = string.Empty;
 				if(RendiQuadrata)
 				{
