@@ -314,13 +314,12 @@ namespace NetOffice.WordApi
             ImagePart image = main.AddImagePart(type);
             long cx, cy;
             using (FileStream file = File.OpenRead(fileName))
-            {
-                image.FeedData(file);
-            }
-            using (System.Drawing.Image picture = System.Drawing.Image.FromFile(fileName))
+            using (System.Drawing.Image picture = System.Drawing.Image.FromStream(file))
             {
                 cx = picture.Width * 9525L;
                 cy = picture.Height * 9525L;
+                file.Position = 0;
+                image.FeedData(file);
             }
             uint id = (uint)(main.Document.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.DocProperties>().Count() + 1);
             string name = Path.GetFileName(fileName).Replace("\"", "");
