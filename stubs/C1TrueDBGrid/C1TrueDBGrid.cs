@@ -229,7 +229,8 @@ namespace C1.Win.C1TrueDBGrid
         {
             DataSource = null;
             base.Columns.Clear();
-            PropertyDescriptorCollection fields = ListBindingHelper.GetListItemProperties(dataSource, dataMember, null);
+            object list = dataSource is IListSource source ? source.GetList() : dataSource;
+            PropertyDescriptorCollection fields = (list as ITypedList)?.GetItemProperties(null) ?? new PropertyDescriptorCollection(null);
             for (int i = 0; i < Columns.Count; i++)
             {
                 C1DataColumn column = Columns[i];

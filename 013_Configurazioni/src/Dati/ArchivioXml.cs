@@ -21,14 +21,18 @@ namespace Configurazioni
         {
             DataSet ds = Schema();
             if (File.Exists(Percorso))
-                ds.ReadXml(Percorso, XmlReadMode.IgnoreSchema);
+            {
+                using (var file = File.OpenRead(Percorso))
+                    ds.ReadXml(file, XmlReadMode.IgnoreSchema);
+            }
             return ds;
         }
 
         protected void Scrivi(DataSet ds)
         {
             ds.AcceptChanges();
-            ds.WriteXml(Percorso);
+            using (var file = File.Create(Percorso))
+                ds.WriteXml(file);
         }
 
         protected static DataTable Tabella(DataSet ds, string nome, params (string Nome, Type Tipo)[] colonne)
