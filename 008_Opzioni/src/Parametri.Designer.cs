@@ -493,7 +493,10 @@ namespace Opzioni
             }
             catch (System.Data.SqlClient.SqlException ex)
             {
+                this.Cursor = Cursors.Default;
                 MessageBox.Show(ex.ToString(), ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
+                return;
             }
             var gestioneDatiSql = new GestioneDati();
             string path = ConfigurazioniSoftware.MainDirectory + "\\Sql\\";
@@ -529,7 +532,7 @@ namespace Opzioni
                 }
             }
 
-            var dipLocaleTmp = gestioneDipendenti.Load("");
+            var dipLocaleTmp = gestioneDipendenti.Load("", ConnectionTypeClass.Local);
             foreach (var dipendenteTmp in dipLocaleTmp)
             {
                 dipendenteTmp.Codice = 0;

@@ -95,7 +95,7 @@ namespace Configurazioni
         }
     }
 
-    /// <summary>Keeps the user where the current connection says (local file here).</summary>
+    /// <summary>Keeps the user where the current connection says: the local file, or the SQL archive.</summary>
     public class User
     {
         public ConfigurazioniSoftware ConfigurazioniSoftware { get; set; }
@@ -103,6 +103,12 @@ namespace Configurazioni
         /// <summary>Returns "OK" or the error text.</summary>
         public string Save(UserClass utente)
         {
+            if (ArchivioSql.Attivo(ConfigurazioniSoftware))
+                return ArchivioSql.Esegui(ConfigurazioniSoftware, "usp_UtenteSave", "@Cognome", utente.Cognome, "@Nome", utente.Nome, "@CodiceFiscale", utente.CodiceFiscale,
+                    "@RagioneSociale", utente.RagioneSociale, "@PartitaIva", utente.PartitaIva, "@CodiceFiscaleAzienda", utente.CodiceFiscaleAzienda,
+                    "@CodiceDestinatario", utente.CodiceDestinatario, "@Indirizzo", utente.Indirizzo, "@CAP", utente.CAP, "@Citta", utente.Citta, "@Provincia", utente.Provincia,
+                    "@Nazione", utente.Nazione, "@Telefono", utente.Telefono, "@Fax", utente.Fax, "@Mail", utente.Mail, "@Richieste", utente.Richieste,
+                    "@DataPrimoAvvio", utente.DataPrimoAvvio);
             try
             {
                 utente.Write();

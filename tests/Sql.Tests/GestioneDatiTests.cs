@@ -8,8 +8,7 @@ using Xunit;
 
 namespace Sql.Tests
 {
-    [Collection("Sql")]
-    public class GestioneDatiTests
+    public class GestioneDatiTests : IClassFixture<SqlServerFixture>
     {
         private readonly SqlServerFixture server;
         private readonly GestioneDati dati = new GestioneDati();
@@ -122,7 +121,7 @@ namespace Sql.Tests
         [Fact]
         public void DefinizioneCampiSql_TypesAndSizesThroughTheShippedGenericProcedure()
         {
-            string sql = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sql") + Path.DirectorySeparatorChar;
+            string sql = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Files", "Sql") + Path.DirectorySeparatorChar;
             var campi = new DefinizioneCampiSql();
             using (var conn = Open())
             {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Sql.Tests
 {
-    /// <summary>Starts the SQL Server stand-in (stubs/SqlServer) on a free port of 127.0.0.1 and stops it.</summary>
+    /// <summary>Starts the SQL Server stand-in (stubs/SqlServer) on a free port of 127.0.0.1 (one each test class) and stops it.</summary>
     public sealed class SqlServerFixture : IDisposable
     {
         private readonly Process process;
@@ -31,10 +31,5 @@ namespace Sql.Tests
                 process.Kill();
             process.Dispose();
         }
-    }
-
-    [CollectionDefinition("Sql")]
-    public class SqlCollection : ICollectionFixture<SqlServerFixture>
-    {
     }
 }
