@@ -1,7 +1,8 @@
 // Stands in for the query engine of Microsoft SQL Server: runs T-SQL batches and stored procedures on SQLite
 // (Mono.Data.Sqlite over Debian's libsqlite3), translating only what this project's SQL needs:
 // CREATE/ALTER PROCEDURE (kept by name and run with their parameters), INFORMATION_SCHEMA.ROUTINES,
-// sp_columns (ODBC DATA_TYPE codes), COL_LENGTH, LEN, EXEC (@SqlCommand), IF OBJECT_ID(...) IS NULL CREATE TABLE.
+// sp_columns (ODBC DATA_TYPE codes), COL_LENGTH, LEN, EXEC (@SqlCommand), IF OBJECT_ID(...) IS NULL CREATE TABLE,
+// type(max).
 // [names] and @parameters are SQLite's own syntax.
 using System;
 using System.Collections.Generic;
@@ -206,7 +207,6 @@ namespace SqlServer
 
         string Translate(string sql)
         {
-            sql = Regex.Replace(sql, @"\bSET\s+NOCOUNT\s+(ON|OFF)\s*;?", "", Opt);
             sql = Regex.Replace(sql, @"\(\s*max\s*\)", "(-1)", Opt);
             sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\s*\.\s*ROUTINES\b", "ROUTINES_", Opt);
             sql = Regex.Replace(sql, @"\bIF\s+OBJECT_ID\s*\(\s*N?'([^']*)'\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", "CREATE TABLE IF NOT EXISTS", Opt);

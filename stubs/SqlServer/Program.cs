@@ -39,7 +39,6 @@ namespace SqlServer
     class TdsSession
     {
         const byte Done = 0xFD, DoneProc = 0xFE, DoneInProc = 0xFF;
-        static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
         readonly TcpClient client;
         readonly NetworkStream stream;
         readonly Engine engine;
@@ -156,7 +155,7 @@ namespace SqlServer
             if (database.Length == 0) database = "master";
             var w = new TokenWriter();
             w.EnvChange(1, Encoding.Unicode.GetBytes(database), true);
-            w.EnvChange(7, Collation, false);
+            w.EnvChange(7, TokenWriter.Collation, false);
             var login = new TokenWriter();
             login.Byte(1);
             login.Bytes(new byte[] { 0x74, 0, 0, 0x04 });
@@ -238,6 +237,7 @@ namespace SqlServer
     /// <summary>Builds the bytes of a TDS reply.</summary>
     class TokenWriter
     {
+        public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
         readonly MemoryStream ms = new MemoryStream();
         public int Length => (int)ms.Length;
         public byte[] ToArray() => ms.ToArray();
@@ -310,7 +310,7 @@ namespace SqlServer
                     case ColumnKind.Float: Byte(0x6D); Byte(8); break;
                     case ColumnKind.DateTime: Byte(0x6F); Byte(8); break;
                     case ColumnKind.Binary: Byte(0xA5); UShort(0xFFFF); break;
-                    default: Byte(0xE7); UShort(0xFFFF); Bytes(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }); break;
+                    default: Byte(0xE7); UShort(0xFFFF); Bytes(Collation); break;
                 }
                 BVarChar(rs.Names[i]);
             }
