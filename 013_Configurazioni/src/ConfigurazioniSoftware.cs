@@ -163,12 +163,16 @@ namespace Configurazioni
             string pagina = Constants.Site.WebUrl + "/help/?software=" + Constants.Application.NomeSoftware + "&lang=" + CurrentOptions.LinguaUtente.ToLower() + "&topic=" + Uri.EscapeDataString(argomento);
             try
             {
-                Process.Start(pagina);
+                if (new FunzioniComuni.GestioneWeb().WebSiteIsAvailable())
+                {
+                    Process.Start(pagina);
+                    return;
+                }
             }
             catch (Exception)
             {
-                MessageBox.Show(DescrizioniInLingua[Constants.Messages.Connessione] + Environment.NewLine + pagina, DescrizioniInLingua[3] + " - " + argomento, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
+            MessageBox.Show(DescrizioniInLingua[Constants.Messages.Connessione] + Environment.NewLine + pagina, DescrizioniInLingua[3] + " - " + argomento, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
         /// <summary>The vendor's page that takes a request (e.g. a test licence) for this user and this machine.</summary>

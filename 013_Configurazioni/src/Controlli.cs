@@ -26,7 +26,7 @@ namespace Configurazioni
 
         public static int LarghezzaCaratteri(Control c, int caratteri)
         {
-            return TextRenderer.MeasureText(new string('W', Math.Max(1, Math.Min(caratteri, 40))), c.Font).Width * 3 / 4 + 10;
+            return caratteri * (TextRenderer.MeasureText("0000000000", c.Font).Width / 10 + 2) + 8;
         }
     }
 
