@@ -178,6 +178,9 @@ namespace Calendario
             }
         }
 
+        /// <summary>The commessa of the view by commessa, given to the new appointments.</summary>
+        public int CommessaID { get; set; }
+
         public string Filter
         {
             get
@@ -518,6 +521,7 @@ namespace Calendario
             {
                 objAppuntamento.Data = DataConsiderataDa;
                 objAppuntamento.ID = ID;
+                objAppuntamento.CommessaID = CommessaID;
             }
 
             objGestioneAppuntamento.Appuntamento = objAppuntamento;

@@ -539,6 +539,7 @@ namespace Calendario
 			{
 				case "Commessa":
 					SelezioneForm.Filter = "CommessaID = " + cmbCommesse.SelectedValue.ToString();
+					SelezioneForm.CommessaID = (int)cmbCommesse.SelectedValue;
 					break;
 			}
 

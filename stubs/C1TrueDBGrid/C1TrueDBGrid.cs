@@ -306,7 +306,11 @@ namespace C1.Win.C1TrueDBGrid
         internal void SetValue(C1DataColumn column, object value)
         {
             if (CurrentRow == null || column.DataField.Length == 0) return;
-            if (CurrentRow.DataBoundItem is DataRowView row) row[column.DataField] = value;
+            if (CurrentRow.DataBoundItem is DataRowView row)
+            {
+                row[column.DataField] = value;
+                row.EndEdit();
+            }
             else CurrentRow.Cells[Columns.IndexOf(column)].Value = value;
         }
 

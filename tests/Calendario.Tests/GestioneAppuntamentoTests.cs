@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using C1.Win.C1TrueDBGrid;
 using Configurazioni;
 using Xunit;
 

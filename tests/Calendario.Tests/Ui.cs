@@ -57,8 +57,8 @@ namespace Calendario.Tests
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            if (!thread.Join(90000))
-                throw new TimeoutException("dialog still open");
+            if (!thread.Join(60000))
+                throw new TimeoutException("dialog still open; " + (failure?.ToString() ?? steps.Count + " steps not run"));
             if (error != null || failure != null)
                 ExceptionDispatchInfo.Capture(failure ?? error).Throw();
             if (steps.Count > 0)
@@ -67,6 +67,8 @@ namespace Calendario.Tests
 
         private void Tick()
         {
+            if (failure != null)
+                CloseAll();
             if (checking || steps.Count == 0)
                 return;
             checking = true;
@@ -105,6 +107,11 @@ namespace Calendario.Tests
         {
             failure = failure ?? ex;
             steps.Clear();
+            CloseAll();
+        }
+
+        private static void CloseAll()
+        {
             foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList())
                 f.Close();
         }
