@@ -48,12 +48,14 @@ namespace VSPackage.Tests
         {
             using (var f = new PackageFixture())
             {
-                string missing = f.Run("Shop", "Build", "Upgrade");
-                Assert.Contains("Upgrade solution package `ShopPackage.wsp` error.", missing);
-                Assert.Contains("Succeeded: 0, failed: 1.", missing);
-
                 string output = f.Run("Shop", "Deploy", "Upgrade");
                 Assert.Contains("Upgrade solution package `ShopPackage.wsp` succeeded.", output);
+
+                // Last, as the service stand-in under Mono may stall calls that follow a fault.
+                File.Delete(ServerFile(f, "ShopPackage.wsp"));
+                string missing = f.Run("Shop", "Upgrade");
+                Assert.Contains("Upgrade solution package `ShopPackage.wsp` error.", missing);
+                Assert.Contains("Succeeded: 0, failed: 1.", missing);
                 Assert.Contains("Upgrade ShopPackage.wsp", f.ServerLog);
             }
         }
