@@ -13,7 +13,7 @@ namespace Dialoghi
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("Usage: Dialoghi.exe DATA_FOLDER DIALOG   (Registrazione | Parametri | Utilita | Excel | Word)");
+                Console.Error.WriteLine("Usage: Dialoghi.exe DATA_FOLDER DIALOG   (Registrazione | Parametri | Utilita | Excel | Word | Visualizza | Segnalazione NOTE)");
                 return 2;
             }
             var configurazioni = new ConfigurazioniSoftware(args[0]);
@@ -54,6 +54,14 @@ namespace Dialoghi
                     word.DipendentiTesserinoRun(new Dipendenti { ConfigurazioniSoftware = configurazioni }.Load(string.Empty).ConvertAll(d => d.Codice), tesserini);
                     Console.WriteLine("Saved in " + tesserini);
                     return 0;
+                case "visualizza":
+                    dialogo = new Calendario.Visualizza { ConfigurazioniSoftware = configurazioni };
+                    break;
+                case "segnalazione":
+                    // the note given on the command line, due today
+                    var nota = new AppuntoClass { DataSegnalazione = DateTime.Today, Nota = args.Length > 2 ? args[2] : string.Empty, DaSegnalare = true };
+                    dialogo = new Appunti.Segnalazione { ConfigurazioniSoftware = configurazioni, AppuntoVisualizzato = nota };
+                    break;
                 default:
                     Console.Error.WriteLine("Unknown dialog: " + args[1]);
                     return 2;
