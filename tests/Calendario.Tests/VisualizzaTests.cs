@@ -35,14 +35,6 @@ namespace Calendario.Tests
 
         internal static string[] Voci(Visualizza v) => Calendario(v).Items.Select(i => i.StartDate.ToString("dd HH:mm ") + i.Text).OrderBy(s => s).ToArray();
 
-        /// <summary>Sets the date as typed: Mono's DateTimePicker raises no TextChanged for a new value, .NET's does.</summary>
-        internal static void Data(Visualizza v, DateTime data)
-        {
-            MyDateBox box = Ui.Get<MyDateBox>(v, "txtData");
-            box.Value = data;
-            Ui.Call(box, "OnTextChanged", EventArgs.Empty);
-        }
-
         /// <summary>Double-click on the day of the month view.</summary>
         internal static void DoppioClic(Visualizza v, DateTime giorno)
         {
@@ -81,7 +73,7 @@ namespace Calendario.Tests
                 Ui.Get<MyComboBox>(f, "cmbCommesse").SelectedValue = 1;
 
                 Ui.Get<MyComboBox>(f, "cmbTipoVisualizzazione").SelectedValue = MonthView.MonthViewSelection.Week;
-                Data(f, Giorno);
+                Ui.Get<MyDateBox>(f, "txtData").Value = Giorno;
                 Assert.Equal(DayOfWeek.Monday, cal.ViewStart.DayOfWeek);
                 Assert.Equal(6, (cal.ViewEnd.Date - cal.ViewStart.Date).Days);
                 Assert.Contains(d + "09:00 Rossi", Voci(f));
@@ -89,9 +81,9 @@ namespace Calendario.Tests
                 Assert.Equal(new[] { d + "09:00 Rossi", d + "11:00 Bianchi" }, Voci(f));
 
                 Ui.Get<MyComboBox>(f, "cmbTipoVisualizzazione").SelectedValue = MonthView.MonthViewSelection.Month;
-                Data(f, Giorno.AddMonths(1));
+                Ui.Get<MyDateBox>(f, "txtData").Value = Giorno.AddMonths(1);
                 Assert.Equal(new[] { d + "14:00 Bianchi" }, Voci(f));
-                Data(f, Giorno);
+                Ui.Get<MyDateBox>(f, "txtData").Value = Giorno;
             });
             EliminaPrimo(script, v).On<Visualizza>(f =>
             {
