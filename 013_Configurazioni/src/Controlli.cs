@@ -144,6 +144,13 @@ namespace Configurazioni
             AutoSize = true;
             BackColor = Color.Transparent;
         }
+
+        /// <summary>Set through CheckState, so that CheckStateChanged follows under Mono too (as under .NET).</summary>
+        public new bool Checked
+        {
+            get => base.Checked;
+            set => CheckState = value ? CheckState.Checked : CheckState.Unchecked;
+        }
         public int PosizioneRiga { get; set; }
         public int PosizioneColonna { get; set; }
         public int IndiceDescrizione { get; set; }

@@ -16,6 +16,7 @@ namespace Dialoghi.Tests
     internal sealed class Copione
     {
         private readonly Queue<Func<bool>> _Passi = new Queue<Func<bool>>();
+        private readonly HashSet<Form> _Fatti = new HashSet<Form>();
         private Exception _Errore;
         /// <summary>The texts of the message boxes answered, in order.</summary>
         public readonly List<string> Messaggi = new List<string>();
@@ -44,9 +45,12 @@ namespace Dialoghi.Tests
         {
             _Passi.Enqueue(() =>
             {
-                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && quale(f));
-                if (form == null)
+                // Only the window on top, and a message box or picker only once.
+                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !_Fatti.Contains(f));
+                if (form == null || !quale(form))
                     return false;
+                if (form.GetType().Assembly == typeof(Form).Assembly)
+                    _Fatti.Add(form);
                 form.BeginInvoke((Action)(() =>
                 {
                     try
@@ -114,6 +118,15 @@ namespace Dialoghi.Tests
         public static T Campo<T>(object o, string nome) => (T)o.GetType().GetField(nome, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         public static void Clic(object o, string pulsante) => Campo<Button>(o, pulsante).PerformClick();
+
+        /// <summary>A key pressed in the focused control, as the window system hands it on (WM_KEYDOWN).</summary>
+        public static void Tasto(Form f, Keys tasto)
+        {
+            Control c = f.ActiveControl ?? f;
+            var m = Message.Create(c.Handle, 0x100, (IntPtr)tasto, IntPtr.Zero);
+            if (!c.PreProcessMessage(ref m))
+                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { m });
+        }
 
         /// <summary>Presses the toolbar button as a click on it would.</summary>
         public static void Barra(Form f, string pulsante)
