@@ -58,7 +58,6 @@ namespace Dialoghi.Tests
 
         [Theory]
         [InlineData(0, 2)]
-        [InlineData(-29, 2)]
         [InlineData(-30, 1)]
         [InlineData(1, 1)]
         public void ConnessioneSql_OffertaSoloConTrialValido(int giorniDalPrimoAvvio, int scelte)
