@@ -10,6 +10,9 @@ using Xunit;
 using ZENRIVAN.WSSDeploy.VSAddin;
 using ZENRIVAN.WSSDeploy.VSAddin.Settings;
 
+// Config keeps the file of the last solution it read statically: the tests that write one run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VSAddin.Tests
 {
     /// <summary>
