@@ -16,19 +16,20 @@ namespace Calendario.Tests
         private readonly Queue<(Func<Form> Find, Action<Form> Act)> steps = new Queue<(Func<Form>, Action<Form>)>();
         private Exception failure;
         private bool checking;
+        private Form seen;
         private DateTime deadline;
         public readonly List<string> MessageBoxes = new List<string>();
 
         public Script On<T>(Action<T> act) where T : Form
         {
-            steps.Enqueue((() => Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible), f => act((T)f)));
+            steps.Enqueue((() => Mine().Any(f => f.GetType().Name == "MessageBoxForm") ? null : Mine().OfType<T>().LastOrDefault(f => f.Visible), f => act((T)f)));
             return this;
         }
 
         /// <summary>Waits for a message box, notes its caption and presses the button.</summary>
         public Script Answer(string button)
         {
-            steps.Enqueue((() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"), f =>
+            steps.Enqueue((() => Mine().LastOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm"), f =>
             {
                 MessageBoxes.Add(f.Text);
                 f.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
@@ -81,12 +82,17 @@ namespace Calendario.Tests
             {
                 checking = false;
             }
-            if (found == null)
+            // ready when it is the top window of this thread, twice in a row (a closing window may still pump a tick)
+            if (found != null && found != Mine().LastOrDefault(f => f.Visible))
+                found = null;
+            if (found == null || found != seen)
             {
+                seen = found;
                 if (DateTime.Now > deadline)
                     Fail(new TimeoutException("step " + steps.Count + " from the end: its window did not open"));
                 return;
             }
+            seen = null;
             var step = steps.Dequeue();
             deadline = DateTime.Now.AddSeconds(15);
             // Posted, so that the timer keeps ticking while the action shows a modal window.
@@ -110,9 +116,12 @@ namespace Calendario.Tests
             CloseAll();
         }
 
+        /// <summary>The open windows of this thread (a failed test may leave its own behind).</summary>
+        private static Form[] Mine() => Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray();
+
         private static void CloseAll()
         {
-            foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList())
+            foreach (Form f in Mine().Reverse())
                 f.Close();
         }
     }
