@@ -132,6 +132,7 @@ namespace VSAddin.Tests
                 Assert.Contains("Sample.wsp created", output);
                 Assert.Contains("Deploy solution 'Sample.wsp': succeeded" + Environment.NewLine + Run(3, 0), output);
                 Assert.True(w.OnServer("Sample.wsp.deployed"));
+                Assert.Contains("Deploy Sample.wsp resources True", w.Server.Output);
             }
         }
 
