@@ -205,7 +205,11 @@ namespace C1.Win.C1TrueDBGrid
         public int Row
         {
             get { return CurrentCell == null ? 0 : CurrentCell.RowIndex; }
-            set { if (value < RowCount) CurrentCell = this[Col, value]; }
+            set
+            {
+                DataGridViewColumn column = Col < ColumnCount && base.Columns[Col].Visible ? base.Columns[Col] : base.Columns.GetFirstColumn(DataGridViewElementStates.Visible);
+                if (value < RowCount && column != null) CurrentCell = this[column.Index, value];
+            }
         }
 
         /// <summary>Called for each column added, with its display column in the first split.</summary>
