@@ -174,6 +174,7 @@ namespace C1.Win.C1TrueDBGrid
             RowHeadersVisible = false;
             SelectionMode = DataGridViewSelectionMode.CellSelect;
             MultiSelect = false;
+            AllowUserToAddRows = false;
         }
 
         public new C1DataColumnCollection Columns { get; }
@@ -182,11 +183,13 @@ namespace C1.Win.C1TrueDBGrid
         public DataViewEnum DataView { get; set; }
         public event ColEventHandler ButtonClick;
 
-        public bool AllowAddNew
-        {
-            get { return AllowUserToAddRows; }
-            set { AllowUserToAddRows = value; }
-        }
+        /// <summary>
+        /// A blank row stays at the end of the data to be filled in (kept in the data itself, as Mono's
+        /// DataGridView does not add the rows typed in its new row to a bound list reliably).
+        /// </summary>
+        public bool AllowAddNew { get; set; }
+
+        private IBindingList bound;
 
         public bool AllowDelete
         {
@@ -243,14 +246,10 @@ namespace C1.Win.C1TrueDBGrid
                 DataGridViewColumn view;
                 if (column.ValueItems.Presentation == PresentationEnum.ComboBox)
                 {
-                    var combo = new DataGridViewComboBoxColumn { ValueMember = "Value", DisplayMember = "Display", DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing };
-                    Type type = field == null ? typeof(string) : Nullable.GetUnderlyingType(field.PropertyType) ?? field.PropertyType;
-                    var items = new DataTable();
-                    items.Columns.Add("Value", type);
-                    items.Columns.Add("Display", typeof(string));
+                    // the list shows the display values; OnCellFormatting and OnCellParsing translate them
+                    var combo = new DataGridViewComboBoxColumn { DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing };
                     foreach (ValueItem item in column.ValueItems.Values)
-                        items.Rows.Add(Convert.ChangeType(item.Value, type), Convert.ToString(item.DisplayValue));
-                    combo.DataSource = items;
+                        combo.Items.Add(Convert.ToString(item.DisplayValue));
                     view = combo;
                 }
                 else if (display.Button || display.ButtonAlways)
@@ -276,8 +275,30 @@ namespace C1.Win.C1TrueDBGrid
                 view.SortMode = DataGridViewColumnSortMode.NotSortable;
                 base.Columns.Add(view);
             }
+            if (bound != null)
+                bound.ListChanged -= RigaVuota;
+            bound = AllowAddNew ? list as IBindingList : null;
+            if (bound != null)
+            {
+                RigaVuota(bound, new ListChangedEventArgs(ListChangedType.Reset, -1));
+                bound.ListChanged += RigaVuota;
+            }
             DataMember = dataMember;
             DataSource = dataSource;
+        }
+
+        private void RigaVuota(object sender, ListChangedEventArgs e)
+        {
+            if (e.ListChangedType != ListChangedType.ItemChanged && e.ListChangedType != ListChangedType.Reset && e.ListChangedType != ListChangedType.ItemDeleted)
+                return;
+            if (bound.Count > 0 && bound[bound.Count - 1] is DataRowView last && Array.TrueForAll(last.Row.ItemArray, v => v == DBNull.Value))
+                return;
+            bound.ListChanged -= RigaVuota;
+            ((IEditableObject)bound.AddNew()).EndEdit();
+            bound.ListChanged += RigaVuota;
+            // Mono's DataGridView shows a row added to its list twice until it reads the list again
+            if (DataSource != null && IsHandleCreated)
+                BeginInvoke((Action)(() => ((CurrencyManager)BindingContext[DataSource, DataMember]).Refresh()));
         }
 
         public void MoveFirst()
@@ -321,13 +342,25 @@ namespace C1.Win.C1TrueDBGrid
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
         {
             base.OnCellFormatting(e);
-            if (e.ColumnIndex < 0 || e.ColumnIndex >= Columns.Count || !(base.Columns[e.ColumnIndex] is DataGridViewTextBoxColumn)) return;
+            if (e.ColumnIndex < 0 || e.ColumnIndex >= Columns.Count || base.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn) return;
             ValueItems items = Columns[e.ColumnIndex].ValueItems;
             ValueItem item = items.Translate ? items.Find(e.Value) : null;
             if (item != null && !(item.DisplayValue is Image))
             {
                 e.Value = Convert.ToString(item.DisplayValue);
                 e.FormattingApplied = true;
+            }
+        }
+
+        protected override void OnCellParsing(DataGridViewCellParsingEventArgs e)
+        {
+            base.OnCellParsing(e);
+            if (e.ColumnIndex < 0 || e.ColumnIndex >= Columns.Count || !(base.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn)) return;
+            ValueItem item = Columns[e.ColumnIndex].ValueItems.Values.Find(v => Convert.ToString(v.DisplayValue) == Convert.ToString(e.Value));
+            if (item != null)
+            {
+                e.Value = Convert.ChangeType(item.Value, e.DesiredType);
+                e.ParsingApplied = true;
             }
         }
 
@@ -353,6 +386,17 @@ namespace C1.Win.C1TrueDBGrid
         protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)
         {
             e.ThrowException = false;
+            // Mono commits the text chosen in a combo cell as it is: the value of its value item goes in its place
+            if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && e.ColumnIndex < Columns.Count && EditingControl is ComboBox combo && Rows[e.RowIndex].DataBoundItem is DataRowView row)
+            {
+                C1DataColumn column = Columns[e.ColumnIndex];
+                ValueItem item = column.ValueItems.Values.Find(v => Convert.ToString(v.DisplayValue) == combo.Text);
+                if (item != null)
+                {
+                    row[column.DataField] = item.Value;
+                    CancelEdit();
+                }
+            }
         }
     }
 }

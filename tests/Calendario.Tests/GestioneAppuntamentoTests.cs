@@ -1,5 +1,5 @@
 using System;
-using System.Data;
+using System.Windows.Forms;
 using System.Linq;
 using Configurazioni;
 using Xunit;
@@ -35,7 +35,10 @@ namespace Calendario.Tests
                 Assert.False(f.HasSaved);
                 Ui.Get<MyComboBox>(f, "cmbOreA").SelectedValue = "11:30";
                 Ui.Get<MyTextBox>(f, "txtPromemoria").Text = "Portare i disegni";
-                Ui.Get<DataTable>(f, "dtDipendenti").Rows.Add(1, true, "Verifica impianto");
+                var grid = Ui.Get<MyDataGrid>(f, "gridDipendenti");
+                Ui.Cella(grid, 0, c => ((ComboBox)c).SelectedIndex = 1);
+                Ui.Cella(grid, 2, c => c.Text = "Verifica impianto");
+                grid[1, 0].Value = true;
                 Ui.Get<MyButton>(f, "btnOK").PerformClick();
             });
             script.Run(() => Apri(cfg, "Commessa"));

@@ -155,6 +155,16 @@ namespace Calendario.Tests
             throw new MissingMethodException(o.GetType().Name, method);
         }
 
+        /// <summary>Chooses or types a value in a cell of the grid's first row.</summary>
+        public static void Cella(DataGridView grid, int col, Action<Control> edit)
+        {
+            grid.CurrentCell = grid[col, 0];
+            grid.BeginEdit(false);
+            edit(grid.EditingControl);
+            grid.NotifyCurrentCellDirty(true);
+            grid.EndEdit();
+        }
+
         public static void Key(Form form, Keys key) => Call(form, "OnKeyDown", new KeyEventArgs(key));
 
         public static void Toolbar(Form form, string tag)
