@@ -9,7 +9,7 @@ namespace Calendario.Tests
 {
     public class HelpTests
     {
-        /// <summary>F1 and the toolbar's help button open the help page of the topic (here without a browser: the message naming it).</summary>
+        // F1 and the toolbar's help button; without a browser the help tells so in a message
         private static Script Guida<T>(Script s) where T : Form => s
             .On<T>(f => Ui.Key(f, Keys.F1)).Answer("OK")
             .On<T>(f => Ui.Toolbar(f, "HELP")).Answer("OK");

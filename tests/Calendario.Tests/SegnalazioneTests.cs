@@ -24,10 +24,10 @@ namespace Calendario.Tests
             new Script().On<Segnalazione>(f =>
             {
                 verifica?.Invoke(f);
-                Ui.Get<MyComboBox>(f, "cmbRiproponi").SelectedIndex = riproponi;
+                Ui.Get<MyComboBox>(f, "_cmbRiproponi").SelectedIndex = riproponi;
                 if (riproponi == 2)
                     Ui.Get<MyDateBox>(f, "txtRiproponiData").Value = new DateTime(2027, 1, 15);
-                Ui.Get<MyButton>(f, "btnOK").PerformClick();
+                Ui.Get<MyButton>(f, "_btnOK").PerformClick();
             }).Run(() => new Segnalazione { ConfigurazioniSoftware = cfg, AppuntoVisualizzato = nota });
         }
 

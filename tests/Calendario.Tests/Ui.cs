@@ -10,7 +10,7 @@ using Configurazioni;
 
 namespace Calendario.Tests
 {
-    /// <summary>Drives a dialog from a timer on its own thread: each step waits for its form (or message box) and acts on it.</summary>
+    /// <summary>Drives a dialog from a timer on its thread: each step waits for its window and acts on it.</summary>
     internal sealed class Script
     {
         private readonly Queue<(Func<Form> Find, Action<Form> Act)> steps = new Queue<(Func<Form>, Action<Form>)>();
@@ -42,19 +42,12 @@ namespace Calendario.Tests
             Exception error = null;
             var thread = new Thread(() =>
             {
-                try
-                {
-                    var timer = new System.Windows.Forms.Timer { Interval = 50 };
-                    deadline = DateTime.Now.AddSeconds(15);
-                    timer.Tick += (s, e) => Tick();
-                    timer.Start();
-                    open().ShowDialog();
-                    timer.Stop();
-                }
-                catch (Exception ex)
-                {
-                    error = ex;
-                }
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                deadline = DateTime.Now.AddSeconds(15);
+                timer.Tick += (s, e) => Tick();
+                timer.Start();
+                try { open().ShowDialog(); } catch (Exception ex) { error = ex; }
+                timer.Stop();
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -116,7 +109,6 @@ namespace Calendario.Tests
             CloseAll();
         }
 
-        /// <summary>The open windows of this thread (a failed test may leave its own behind).</summary>
         private static Form[] Mine() => Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray();
 
         private static void CloseAll()
@@ -132,12 +124,9 @@ namespace Calendario.Tests
         {
             for (Type t = o.GetType(); t != null; t = t.BaseType)
             {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
                 if (f != null)
                     return (T)f.GetValue(o);
-                PropertyInfo p = t.GetProperty(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (p != null)
-                    return (T)p.GetValue(o);
             }
             throw new MissingMemberException(o.GetType().Name, field);
         }
