@@ -105,8 +105,8 @@ namespace Configurazioni
 
         private void EliminaRiga(object sender, ColEventArgs e)
         {
-            if (Columns[e.ColIndex] is MyDataGridDeleteRowColumn && AllowDelete && CurrentRow != null && !CurrentRow.IsNewRow)
-                Rows.RemoveAt(CurrentRow.Index);
+            if (Columns[e.ColIndex] is MyDataGridDeleteRowColumn && AllowDelete && CurrentRow?.DataBoundItem is System.Data.DataRowView riga)
+                riga.Delete();
         }
     }
 }
