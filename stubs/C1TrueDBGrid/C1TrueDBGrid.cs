@@ -175,6 +175,7 @@ namespace C1.Win.C1TrueDBGrid
             SelectionMode = DataGridViewSelectionMode.CellSelect;
             MultiSelect = false;
             AllowUserToAddRows = false;
+            AllowUserToDeleteRows = false;
         }
 
         public new C1DataColumnCollection Columns { get; }
@@ -303,15 +304,7 @@ namespace C1.Win.C1TrueDBGrid
 
         public void MoveFirst()
         {
-            if (RowCount == 0) return;
-            for (int i = 0; i < Columns.Count; i++)
-            {
-                if (base.Columns[i].Visible)
-                {
-                    CurrentCell = this[i, 0];
-                    return;
-                }
-            }
+            Row = 0;
         }
 
         /// <summary>Writes the edits of the current row to the data source.</summary>
