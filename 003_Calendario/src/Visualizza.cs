@@ -131,7 +131,7 @@ namespace Calendario
 			this.cmbTipoVisualizzazione2.SelectedValueChanged += this.cmbTipoVisualizzazione2_SelectedValueChanged;
 			this.cmbCommesse.SelectedValueChanged += this.cmbTipoVisualizzazione2_SelectedValueChanged;
 			this.cmbDipendenti.SelectedValueChanged += this.cmbTipoVisualizzazione2_SelectedValueChanged;
-			this.txtData.ValueChanged += this.txtData_TextChanged;
+			this.txtData.TextChanged += this.txtData_TextChanged;
 			this.calendarVisite.DoubleClick += this.calendarVisite_DoubleClick;
 			this.calendarVisite.ItemDoubleClick += this.calendarVisite_ItemDoubleClick;
 			this.btnAnnulla.Click += this.btnAnnulla_Click;

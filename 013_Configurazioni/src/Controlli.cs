@@ -132,6 +132,14 @@ namespace Configurazioni
             Format = DateTimePickerFormat.Short;
             Width = Dimensioni.LarghezzaCaratteri(this, 10) + 20;
         }
+
+        /// <summary>A new date raises TextChanged under Mono too (as under .NET).</summary>
+        protected override void OnValueChanged(EventArgs eventargs)
+        {
+            base.OnValueChanged(eventargs);
+            if (Type.GetType("Mono.Runtime") != null)
+                OnTextChanged(eventargs);
+        }
         public int PosizioneRiga { get; set; }
         public int PosizioneColonna { get; set; }
         public int IndiceDescrizione { get; set; }
