@@ -18,17 +18,19 @@ namespace Configurazioni
     /// </summary>
     public class ConfigurazioniSoftware
     {
+        private static readonly char S = Path.DirectorySeparatorChar;
+
         public ConfigurazioniSoftware(string cartellaDati)
         {
             CartellaDati = Path.GetFullPath(cartellaDati).TrimEnd('\\', '/');
             MainDirectory = Path.Combine(Path.GetDirectoryName(typeof(ConfigurazioniSoftware).Assembly.Location), "Files");
-            PercorsoFilesDB = CartellaDati + "\\Archivi\\";
-            PercorsoFilesSfondi = CartellaDati + "\\Sfondi\\";
-            PercorsoFilesFoto = CartellaDati + "\\Foto\\";
-            PercorsoFilesDoc = MainDirectory + "\\Doc\\";
+            PercorsoFilesDB = CartellaDati + S + "Archivi" + S;
+            PercorsoFilesSfondi = CartellaDati + S + "Sfondi" + S;
+            PercorsoFilesFoto = CartellaDati + S + "Foto" + S;
+            PercorsoFilesDoc = MainDirectory + S + "Doc" + S;
             Directory.CreateDirectory(PercorsoFilesDB);
-            CurrentOptions = OpzioniClass.Carica(CartellaDati + "\\Opzioni.xml");
-            CurrentUser = UserClass.Carica(CartellaDati + "\\Utente.xml");
+            CurrentOptions = OpzioniClass.Carica(CartellaDati + S + "Opzioni.xml");
+            CurrentUser = UserClass.Carica(CartellaDati + S + "Utente.xml");
             if (CurrentUser.DataPrimoAvvio == DateTime.MinValue)
             {
                 CurrentUser.DataPrimoAvvio = DateTime.Today;

@@ -78,12 +78,7 @@ namespace Export.Tests
             Directory.CreateDirectory(configurazioni.PercorsoFilesFoto);
             string foto = configurazioni.PercorsoFilesFoto + "foto.png";
             using (var immagine = new Bitmap(30, 40))
-            {
-                // libgdiplus opens the path as written, Mono's own file calls through MONO_IOMAP: written both ways
                 immagine.Save(foto, System.Drawing.Imaging.ImageFormat.Png);
-                using (FileStream file = File.Create(foto))
-                    immagine.Save(file, System.Drawing.Imaging.ImageFormat.Png);
-            }
             DipendenteClass verdi = Dipendente("Verdi", "Anna", "M001", "foto.png");
             DipendenteClass lungo = Dipendente("Bianchi De Longhi Fontanarosa", "Maria Luisa Antonietta", "M002", "foto.png");
 
