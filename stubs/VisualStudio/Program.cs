@@ -24,6 +24,9 @@ namespace VisualStudio
         [STAThread]
         public static int Main(string[] args)
         {
+            // The commands' tasks and the WCF calls they make share the thread pool; an IDE process has threads to
+            // spare, while Mono adds none to a busy machine's pool, so a small one starves them.
+            System.Threading.ThreadPool.SetMinThreads(32, 32);
             bool handled = false;
             int exitCode = 0;
             RunPackage(args, ref handled, ref exitCode);
@@ -55,9 +58,6 @@ namespace VisualStudio
                 }
             }
 
-            // The add-in's tasks and the WCF calls they make share the thread pool; an IDE process has threads to
-            // spare, while Mono adds none to a busy machine's pool, so a small one starves them.
-            System.Threading.ThreadPool.SetMinThreads(32, 32);
             CreateLookInFoldersKey();
             var ide = new Ide(solution);
             selected.ForEach(ide.Select);

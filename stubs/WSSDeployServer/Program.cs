@@ -15,6 +15,8 @@ namespace WSSDeployServer
     {
         static int Main(string[] args)
         {
+            // WCF dispatches on the thread pool, to which Mono adds threads slowly on a busy machine.
+            ThreadPool.SetMinThreads(32, 32);
             var positional = new List<string>();
             var settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             var argSettings = new List<string>();

@@ -205,6 +205,8 @@ namespace DeployClient.Tests
             client.CreateDebugAccount("debugger", "secret");
             client.StartRemoteDebuggerMonitor("debugger", "secret");
             client.KillRemoteDebuggerMonitor();
+            // the server's console lines reach the test a moment after the replies
+            for (int i = 0; i < 50 && !f.Server.Output.Contains("KillRemoteDebuggerMonitor"); i++) System.Threading.Thread.Sleep(100);
             string log = f.Server.Output;
             Assert.Contains("RecycleAppPools", log);
             Assert.Contains("CreateDebugAccount debugger", log);
