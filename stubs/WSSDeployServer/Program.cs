@@ -48,6 +48,16 @@ namespace WSSDeployServer
             var host = new ServiceHost(service);
             host.AddServiceEndpoint(typeof(IWSSDeployContract), binding, address);
             host.Open();
+            // Mono's listener can miss the wake-up for a connection that arrives while it starts to wait, and then
+            // leaves it unanswered until another connection arrives: a bare connection each half second is that one.
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    Thread.Sleep(500);
+                    try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); } catch (Exception) { }
+                }
+            }) { IsBackground = true }.Start();
             Console.WriteLine("Listening on {0} (work folder {1})", address, workFolder);
             Thread.Sleep(Timeout.Infinite);
             return 0;
