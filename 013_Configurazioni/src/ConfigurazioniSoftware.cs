@@ -73,12 +73,12 @@ namespace Configurazioni
         /// <summary>Start times of an appointment, every half hour from 00:00 to 23:30.</summary>
         public List<GenericListClass> GlobalOre => Ore(0);
 
-        /// <summary>End times of an appointment, every half hour from 00:30 to 24:00.</summary>
+        /// <summary>End times of an appointment, every half hour from 00:30 to 23:30, the end of Visualizza's whole-day row.</summary>
         public List<GenericListClass> GlobalOre2 => Ore(1);
 
         private static List<GenericListClass> Ore(int primo)
         {
-            return Enumerable.Range(primo, 48).Select(i => { string ora = (i / 2).ToString("00") + ":" + (i % 2 * 30).ToString("00"); return new GenericListClass { ID = i, Key = ora, Descrizione = ora }; }).ToList();
+            return Enumerable.Range(primo, 48 - primo).Select(i => { string ora = (i / 2).ToString("00") + ":" + (i % 2 * 30).ToString("00"); return new GenericListClass { ID = i, Key = ora, Descrizione = ora }; }).ToList();
         }
 
         /// <summary>Standard look of a dialog: font, border, keys reach the form first (F1).</summary>

@@ -38,7 +38,9 @@ namespace Calendario.Tests
                 {
                     Assert.True(f.Appuntamento.ID <= 0);
                     Ui.Get<MyComboBox>(f, "cmbOreDa").SelectedValue = "15:00";
-                    Ui.Get<MyComboBox>(f, "cmbOreA").SelectedValue = "16:00";
+                    MyComboBox oreA = Ui.Get<MyComboBox>(f, "cmbOreA");
+                    oreA.SelectedIndex = oreA.Items.Count - 1;
+                    Assert.Equal("23:30", oreA.SelectedValue);
                     Ui.Get<System.Data.DataTable>(f, "dtDipendenti").Rows.Add(2, false, string.Empty);
                     Ui.Get<MyButton>(f, "btnOK").PerformClick();
                 })
@@ -62,6 +64,7 @@ namespace Calendario.Tests
                 })
                 .On<Visualizza>(f =>
                 {
+                    Assert.Contains(VisualizzaTests.Calendario(f).Items, i => i.StartDate.Hour == 15 && i.EndDate.TimeOfDay == new TimeSpan(23, 30, 0));
                     Ui.Toolbar(f, "SALVA");
                     f.Close();
                 });
