@@ -227,6 +227,8 @@ namespace Configurazioni
             ShowToolTips = true;
             _ToolTip.TextAlign = ContentAlignment.MiddleRight;
             _ToolTip.Width = 250;
+            _ToolTip.Left = Width - _ToolTip.Width;
+            _ToolTip.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             Controls.Add(_ToolTip);
         }
 

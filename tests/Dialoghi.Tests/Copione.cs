@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Configurazioni;
+using Xunit;
 
 namespace Dialoghi.Tests
 {
@@ -132,7 +134,10 @@ namespace Dialoghi.Tests
         public static void Barra(Form f, string pulsante)
         {
             var barra = f.Controls.OfType<MyToolBar>().First();
-            typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(barra, new object[] { new ToolBarButtonClickEventArgs(Campo<ToolBarButton>(f, pulsante)) });
+            var bottone = Campo<ToolBarButton>(f, pulsante);
+            Rectangle r = bottone.Rectangle;
+            Assert.Null(barra.GetChildAtPoint(new Point(r.Left + r.Width / 2, r.Top + r.Height / 2))); // a click there reaches the button
+            typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(barra, new object[] { new ToolBarButtonClickEventArgs(bottone) });
         }
 
         public static string CartellaNuova()
