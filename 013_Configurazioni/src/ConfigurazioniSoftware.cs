@@ -95,7 +95,8 @@ namespace Configurazioni
         /// <summary>
         /// Gives every My* control its text (toolbar buttons their tooltip) from DescrizioniInLingua[IndiceDescrizione]
         /// and places it in the rows and columns given by PosizioneRiga / PosizioneColonna, inside panels too
-        /// (a 0 leaves that coordinate to the dialog). Then focuses controlloFocus, if given.
+        /// (a 0 leaves that coordinate to the dialog); a panel's label that does not size itself gets at least its font's height.
+        /// Then focuses controlloFocus, if given.
         /// </summary>
         public void ConfigurazioneStandardOggetti(Control contenitore, Control controlloFocus)
         {
@@ -125,6 +126,8 @@ namespace Configurazioni
                     c.Text = DescrizioniInLingua[o.IndiceDescrizione];
                 if (c is MyButton pulsante && !pulsante.AutoSize)
                     pulsante.Size = new Size(Math.Max((int)(90 * fx), TextRenderer.MeasureText(pulsante.Text, pulsante.Font).Width + 20), Math.Max(pulsante.Height, (int)(28 * fy)));
+                if (pannello && c is MyLabel etichetta && !etichetta.AutoSize)
+                    etichetta.Height = Math.Max(etichetta.Height, etichetta.PreferredHeight);
                 if (c is MyPanel)
                 {
                     Disponi(c);
