@@ -32,8 +32,10 @@ namespace ZENRIVAN.WSSDeploy.Client
                     if (_serverName == "localhost")
                     {
                         IPHostEntry addresses = Dns.GetHostEntry(Dns.GetHostName());
+                        IPAddress address = addresses.AddressList[0];
 
-                        return addresses.AddressList[0].ToString();
+                        // an IPv6 address stands in brackets in the endpoint's URI
+                        return address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 ? "[" + address + "]" : address.ToString();
                     }
 
                     return _serverName;
@@ -162,19 +164,28 @@ namespace ZENRIVAN.WSSDeploy.Client
             }
             
             var proxy = factory.CreateChannel();
+            bool invoked = false;
 
             try
             {
                 action.Invoke(proxy);
+                invoked = true;
             }
             finally
             {
                 var c = (ICommunicationObject)proxy;
 
-                if (c.State != CommunicationState.Faulted)
+                // after an error the channel is aborted, so that no failing Close hides that error
+                if (invoked && c.State != CommunicationState.Faulted)
                 {
                     c.Close();
-                };
+                    factory.Close();
+                }
+                else
+                {
+                    c.Abort();
+                    factory.Abort();
+                }
             }
         }
 
@@ -437,10 +448,14 @@ namespace ZENRIVAN.WSSDeploy.Client
             if (other is RootFile)
             {
                 RootFile temp = other as RootFile;
-                return Path.Equals(temp.Path) && DeploymentPath.Equals(temp.DeploymentPath);
+                return string.Equals(Path, temp.Path) && string.Equals(DeploymentPath, temp.DeploymentPath);
             }
 
             return false;
+        }
+        public override int GetHashCode()
+        {
+            return (Path ?? string.Empty).GetHashCode() ^ (DeploymentPath ?? string.Empty).GetHashCode();
         }
     }
 }
