@@ -130,7 +130,6 @@ namespace WordExport
             FunzioniFiles = new GestioneFiles();
             ImportiFormat = "#,##0";
             _ExportFormat = constExportFormat.Word;
-            objWord = new NetOffice.WordApi.Application();
         }
 
         public ConfigurazioniSoftware ConfigurazioniSoftware
@@ -155,7 +154,7 @@ namespace WordExport
             set { _ExportFormat = value; }
         }
 
-        private readonly NetOffice.WordApi.Application objWord;
+        private NetOffice.WordApi.Application objWord;
 
 
 
@@ -166,6 +165,8 @@ namespace WordExport
 
             IniziaElaborazioneEvent?.Invoke(IDDipendenti.Count);
 
+            // Word is quit at the end of each run, so each run starts its own
+            objWord = new NetOffice.WordApi.Application();
             try
             {
                 NetOffice.WordApi.Document objDoc;

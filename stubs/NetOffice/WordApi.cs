@@ -1,7 +1,8 @@
 // Stand-in for NetOffice.WordApi (the .NET wrapper of Microsoft Word; Word is a host program and is not rebuilt):
 // the members the Word export calls, working on real Word files (.docx) through DocumentFormat.OpenXml.
 // Documents are kept in memory, the selection is a story (the body or one text box), whole or a bookmark in it;
-// Find handles plain text (MatchCase honoured), the clipboard is the application's own.
+// Find handles plain text (MatchCase honoured), the clipboard is the application's own; after Quit, as Word's
+// process has ended, the application takes no more documents.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,8 +32,9 @@ namespace NetOffice.WordApi
         internal Document Active;
         internal List<OpenXmlElement> Clipboard = new List<OpenXmlElement>();
         internal Styles ClipboardStyles;
+        private bool quit;
 
-        public Documents Documents => new Documents(this);
+        public Documents Documents => quit ? throw new ObjectDisposedException(nameof(Application)) : new Documents(this);
         public Document ActiveDocument => Active;
         public Selection Selection => Active?.Selection;
 
@@ -40,6 +42,7 @@ namespace NetOffice.WordApi
         {
             foreach (Document document in Open.ToList())
                 document.Close();
+            quit = true;
         }
 
         public void Dispose()

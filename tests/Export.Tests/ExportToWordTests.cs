@@ -17,6 +17,7 @@ namespace Export.Tests
         private readonly ConfigurazioniSoftware configurazioni = new ConfigurazioniSoftware(ExportToExcelTests.CartellaTemporanea());
         private readonly List<string> eventi = new List<string>();
         private readonly string salvataggio = ExportToExcelTests.CartellaTemporanea() + Path.DirectorySeparatorChar;
+        private ExportToWord export;
 
         public void Dispose()
         {
@@ -26,10 +27,13 @@ namespace Export.Tests
 
         private string Esegui(params int[] dipendenti)
         {
-            var export = new ExportToWord { ConfigurazioniSoftware = configurazioni };
-            export.IniziaElaborazione += n => eventi.Add("inizia " + n);
-            export.ContinuaElaborazione += r => eventi.Add(r);
-            export.ElaborazioneTerminata += () => eventi.Add("fine");
+            if (export == null)
+            {
+                export = new ExportToWord { ConfigurazioniSoftware = configurazioni };
+                export.IniziaElaborazione += n => eventi.Add("inizia " + n);
+                export.ContinuaElaborazione += r => eventi.Add(r);
+                export.ElaborazioneTerminata += () => eventi.Add("fine");
+            }
 
             // risponde da sé al messaggio d'errore, se compare
             string messaggio = null;
@@ -107,6 +111,11 @@ namespace Export.Tests
                     Assert.Single(documento.MainDocumentPart.ImageParts);
                 }
             }
+
+            // the same exporter makes the badges a second time
+            File.Delete(salvataggio + "verdi anna.doc");
+            Assert.Null(Esegui(verdi.Codice));
+            Assert.True(File.Exists(salvataggio + "verdi anna.doc"));
         }
 
         [Fact]
