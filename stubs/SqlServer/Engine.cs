@@ -1,7 +1,7 @@
 // Stands in for the query engine of Microsoft SQL Server: runs T-SQL batches and stored procedures on SQLite
 // (Mono.Data.Sqlite over Debian's libsqlite3), translating only what this project's SQL needs:
 // CREATE/ALTER PROCEDURE (kept by name and run with their parameters), INFORMATION_SCHEMA.ROUTINES,
-// sp_columns (ODBC DATA_TYPE codes), COL_LENGTH, LEN, EXEC (@SqlCommand), IF OBJECT_ID(...) IS NULL CREATE TABLE,
+// sp_columns (ODBC DATA_TYPE codes), COL_LENGTH, LEN (not of text, ntext or image), EXEC (@SqlCommand), IF OBJECT_ID(...) IS NULL CREATE TABLE,
 // type(max).
 // [names] and @parameters are SQLite's own syntax.
 using System;
@@ -207,6 +207,12 @@ namespace SqlServer
 
         string Translate(string sql)
         {
+            // LEN takes no text, ntext or image column
+            foreach (Match l in Regex.Matches(sql, @"\bLEN\s*\(\s*\[?(\w+)\]?\s*\).*?\bFROM\s+\[?(\w+)\]?", Opt))
+            {
+                var col = TableInfo(l.Groups[2].Value).FirstOrDefault(i => i.Name.Equals(l.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
+                if (col != null && Regex.IsMatch(col.Type, @"^(n?text|image)\b")) throw new SqlError(8116, "Argument data type " + col.Type + " is invalid for argument 1 of len function.");
+            }
             sql = Regex.Replace(sql, @"\(\s*max\s*\)", "(-1)", Opt);
             sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\s*\.\s*ROUTINES\b", "ROUTINES_", Opt);
             sql = Regex.Replace(sql, @"\bIF\s+OBJECT_ID\s*\(\s*N?'([^']*)'\s*\)\s+IS\s+NULL\s+CREATE\s+TABLE\b", "CREATE TABLE IF NOT EXISTS", Opt);
