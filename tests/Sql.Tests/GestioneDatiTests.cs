@@ -126,8 +126,9 @@ namespace Sql.Tests
             using (var conn = Open())
             {
                 dati.CheckIntegrity(conn, ref sql);
-                Scalar(conn, "CREATE TABLE Campi (t varchar(30), d datetime, n int, b bit, w nvarchar(20))");
+                Scalar(conn, "CREATE TABLE Campi (t varchar(30), d datetime, n int, b bit, w nvarchar(20), nt ntext, tx text, im image)");
                 Scalar(conn, "INSERT INTO Campi (t) VALUES ('abc'); INSERT INTO Campi (t) VALUES ('abcdefg   ')");
+                Scalar(conn, "INSERT INTO Campi (w, nt, tx) VALUES ('abcde', 'abcdefghijkl', 'abcdefghi')");
                 Scalar(conn, "CREATE TABLE Vuota (t varchar(30))");
                 var c = conn;
 
@@ -136,6 +137,9 @@ namespace Sql.Tests
                 Assert.Equal(DbType.Double, campi.TipoCampo(ref c, "Campi", "n"));
                 Assert.Equal(DbType.Boolean, campi.TipoCampo(ref c, "Campi", "b"));
                 Assert.Equal(DbType.Object, campi.TipoCampo(ref c, "Campi", "nessuno"));
+                Assert.Equal(DbType.String, campi.TipoCampo(ref c, "Campi", "w"));
+                Assert.Equal(DbType.String, campi.TipoCampo(ref c, "Campi", "nt"));
+                Assert.Equal(DbType.Object, campi.TipoCampo(ref c, "Campi", "im"));
 
                 Assert.Equal(50, campi.Dimensione(ref c, "", "t"));
                 Assert.Equal(10, campi.Dimensione(ref c, "Campi", "d"));
@@ -146,6 +150,10 @@ namespace Sql.Tests
                 Assert.Equal(10, campi.DimensioneMAX(ref c, "Campi", "d"));
                 Assert.Equal(9, campi.DimensioneMAX(ref c, "Campi", "n"));
                 Assert.Equal(30, campi.DimensioneMAX(ref c, "Vuota", "t"));
+                Assert.Equal(5, campi.DimensioneMAX(ref c, "Campi", "w"));
+                Assert.Equal(12, campi.DimensioneMAX(ref c, "Campi", "nt"));
+                Assert.Equal(9, campi.DimensioneMAX(ref c, "Campi", "tx"));
+                Assert.Equal(16, campi.DimensioneMAX(ref c, "Campi", "im"));
             }
         }
     }

@@ -62,7 +62,7 @@ namespace FunzioniComuni.GestioneDB
             var argswitch_expr = nID;
             // Codes are grouped into String, Date, Double and Boolean. Any code not listed yields
             // Object.
-            if (argswitch_expr == -8d || argswitch_expr == -1d || argswitch_expr == 1d || argswitch_expr == 10d || argswitch_expr == 12d)
+            if (argswitch_expr == -10d || argswitch_expr == -9d || argswitch_expr == -8d || argswitch_expr == -1d || argswitch_expr == 1d || argswitch_expr == 10d || argswitch_expr == 12d)
             {
                 tmpDatoVariant = System.Data.DbType.String;
             }
@@ -70,7 +70,7 @@ namespace FunzioniComuni.GestioneDB
             {
                 tmpDatoVariant = System.Data.DbType.Date;
             }
-            else if (argswitch_expr == -4d || argswitch_expr == -5d || argswitch_expr == -6d || argswitch_expr == -10d || argswitch_expr == 4d || argswitch_expr == 5d|| argswitch_expr == 7d || argswitch_expr == 8d)
+            else if (argswitch_expr == -5d || argswitch_expr == -6d || argswitch_expr == 4d || argswitch_expr == 5d|| argswitch_expr == 7d || argswitch_expr == 8d)
             {
                 tmpDatoVariant = System.Data.DbType.Double;
             }
@@ -228,7 +228,7 @@ namespace FunzioniComuni.GestioneDB
                                 {
                                     // Names go inside brackets here, so "]" is doubled: a]b
                                     // becomes [a]]b].
-                                    strQuery = "SELECT MAX(Len([" + Campo.Replace("]", "]]") + "])) AS [Lunghezza] FROM [" + Tabella.Replace("]", "]]") + "]";
+                                    strQuery = "SELECT MAX(Len(CAST([" + Campo.Replace("]", "]]") + "] AS nvarchar(max)))) AS [Lunghezza] FROM [" + Tabella.Replace("]", "]]") + "]";
                                     break;
                                 }
 
