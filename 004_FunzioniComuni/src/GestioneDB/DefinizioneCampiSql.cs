@@ -36,7 +36,7 @@ namespace FunzioniComuni.GestioneDB
             }
             catch (System.Data.SqlClient.SqlException ex)
             {
-                
+                throw;
             }
 
             var ParametriSql = new List<ParametroSql>();
@@ -113,7 +113,7 @@ namespace FunzioniComuni.GestioneDB
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
-                    
+                    throw;
                 }
 
                 // TipoCampo opens its own connection from Conn, so CONN is not used for the type
@@ -183,7 +183,7 @@ namespace FunzioniComuni.GestioneDB
         {
             int DimensioneMAXRet = default;
             System.Data.SqlClient.SqlConnection CONN = new System.Data.SqlClient.SqlConnection();
-            System.Data.SqlClient.SqlDataReader rstDati;
+            System.Data.SqlClient.SqlDataReader rstDati = null;
             string strQuery;
 
             System.Data.DbType tipocampo;
@@ -195,7 +195,7 @@ namespace FunzioniComuni.GestioneDB
             }
             catch (System.Data.SqlClient.SqlException ex)
             {
-                
+                throw;
             }
 
             // TipoCampo reads only the connection string of the connection it is given and opens a
@@ -250,24 +250,31 @@ namespace FunzioniComuni.GestioneDB
             Parametro.Valore = strQuery;
             ParametriSql.Add(Parametro);
             string argstrSP = "usp_GenericSP";
-            rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref argstrSP, ref ParametriSql);
-            var downref = rstDati;
-            rstDati.Read();
-            if (rstDati["Lunghezza"] != System.DBNull.Value)
+            try
             {
-                DimensioneMAXRet = Conversions.ToInteger(rstDati["Lunghezza"]);
+                rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref argstrSP, ref ParametriSql);
+                rstDati.Read();
+                if (rstDati["Lunghezza"] != System.DBNull.Value)
+                {
+                    DimensioneMAXRet = Conversions.ToInteger(rstDati["Lunghezza"]);
+                }
+                else
+                {
+                    // MAX over an empty table returns NULL, so this falls back to the declared size
+                    // from Dimensione, which opens its own connections.
+                    DimensioneMAXRet = Dimensione(ref CONN, Tabella, Campo);
+                }
             }
-            else
+            finally
             {
-                // MAX over an empty table returns NULL, so this falls back to the declared size
-                // from Dimensione, which opens its own connections.
-                DimensioneMAXRet = Dimensione(ref CONN, Tabella, Campo);
+                if (rstDati != null)
+                {
+                    rstDati.Close();
+                    rstDati.Dispose();
+                }
+                CONN.Close();
+                CONN.Dispose();
             }
-
-            downref.Close();
-            downref.Dispose();
-            CONN.Close();
-            CONN.Dispose();
 
             return DimensioneMAXRet;
         }
