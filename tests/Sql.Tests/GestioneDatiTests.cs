@@ -62,8 +62,6 @@ namespace Sql.Tests
                 Assert.Equal(2, Convert.ToInt32(Esegui(conn, "usp_Somma", "@a", 1)));
                 Assert.Equal(1, Convert.ToInt32(Scalar(conn, "SELECT COUNT(*) FROM Esecuzioni")));
 
-                GC.Collect(); // CheckIntegrity leaves its readers of the scripts to the finalizer
-                GC.WaitForPendingFinalizers();
                 File.WriteAllText(dir + "Stored/usp_Somma.sql", "@a int\nAS\nSELECT @a + 10 AS r");
                 dati.CheckIntegrity(conn, ref dir);
                 Assert.Equal(11, Convert.ToInt32(Esegui(conn, "usp_Somma", "@a", 1)));

@@ -69,7 +69,7 @@ namespace FunzioniComuni.GestioneDB
                     strContenuto += " PROCEDURE " + NomeStoredProcedure + System.Environment.NewLine;
                     // The file holds only what follows the header line, that is parameters and
                     // body, for example "AS SELECT 1".
-                    strContenuto += File.OpenText().ReadToEnd();
+                    strContenuto += System.IO.File.ReadAllText(sFile);
                     cmdArchivio.CommandText = strContenuto;
                     cmdArchivio.CommandType = System.Data.CommandType.Text;
                     cmdArchivio.Connection = cnArchivio;
@@ -79,6 +79,7 @@ namespace FunzioniComuni.GestioneDB
                     }
                     catch (System.Data.SqlClient.SqlException ex)
                     {
+                        throw;
                     }
 
                     // Procedures from the Tables folder are also run once, with no parameters,
