@@ -30,7 +30,9 @@ namespace FunzioniComuni
 		public ImageClass(string FileName, int DimensioneImmagine = 0)
 		{
 			this.FileName = FileName;
-			_Image = Image.FromFile(this.FileName);
+			// A copy of the image is kept, so the file is not held open after loading.
+			using(Image ImmagineFile = Image.FromFile(this.FileName))
+				_Image = new Bitmap(ImmagineFile);
 
 			dimWidthOri = _Image.Width;
 			dimWidth = _Image.Width;
@@ -64,12 +66,10 @@ namespace FunzioniComuni
 		{
 			Bitmap BitMapDest;
 			Graphics GraphDest;
-			int DimIni = (int)Math.Max(dimHeight, dimWidth);
 
-			// Width is always the longer target side, and height comes from the original aspect
-			// ratio, not from dimHeight. For example, a 1200x800 original with DimIni 300 gives
-			// 300x200.
-			BitMapDest = new Bitmap(DimIni, (int)Math.Round((double)dimHeightOri / dimWidthOri * DimIni), PixelFormat.Format32bppRgb);
+			// The bitmap takes the target size. For example, a 1200x800 original with a target of
+			// 300 gives 300x200, and an 800x1200 one gives 200x300.
+			BitMapDest = new Bitmap(dimWidth, dimHeight, PixelFormat.Format32bppRgb);
 			GraphDest = Graphics.FromImage(BitMapDest);
 
 			GraphDest.CompositingMode = CompositingMode.SourceCopy;
@@ -81,7 +81,7 @@ namespace FunzioniComuni
 			// The pixel format has no alpha channel, so the canvas is filled with white before the
 			// image is copied over it.
 			GraphDest.Clear(Color.White);
-			GraphDest.DrawImage(Image.FromFile(FileName), 0, 0, BitMapDest.Width, BitMapDest.Height);
+			GraphDest.DrawImage(_Image, 0, 0, BitMapDest.Width, BitMapDest.Height);
 			GraphDest.Dispose();
 
 			try
@@ -94,8 +94,9 @@ namespace FunzioniComuni
 				{
 				} while(!File.Exists(FileToSave));
 			}
-			catch (Exception ex)
+			finally
 			{
+				BitMapDest.Dispose();
 			}
 
 			//Svuoto la memoria
@@ -137,22 +138,21 @@ namespace FunzioniComuni
 				{
 				} while(!File.Exists(TempFileName));
 
-				// The geometry follows SaveToFile: width is the longer target side and height
-				// keeps the original ratio. For example, a 1200x800 original with dimImg 300 gives
-				// "300x200".
+				// The geometry follows SaveToFile: the target size. For example, a 1200x800
+				// original with dimImg 300 gives "300x200", and an 800x1200 one "200x300".
 				int dimImg = (int)Math.Max(dimHeight, dimWidth);
 
 				//Comando per effettuare il resize
 
-				//"convert Immagine.png -background -transparent white -gravity center -extent 300x300 ImmagineNew.png"
+				//"convert Immagine.png -background white -gravity center -extent 300x300 ImmagineNew.png"
 
 				string Programma = Path.Combine(Microsoft.VisualBasic.FileIO.FileSystem.CurrentDirectory, "imagemagik", "convert");
 				string Comando = string.Empty;
 				if(RendiQuadrata)
 				{
-					Comando += "-background -transparent white -gravity center ";
+					Comando += "-background white -gravity center ";
 				}
-				Comando += "\"" + TempFileName + "\" -resize " + dimImg.ToString().Trim() + "x" + ((int)Math.Round(dimHeightOri / (double)dimWidthOri * dimImg)).ToString().Trim();
+				Comando += "\"" + TempFileName + "\" -resize " + dimWidth.ToString().Trim() + "x" + dimHeight.ToString().Trim();
 				// With RendiQuadrata, -extent pads the result to a square of dimImg per side,
 				// centred by -gravity.
 				if(RendiQuadrata)
@@ -190,9 +190,8 @@ namespace FunzioniComuni
 				}
 				if(File.Exists(PercorsoAssName + NewName))
 				{
-					// RenameFile takes only a new name, so the result stays in the destination
-					// folder.
-					Microsoft.VisualBasic.FileIO.FileSystem.RenameFile(PercorsoAssName + NewName, Path.GetFileName(FileNameNew));
+					// The result stays in the destination folder and replaces an earlier one.
+					Microsoft.VisualBasic.FileIO.FileSystem.MoveFile(PercorsoAssName + NewName, PercorsoAssName + Path.GetFileName(FileNameNew), true);
 				}
 				//Faccio il delete del file temp creato sopra
 				File.Delete(TempFileName);

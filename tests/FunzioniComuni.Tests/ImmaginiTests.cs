@@ -43,6 +43,11 @@ namespace FunzioniComuni.Tests
 			Assert.Equal("BM", File.ReadAllText(bmp).Substring(0, 2));
 			using(var saved = Image.FromFile(bmp))
 				Assert.Equal(new Size(30, 20), saved.Size);
+			var portrait = new ImageClass(Picture(dir, 80, 120), 30);
+			portrait.SaveToFile(bmp);
+			using(var saved = Image.FromFile(bmp))
+				Assert.Equal(new Size(20, 30), saved.Size);
+			Assert.ThrowsAny<Exception>(() => portrait.SaveToFile(Path.Combine(dir, "manca", "out.bmp")));
 		}
 
 		/// <summary>The code starts ImageMagick as imagemagik/convert under the current folder.</summary>
@@ -54,12 +59,14 @@ namespace FunzioniComuni.Tests
 			Process.Start("ln", $"-s /usr/bin/convert \"{Path.Combine(work, "imagemagik", "convert")}\"").WaitForExit();
 			string previous = Environment.CurrentDirectory;
 			Environment.CurrentDirectory = work;
-			string target = Path.Combine(work, "uscita", "piccola.png"), square = Path.Combine(work, "uscita", "quadrata.png");
+			string target = Path.Combine(work, "uscita", "piccola.png"), square = Path.Combine(work, "uscita", "quadrata.png"), tall = Path.Combine(work, "uscita", "alta.png");
 			try
 			{
 				var image = new ImageClass(Picture(work, 120, 80), 30);
 				image.Resize(target);
 				image.Resize(square, true);
+				image.Resize(tall);
+				new ImageClass(Picture(work, 80, 120), 30).Resize(tall);
 			}
 			finally
 			{
@@ -67,9 +74,14 @@ namespace FunzioniComuni.Tests
 			}
 			using(var resized = Image.FromFile(target))
 				Assert.Equal(new Size(30, 20), resized.Size);
-			using(var resized = Image.FromFile(square))
+			using(var resized = new Bitmap(square))
+			{
 				Assert.Equal(new Size(30, 30), resized.Size);
-			Assert.Equal(2, Directory.GetFiles(Path.Combine(work, "uscita")).Length);
+				Assert.Equal(Color.White.ToArgb(), resized.GetPixel(0, 0).ToArgb());
+			}
+			using(var resized = Image.FromFile(tall))
+				Assert.Equal(new Size(20, 30), resized.Size);
+			Assert.Equal(3, Directory.GetFiles(Path.Combine(work, "uscita")).Length);
 		}
 
 		[Fact]
