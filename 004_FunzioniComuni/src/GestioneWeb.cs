@@ -110,8 +110,8 @@ namespace FunzioniComuni
 		}
 
 		/// <summary>
-		/// Dispose runs only when connected. IsInizialized is reset so the next ApriFtp stores
-		/// credentials again.
+		/// Dispose runs only when connected, and a new connection takes the disposed one's place.
+		/// IsInizialized is reset so the next ApriFtp stores credentials again and wires the helpers.
 		/// </summary>
 		public void Close()
 		{
@@ -119,6 +119,7 @@ namespace FunzioniComuni
 			{
 				ftpSito.Close();
 				ftpSito.Dispose();
+				ftpSito = new EnterpriseDT.Net.Ftp.ExFTPConnection();
 			}
 			IsInizialized = false;
 		}
@@ -145,14 +146,14 @@ namespace FunzioniComuni
 			try
 			{
 				string Sito = linkText;
-				if(!Sito.StartsWith("http://"))
+				if(!Sito.StartsWith("http://") && !Sito.StartsWith("https://"))
 				{
 					Sito = "http://" + linkText;
 				}
 				WebRequest wRequest = WebRequest.Create(new Uri(Sito.Replace(@"\", "/")));
 				wRequest.Timeout = 10000;
-				WebResponse wResponse = wRequest.GetResponse();
-				valoreReturn = wResponse.Headers.Get(Header).ToString().Trim();
+				using(WebResponse wResponse = wRequest.GetResponse())
+					valoreReturn = wResponse.Headers.Get(Header).ToString().Trim();
 			}
 			catch (Exception ex)
 			{
