@@ -597,9 +597,15 @@ namespace Calendario
         {
             // Validazione dei valori ...
             {
-                if (Operators.CompareString(cmbOreDa.SelectedValue.ToString(), cmbOreA.SelectedValue.ToString(), false) >= 0)
+                if (cmbOreDa.SelectedValue == null || cmbOreA.SelectedValue == null || Operators.CompareString(cmbOreDa.SelectedValue.ToString(), cmbOreA.SelectedValue.ToString(), false) >= 0)
                 {
                     MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[175], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return;
+                }
+
+                if ((TipoVisualizzazione ?? "") == "Dipendente" && cmbCommessaCliente.SelectedValue == null)
+                {
+                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[894], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
             }

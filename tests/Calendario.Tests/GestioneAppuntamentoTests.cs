@@ -56,15 +56,25 @@ namespace Calendario.Tests
         {
             ConfigurazioniSoftware cfg = Ui.Dati();
             GestioneAppuntamento dialog = null;
-            new Script().On<GestioneAppuntamento>(f =>
+            var script = new Script().On<GestioneAppuntamento>(f =>
             {
                 dialog = f;
+                Ui.Get<MyButton>(f, "btnOK").PerformClick();
+            }).Answer("OK").On<GestioneAppuntamento>(f =>
+            {
                 Ui.Get<MyComboBox>(f, "cmbOreDa").SelectedValue = "08:00";
                 Ui.Get<MyComboBox>(f, "cmbOreA").SelectedValue = "09:00";
+                Ui.Get<MyButton>(f, "btnOK").PerformClick();
+            }).Answer("OK").On<GestioneAppuntamento>(f =>
+            {
+                Assert.False(f.HasSaved);
                 Ui.Get<MyComboBox>(f, "cmbCommessaCliente").SelectedValue = 2;
                 Ui.Get<MyButton>(f, "btnOK").PerformClick();
-            }).Run(() => Apri(cfg, "Dipendente"));
+            });
+            // a new appointment: no hours and no commessa chosen yet
+            script.Run(() => { GestioneAppuntamento g = Apri(cfg, "Dipendente"); g.Appuntamento.CommessaID = 0; return g; });
 
+            Assert.Equal(new[] { cfg.DescrizioniInLingua[2], cfg.DescrizioniInLingua[2] }, script.MessageBoxes);
             Assert.True(dialog.HasSaved);
             Assert.Equal((2, "08:00", "09:00"), (dialog.Appuntamento.CommessaID, dialog.Appuntamento.OraDa, dialog.Appuntamento.OraA));
             Assert.Empty(dialog.Appuntamento.AppuntamentoDipendenti);
