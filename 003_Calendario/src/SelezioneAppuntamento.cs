@@ -549,6 +549,9 @@ namespace Calendario
                     S += GestioneDipendenti.GetDipendente_ByID(appDipendente.IDDipendente).Cognome;
                 }
 
+                // in the view by employee the column shows the commessa, as Visualizza fills it
+                if ((TipoVisualizzazione ?? "") == "Dipendente")
+                    S = new Configurazioni.Commesse { ConfigurazioniSoftware = ConfigurazioniSoftware }.GetCommessa_ByCodice(objGestioneAppuntamento.Appuntamento.CommessaID).Descrizione;
                 objDataRow["Descrizione"] = S;
                 objDataRow["OraDa"] = objGestioneAppuntamento.Appuntamento.OraDa;
                 objDataRow["OraA"] = objGestioneAppuntamento.Appuntamento.OraA;

@@ -74,5 +74,29 @@ namespace Calendario.Tests
             Assert.Equal(new[] { "09:00 2", "11:00 1", "15:00 1", "08:00 1" }, salvati.Select(a => a.OraDa + " " + a.CommessaID));
             Assert.Equal(6, salvati[2].ID);
         }
+
+        [Fact]
+        public void EmployeeViewListsTheCommessaOfTheSavedAppointment()
+        {
+            ConfigurazioniSoftware cfg = VisualizzaTests.Dati();
+            new Script()
+                .On<Visualizza>(f => new SelezioneAppuntamento { ConfigurazioniSoftware = cfg, TipoVisualizzazione = "Dipendente", Filter = "CommessaID = 2", DataConsiderataDa = VisualizzaTests.Giorno,
+                    DataConsiderataA = VisualizzaTests.Giorno, dtAppuntamentiComplete = Ui.Get<System.Data.DataTable>(f, "dtAppuntamentiComplete") }.ShowDialog())
+                .On<SelezioneAppuntamento>(f => Ui.Get<MyButton>(f, "btnVisitaNew").PerformClick())
+                .On<GestioneAppuntamento>(f =>
+                {
+                    Ui.Get<MyComboBox>(f, "cmbOreDa").SelectedValue = "15:00";
+                    Ui.Get<MyComboBox>(f, "cmbOreA").SelectedValue = "16:00";
+                    Ui.Get<MyComboBox>(f, "cmbCommessaCliente").SelectedValue = 2;
+                    Ui.Get<MyButton>(f, "btnOK").PerformClick();
+                })
+                .On<SelezioneAppuntamento>(f =>
+                {
+                    Assert.Contains("15:00 Cantiere Due", Righe(f));
+                    f.Close();
+                })
+                .On<Visualizza>(f => f.Close())
+                .Run(() => VisualizzaTests.Apri(cfg));
+        }
     }
 }
