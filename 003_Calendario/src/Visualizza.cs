@@ -277,13 +277,13 @@ namespace Calendario
 			CmbObj.DisplayMember = "NomeCompleto";
 			CmbObj.ValueMember = "Codice";
 			CmbObj.DataSource = GestioneDipendenti.Load("");
-			CmbObj.SelectedIndex = 0;
+			CmbObj.SelectedIndex = CmbObj.Items.Count > 0 ? 0 : -1;
 
 			CmbObj = cmbCommesse;
 			CmbObj.DisplayMember = "Descrizione";
 			CmbObj.ValueMember = "Codice";
 			CmbObj.DataSource = GestioneCommesse.Load(string.Empty, true, false, DateTime.MinValue, false);
-			CmbObj.SelectedIndex = 0;
+			CmbObj.SelectedIndex = CmbObj.Items.Count > 0 ? 0 : -1;
 
 			List<GenericListClass> Visilizzazioni = new List<GenericListClass>();
 
@@ -508,7 +508,7 @@ namespace Calendario
 
 		private void calendarVisite_DoubleClick(object sender, EventArgs e)
 		{
-			if (calendarVisite.SelectedElementStart != null)
+			if (calendarVisite.SelectedElementStart != null && cmbCommesse.SelectedValue != null)
 			{
 				SelezionaAppuntamenti(calendarVisite.SelectedElementStart.Date);
 				HasOpenAppuntamento = true;
@@ -667,7 +667,7 @@ namespace Calendario
 						}
 						break;
 					case "Commessa":
-						if ((int)Row["CommessaID"] == (int)cmbCommesse.SelectedValue)
+						if (Equals(Row["CommessaID"], cmbCommesse.SelectedValue))
 						{
 							ShowAppuntamento = true;
 						}

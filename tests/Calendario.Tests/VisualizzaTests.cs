@@ -107,5 +107,12 @@ namespace Calendario.Tests
                 f.Close();
             }).Run(() => Apri(cfg));
         }
+
+        [Fact]
+        public void OpensWithNoCommesseAndNoEmployees()
+        {
+            var cfg = new ConfigurazioniSoftware(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cal" + Guid.NewGuid().ToString("N")));
+            new Script().On<Visualizza>(f => { DoppioClic(f, Giorno); f.Close(); }).Run(() => Apri(cfg));
+        }
     }
 }
