@@ -435,7 +435,7 @@ namespace Calendario
 		{
 			if (cmbTipoVisualizzazione2.SelectedValue != null)
 			{
-				if (txtData.Value.Month != OldMonth)
+				if (txtData.Value.Year * 12 + txtData.Value.Month != OldMonth)
 				{
 					if (bModifica)
 					{
@@ -448,7 +448,7 @@ namespace Calendario
 					bModifica = false;
 					CalendarRegenerate();
 					PopulateTable();
-					OldMonth = txtData.Value.Month;
+					OldMonth = txtData.Value.Year * 12 + txtData.Value.Month;
 				}
 				else
 				{
@@ -577,7 +577,8 @@ namespace Calendario
 			}
 			#endregion
 
-			List<AppuntamentoClass> AppuntamentoTbl = GestioneAppuntamenti.Load(calendarVisite.ViewStart.Month, calendarVisite.ViewStart.Year, calendarVisite.ViewEnd.Month, calendarVisite.ViewEnd.Year);
+			// also the months before and after: a week of the month shown later may start or end in them, and the data is reloaded only when the month changes
+			List<AppuntamentoClass> AppuntamentoTbl = GestioneAppuntamenti.Load(calendarVisite.ViewStart.AddMonths(-1).Month, calendarVisite.ViewStart.AddMonths(-1).Year, calendarVisite.ViewEnd.AddMonths(1).Month, calendarVisite.ViewEnd.AddMonths(1).Year);
 
 			if (AppuntamentoTbl.Count > 0)
 			{

@@ -114,5 +114,26 @@ namespace Calendario.Tests
             var cfg = new ConfigurazioniSoftware(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cal" + Guid.NewGuid().ToString("N")));
             new Script().On<Visualizza>(f => { DoppioClic(f, Giorno); f.Close(); }).Run(() => Apri(cfg));
         }
+
+        [Fact]
+        public void WeekStartingInTheMonthBeforeAndSameMonthOfAnotherYearShowTheirAppointments()
+        {
+            ConfigurazioniSoftware cfg = Ui.Dati();
+            new Appuntamenti { ConfigurazioniSoftware = cfg }.Save(new List<AppuntamentoClass>
+            {
+                Ui.Appuntamento(1, new DateTime(2026, 11, 30), "08:00", "09:00", 1),
+                Ui.Appuntamento(1, new DateTime(2025, 12, 2), "10:00", "11:00", 2)
+            });
+            new Script().On<Visualizza>(f =>
+            {
+                Ui.Get<MyDateBox>(f, "txtData").Value = new DateTime(2026, 12, 10);
+                Ui.Get<MyComboBox>(f, "cmbTipoVisualizzazione").SelectedValue = MonthView.MonthViewSelection.Week;
+                Ui.Get<MyDateBox>(f, "txtData").Value = new DateTime(2026, 12, 2);
+                Assert.Equal(new[] { "30 08:00 Rossi" }, Voci(f));
+                Ui.Get<MyDateBox>(f, "txtData").Value = new DateTime(2025, 12, 2);
+                Assert.Equal(new[] { "02 10:00 Bianchi" }, Voci(f));
+                f.Close();
+            }).Run(() => Apri(cfg));
+        }
     }
 }
