@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using DeployClient.Tests;
 using Microsoft.Win32;
 using Xunit;
+using Gate = System.Threading.ManualResetEvent;
 using ZENRIVAN.WSSDeploy.VSAddin;
 using ZENRIVAN.WSSDeploy.VSAddin.Settings;
 
@@ -241,6 +242,30 @@ namespace VSAddin.Tests
                 Assert.Contains("RECYCLEAPPPOOLS (Project menu): disabled", output);
                 Assert.Single(w.Server.Output.Split('\n'), line => line.Contains("RecycleAppPools"));
             }
+        }
+    }
+
+    public class TaskQueueTests
+    {
+        private class Step : ZENRIVAN.WSSDeploy.VSAddin.Utils.Task
+        {
+            public Action Run;
+
+            public void TaskExecute() => Run();
+        }
+
+        [Fact]
+        public void ATaskEnqueuedAfterClear_WaitsForTheRunningOne()
+        {
+            var queue = new ZENRIVAN.WSSDeploy.VSAddin.Utils.TaskQueue();
+            Gate started = new Gate(false), release = new Gate(false), next = new Gate(false);
+            queue.Enqueue(new Step { Run = () => { started.Set(); release.WaitOne(); } });
+            Assert.True(started.WaitOne(10000));
+            queue.Clear();
+            queue.Enqueue(new Step { Run = () => next.Set() });
+            Assert.False(next.WaitOne(1000));
+            release.Set();
+            Assert.True(next.WaitOne(10000));
         }
     }
 

@@ -118,7 +118,33 @@ namespace VSPackage.Tests
 
                 f.Run("Shop/Page", "CopyThisToRoot");
                 Assert.Contains("Shop, Version=1.0.0.0", File.ReadAllText(ServerFile(f, "root/Template/Layouts/Shop/page.aspx")));
+
+                // With the project selected too, the copy fails; the next command still runs.
+                Assert.Contains("Recycle application pools succeeded.", f.Run("Plain/12/TEMPLATE/LAYOUTS/Plain/page.aspx", "--select", "Plain", "CopyThisToRoot", "RecycleAppPools"));
             }
+        }
+
+        [Fact]
+        public void A_task_enqueued_after_Clear_waits_for_the_running_one()
+        {
+            var queue = new PS_WSSDeploy_Package.Utils.TaskQueue();
+            ManualResetEvent started = new ManualResetEvent(false), release = new ManualResetEvent(false), next = new ManualResetEvent(false);
+            queue.Enqueue(new Step(() => { started.Set(); release.WaitOne(); }));
+            Assert.True(started.WaitOne(10000));
+            queue.Clear();
+            queue.Enqueue(new Step(() => next.Set()));
+            Assert.False(next.WaitOne(1000));
+            release.Set();
+            Assert.True(next.WaitOne(10000));
+        }
+
+        private class Step : PS_WSSDeploy_Package.Utils.Task
+        {
+            private readonly Action run;
+
+            public Step(Action run) => this.run = run;
+
+            public void TaskExecute() => run();
         }
 
         [Fact]

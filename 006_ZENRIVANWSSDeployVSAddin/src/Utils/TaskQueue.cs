@@ -1,5 +1,6 @@
 namespace ZENRIVAN.WSSDeploy.VSAddin.Utils
 {
+    using System;
     using System.Collections.Generic;
     using System.Threading;
 
@@ -30,13 +31,18 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Utils
         }
 
         /// <summary>
-        /// Clear all tasks from the queue
+        /// Clear the waiting tasks from the queue
         /// </summary>
         public void Clear()
         {
             lock (this.queue)
             {
+                // The head is the task a worker runs or is about to run: it stays for that worker to
+                // remove, so a task enqueued next waits for it and starts no second worker.
+                Task head = this.queue.Count > 0 ? this.queue.Peek() : null;
                 this.queue.Clear();
+                if (head != null)
+                    this.queue.Enqueue(head);
             }
         }
 
@@ -68,14 +74,19 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Utils
             if (current != null)
             {
                 // Runs outside the lock, so Enqueue and Clear are not blocked for the length of a
-                // task.
-                current.TaskExecute();
+                // task. A task that throws ends here, so the queue goes on with the next one.
+                try
+                {
+                    current.TaskExecute();
+                }
+                catch (Exception)
+                {
+                }
             }
 
             lock (this.queue)
             {
-                // Removes the finished task. The guard covers a Clear that emptied the queue while
-                // the task ran.
+                // Removes the finished task, which Clear leaves at the head.
                 if (this.queue.Count > 0)
                 {
                     this.queue.Dequeue();

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using ZENRIVAN.WSSDeploy.Client.Utilities;
@@ -28,13 +29,18 @@ namespace PS_WSSDeploy_Package.Utils
         }
 
         /**//// <summary>
-        /// 清空队列
+        /// 清空队列中等待的任务
         /// </summary>
         public void Clear()
         {
             lock (queue)
             {
+                // The head is the task a worker runs or is about to run: it stays for that worker to remove,
+                // so a task enqueued next waits for it and starts no second worker.
+                Task head = queue.Count > 0 ? queue.Peek() : null;
                 queue.Clear();
+                if (head != null)
+                    queue.Enqueue(head);
             }
         }
 
@@ -61,7 +67,14 @@ namespace PS_WSSDeploy_Package.Utils
 
             if (tk != null)
             {
-                tk.TaskExecute();
+                // A task that throws ends here, so the queue goes on with the next one.
+                try
+                {
+                    tk.TaskExecute();
+                }
+                catch (Exception)
+                {
+                }
             }
 
             lock (queue)
