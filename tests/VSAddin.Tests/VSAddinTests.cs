@@ -114,6 +114,21 @@ namespace VSAddin.Tests
         }
 
         [Fact]
+        public void BuildWsp_ToolFailingWithMuchErrorOutput_CountsAFailure()
+        {
+            using (var w = new Workspace("buildfail"))
+            {
+                string addIn = Path.Combine(w.Solution, "..", "addin", "ZENRIVAN.WSSDeploy.VSAddin.dll"), tool = Path.Combine(w.Solution, "..", "addin", "wspbuilder.exe");
+                Directory.CreateDirectory(Path.GetDirectoryName(addIn));
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZENRIVAN.WSSDeploy.VSAddin.dll"), addIn);
+                File.WriteAllText(tool, "#!/bin/sh\nhead -c 100000 /dev/zero | tr '\\0' e >&2\necho no manifest >&2\nexit 2\n");
+                Process.Start("chmod", "+x \"" + tool + "\"").WaitForExit();
+                string output = w.Ide("--addin", addIn, "BUILDWSP");
+                Assert.Contains("eeeno manifest" + Environment.NewLine + Run(0, 1), output);
+            }
+        }
+
+        [Fact]
         public void CreateSolution_SendsTheBuiltWsp()
         {
             using (var w = new Workspace("create"))

@@ -38,7 +38,7 @@ namespace VSPackage.Tests
                 Assert.True(File.Exists(Path.Combine(f.Solution, "Plain", "Plain.wsp")));
                 Assert.Contains("Recycle application pools succeeded.", output);
                 Assert.Contains("Deploy solution package `Plain.wsp` succeeded.", output);
-                Assert.Contains("failed: 0.", output);
+                Assert.Contains("Succeeded: 3, failed: 0.", output);
                 Assert.Contains("Deploy Plain.wsp resources False sandbox 'http://one'", f.ServerLog);
             }
         }

@@ -60,11 +60,14 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WSPBuilder
                     RedirectStandardError = true,
                 };
 
-                Process process = new Process { StartInfo = processStartInfo };
+                using Process process = new Process { StartInfo = processStartInfo };
                 if (!process.Start())
                 {
                     throw new Exception("Unable to start WSPBuilder.exe process.");
                 }
+
+                // The error stream is read meanwhile, so that the tool never waits on a full pipe.
+                var error = process.StandardError.ReadToEndAsync();
 
                 // Polls every 100 ms and reads at most one line per pass. Blank lines are dropped.
                 while (!process.HasExited)
@@ -80,6 +83,10 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WSPBuilder
 
                 // Output still buffered when the process exits is written in one block here.
                 DTEManager.Instance.WriteBuildWindow(process.StandardOutput.ReadToEnd());
+                if (process.ExitCode != 0)
+                {
+                    throw new Exception(error.Result.Trim());
+                }
 
                 // counting success
                 BaseCmd.ResultCounter.Succeeded += 1;

@@ -28,9 +28,9 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 
         public override void DoExecute()
         {
-            // With WSPFileName "a.wsp" and UseTargetPath false, this gives "-BuildWSP true
-            // -WSPName a.wsp  -Excludepaths" followed by the quoted target directory.
-            StringBuilder sb = new StringBuilder(string.Format("-BuildWSP true -WSPName {0} ", WSPFileName));
+            // With WSPFileName "a.wsp" and UseTargetPath false, this gives -BuildWSP true
+            // -WSPName "a.wsp"  -Excludepaths followed by the quoted target directory.
+            StringBuilder sb = new StringBuilder(string.Format("-BuildWSP true -WSPName \"{0}\" ", WSPFileName));
             if (!AppConfig.UseTargetPath)
                 sb.Append(string.Format(" -Excludepaths \"{0}\"", Path.GetDirectoryName(ProjectTargetPath)));
             AddTask(new WSPBuildTask(ProjectPath, sb.ToString()));
@@ -60,7 +60,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
             {
                 ((_Solution)DTEManager.Instance.Application.Solution).SolutionBuild.Build(true);
                 // Keep these arguments identical to the ones built in DoExecute.
-                StringBuilder sb = new StringBuilder(string.Format("-BuildWSP true -WSPName {0} ", WSPFileName));
+                StringBuilder sb = new StringBuilder(string.Format("-BuildWSP true -WSPName \"{0}\" ", WSPFileName));
                 if (!AppConfig.UseTargetPath)
                     sb.Append(string.Format(" -Excludepaths \"{0}\"", Path.GetDirectoryName(ProjectTargetPath)));
                 WSPBuildTask t = new WSPBuildTask(ProjectPath, sb.ToString());

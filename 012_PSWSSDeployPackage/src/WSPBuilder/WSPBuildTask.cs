@@ -39,17 +39,18 @@ namespace PS_WSSDeploy_Package.WSPBuilder
                 };
                 using (var process = Process.Start(startInfo))
                 {
+                    // The error stream is read meanwhile, so that the tool never waits on a full pipe.
+                    var error = process.StandardError.ReadToEndAsync();
                     string line;
                     while ((line = process.StandardOutput.ReadLine()) != null)
                     {
                         if (line.Length > 0) DTEManager.Instance.WriteBuildWindow(line);
                     }
 
-                    var error = process.StandardError.ReadToEnd();
                     process.WaitForExit();
                     if (process.ExitCode != 0)
                     {
-                        throw new ApplicationException(error.Trim());
+                        throw new ApplicationException(error.Result.Trim());
                     }
                 }
 

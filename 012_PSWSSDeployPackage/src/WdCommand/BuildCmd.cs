@@ -39,7 +39,7 @@ namespace PS_WSSDeploy_Package.WdCommand
             else
             {
                 StringBuilder buildArgs = new StringBuilder(
-                    string.Format("-BuildWSP true -WSPName {0} ", WSPFileName));
+                    string.Format("-BuildWSP true -WSPName \"{0}\" ", WSPFileName));
                 if (!AppConfig.UseTargetPath)
                 {   
                     buildArgs.Append(
@@ -96,11 +96,12 @@ namespace PS_WSSDeploy_Package.WdCommand
                 if (IsSharePointProject)
                 {
                     BuildPackage();
+                    SetSuccess();
                 }
                 else
                 {
                     StringBuilder buildArgs = new StringBuilder(
-                        string.Format("-BuildWSP true -WSPName {0} ", WSPFileName));
+                        string.Format("-BuildWSP true -WSPName \"{0}\" ", WSPFileName));
                     if (!AppConfig.UseTargetPath)
                     {
                         buildArgs.Append(
@@ -108,10 +109,9 @@ namespace PS_WSSDeploy_Package.WdCommand
                     }
 
                     WSPBuildTask task = new WSPBuildTask(ProjectPath, buildArgs.ToString());
+                    // WSPBuildTask counts its own success or failure.
                     task.TaskExecute();
                 }
-
-                SetSuccess();
             }
             catch (Exception ex)
             {
