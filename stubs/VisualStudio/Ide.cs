@@ -104,11 +104,12 @@ namespace VisualStudio
                 : Stand.Of<SelectedItem>("get_Name", Path.GetFileName(full), "get_Project", null, "get_ProjectItem", Item(full)));
         }
 
-        /// <summary>Opens a file of a project as the active document, its editor the active window.</summary>
+        /// <summary>Opens a file as the active document, its editor the active window; a file of no project has no project item.</summary>
         public void OpenDocument(string path)
         {
             string full = FullPath(path);
-            ActiveDocument = Stand.Of<Document>("get_FullName", full, "get_Name", Path.GetFileName(full), "get_ProjectItem", Item(full));
+            bool inProject = Projects.Any(p => full.StartsWith(Path.GetDirectoryName(p.FullName) + Path.DirectorySeparatorChar));
+            ActiveDocument = Stand.Of<Document>("get_FullName", full, "get_Name", Path.GetFileName(full), "get_ProjectItem", inProject ? Item(full) : null);
             ActiveWindowCaption = Path.GetFileName(full);
         }
 

@@ -224,12 +224,14 @@ namespace VSAddin.Tests
         }
 
         [Fact]
-        public void RecycleAppPools_ReachesTheService()
+        public void RecycleAppPools_ReachesTheService_AlsoFromAFileOfNoProject()
         {
             using (var w = new Workspace("recycle"))
             {
                 Assert.Contains("Recycle App Pools: succeeded" + Environment.NewLine + Run(1, 0), w.Ide("RECYCLEAPPPOOLS"));
                 Assert.Contains("RecycleAppPools", w.Server.Output);
+                File.WriteAllText(Path.Combine(w.Solution, "notes.txt"), "notes");
+                Assert.Contains(Run(1, 0), w.Ide("--document", "notes.txt", "RECYCLEAPPPOOLS"));
             }
         }
 

@@ -231,8 +231,8 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Application
 
         private string GetSolutionPath()
         {
-            // Returns an empty string when there is no solution object.
-            return (this.Application.Solution != null) ?
+            // Returns an empty string when there is no solution object or no solution is open.
+            return (this.Application.Solution != null && this.Application.Solution.FullName.Length > 0) ?
                 System.IO.Path.GetDirectoryName(this.Application.Solution.FullName) : string.Empty;
         }
 
@@ -241,14 +241,14 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Application
             string caption = this.Application.ActiveWindow.Caption;
             // While Solution Explorer has focus (caption prefix "Solution Explorer -"), its
             // selection decides. Otherwise the active document's project decides. With no document
-            // open, it falls back to the active solution projects.
+            // open, or one of no project, it falls back to the active solution projects.
             if (caption.StartsWith("Solution Explorer -"))
             {
                 return this.GetActiveProject();
             }
 
             Document activeDocument = this.Application.ActiveDocument;
-            if (activeDocument != null)
+            if (activeDocument != null && activeDocument.ProjectItem != null)
             {
                 return activeDocument.ProjectItem.ContainingProject;
             }

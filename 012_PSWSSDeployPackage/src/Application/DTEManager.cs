@@ -107,7 +107,7 @@ namespace PS_WSSDeploy_Package.Application
 
         private string GetSolutionPath()
         {
-            return Application.Solution != null ? Path.GetDirectoryName(Application.Solution.FullName) : string.Empty;
+            return Application.Solution != null && Application.Solution.FullName.Length > 0 ? Path.GetDirectoryName(Application.Solution.FullName) : string.Empty;
         }
 
         public Project ActiveProject
@@ -147,7 +147,7 @@ namespace PS_WSSDeploy_Package.Application
             }
 
             var doc = Application.ActiveDocument;
-            if (doc != null) return doc.ProjectItem.ContainingProject;
+            if (doc != null && doc.ProjectItem != null) return doc.ProjectItem.ContainingProject;
 
             return GetActiveProject();
         }
