@@ -125,6 +125,19 @@ namespace VSPackage.Tests
         }
 
         [Fact]
+        public void CopyThisToRoot_finds_the_root_folder_below_a_folder_named_with_its_digits()
+        {
+            using (var f = new PackageFixture())
+            {
+                f.Write("Sol.sln", "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"Web2012\", \"Web2012\\Web2012.csproj\", \"{C}\"\nEndProject\n");
+                f.Write("Web2012/Web2012.csproj", "<Project />");
+                f.Write("Web2012/12/TEMPLATE/LAYOUTS/w.aspx", "w");
+                string output = f.Run("Web2012/12/TEMPLATE/LAYOUTS/w.aspx", "CopyThisToRoot");
+                Assert.True(File.Exists(ServerFile(f, "root/TEMPLATE/LAYOUTS/w.aspx")), output + f.ServerLog);
+            }
+        }
+
+        [Fact]
         public void A_task_enqueued_after_Clear_waits_for_the_running_one()
         {
             var queue = new PS_WSSDeploy_Package.Utils.TaskQueue();

@@ -90,7 +90,7 @@ namespace PS_WSSDeploy_Package.Application
                 {
                     foreach (var featureProjectItem in projectFeature.ProjectItems)
                     {
-                        projectFeaturesItems.Add(featureProjectItem.Id, projectFeature.Name);
+                        projectFeaturesItems[featureProjectItem.Id] = projectFeature.Name;
                     }
                 }
                 foreach (var keyValuePair in projectFeaturesItems)
@@ -127,7 +127,7 @@ namespace PS_WSSDeploy_Package.Application
                     break;
                 }
 
-                if (rootFile.Path.StartsWith(projectItemFullPath))
+                if (rootFile.Path.StartsWith(projectItemFullPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
                 {
                     rootFilesForProperty.Add(rootFile);
                 }
@@ -149,7 +149,7 @@ namespace PS_WSSDeploy_Package.Application
                         if (!rootFilesForProperty.Contains(rootFile))
                             rootFilesForProperty.Add(rootFile);
                     }
-                    else if (rootFile.Path.StartsWith(projectItem.FullPath))
+                    else if (rootFile.Path.StartsWith(projectItem.FullPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
                     {
                         if (!rootFilesForProperty.Contains(rootFile))
                             rootFilesForProperty.Add(rootFile);

@@ -204,10 +204,11 @@ namespace PS_WSSDeploy_Package.WdCommand
 
 		protected static RootFile GetRootFile(string projectItemFullPath)
 		{
+			var rootSegment = $"{Path.DirectorySeparatorChar}{RootFolder}{Path.DirectorySeparatorChar}";
 			var rootFile = new RootFile
 				       {
 					       Path = projectItemFullPath,
-					       DeploymentPath = projectItemFullPath.Substring(projectItemFullPath.IndexOf(RootFolder) + 3),
+					       DeploymentPath = projectItemFullPath.Substring(projectItemFullPath.IndexOf(rootSegment) + rootSegment.Length),
 				       };
 			return rootFile;
 		}

@@ -48,7 +48,7 @@ namespace PS_WSSDeploy_Package.WdCommand
                     else
                     {
                         Cc.CopyToRoot(RootFolder, RootFolderPath);
-                        WriteOutput(string.Format(WssDeployResources.CopyToRootCmd_CopyToRootSucceeded, RootFolderPath));
+                        WriteOutput(string.Format(WssDeployResources.CopyToRootCmd_CopyToRootSucceeded, ProjectName));
                     }
                 }
 
