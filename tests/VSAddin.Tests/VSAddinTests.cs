@@ -11,7 +11,7 @@ using Gate = System.Threading.ManualResetEvent;
 using ZENRIVAN.WSSDeploy.VSAddin;
 using ZENRIVAN.WSSDeploy.VSAddin.Settings;
 
-// Config keeps the file of the last solution it read statically: the tests that write one run one at a time.
+// The add-in keeps its DTE statically and each test starts the stand-ins: the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace VSAddin.Tests

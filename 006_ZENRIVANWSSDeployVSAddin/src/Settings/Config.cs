@@ -67,7 +67,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
 	public class Config
 	{
 		private const string fileName = "wssdeploy.config.xml";
-		private static string fullFileName;
+		private string fullFileName;
 
 		public static byte[] key = new byte[16];
 		public static byte[] iv = new byte[16];
@@ -179,20 +179,22 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
 
 		public static Config Create(string path)
 		{
-			fullFileName = Path.Combine(path, fileName);
-
+			Config config;
 			try
 			{
-				using (var stream = new FileStream(fullFileName, FileMode.Open))
+				using (var stream = new FileStream(Path.Combine(path, fileName), FileMode.Open))
 				{
 					var xmlSerializer = new XmlSerializer(typeof (Config));
-					return (Config) xmlSerializer.Deserialize(stream);
+					config = (Config) xmlSerializer.Deserialize(stream);
 				}
 			}
 			catch
 			{
-				return NewConfig();
+				config = NewConfig();
 			}
+
+			config.fullFileName = Path.Combine(path, fileName);
+			return config;
 		}
 
 		public void Save()
