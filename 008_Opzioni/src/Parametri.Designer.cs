@@ -303,7 +303,10 @@ namespace Opzioni
             this.Controls.Add(btnOK);
 
             cmbLingua.Text = ConfigurazioniSoftware.CurrentOptions.LinguaUtente;
-            cmbConnessioneTipo.SelectedIndex = ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo;
+            if (ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo < cmbConnessioneTipo.Items.Count)
+            {
+                cmbConnessioneTipo.SelectedIndex = ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo;
+            }
             txtConnessioneString.Text = ConfigurazioniSoftware.CurrentOptions.ConnessioneString;
 
             ConfiguraOggetti();
@@ -384,14 +387,17 @@ namespace Opzioni
                 {
                     try
                     {
-                        Image.FromFile(dlg.FileName);
+                        Image.FromFile(dlg.FileName).Dispose();
                         string nomeFile = System.IO.Path.GetFileName(dlg.FileName);
 
                         if (!FunzioniFiles.File.TestaEsistenza(ConfigurazioniSoftware.PercorsoFilesSfondi + nomeFile))
                         {
                             System.IO.File.Copy(dlg.FileName, ConfigurazioniSoftware.PercorsoFilesSfondi + nomeFile);
                         }
-                        cmbSfondo.Items.Add(nomeFile);
+                        if (!cmbSfondo.Items.Contains(nomeFile))
+                        {
+                            cmbSfondo.Items.Add(nomeFile);
+                        }
                         cmbSfondo.Text = nomeFile;
                     }
                     catch (Exception)
@@ -433,8 +439,11 @@ namespace Opzioni
                 _Opzioni.LinguaUtente = cmbLingua.Text.ToUpper();
                 _Opzioni.IsLinguaModificata = true;
             }
-            if (_Opzioni.ConnessioneTipo != this.cmbConnessioneTipo.SelectedIndex || _Opzioni.ConnessioneString != this.txtConnessioneString.Text.Trim())
+            // no choice shown (a stored SQL connection the combo does not offer): the connection stays as it is
+            if (this.cmbConnessioneTipo.SelectedIndex >= 0 && (_Opzioni.ConnessioneTipo != this.cmbConnessioneTipo.SelectedIndex || _Opzioni.ConnessioneString != this.txtConnessioneString.Text.Trim()))
             {
+                int connessioneTipoTmp = _Opzioni.ConnessioneTipo;
+                string connessioneStringTmp = _Opzioni.ConnessioneString;
                 _Opzioni.ConnessioneTipo = this.cmbConnessioneTipo.SelectedIndex;
                 _Opzioni.ConnessioneString = this.txtConnessioneString.Text.Trim();
 
@@ -446,9 +455,12 @@ namespace Opzioni
                         sqlConnection.ConnectionString = this.txtConnessioneString.Text;
                         sqlConnection.Open();
                     }
-                    catch (System.Data.SqlClient.SqlException ex)
+                    catch (Exception ex)
                     {
                         MessageBox.Show(ex.ToString(), ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        _Opzioni.ConnessioneTipo = connessioneTipoTmp;
+                        _Opzioni.ConnessioneString = connessioneStringTmp;
+                        return;
                     }
                     var gestioneDatiSql = new GestioneDati();
                     string path = ConfigurazioniSoftware.MainDirectory + "\\Sql\\";
@@ -483,71 +495,76 @@ namespace Opzioni
             int connessioneTipoTmp = ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo;
 
             ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = 1;
-            var sqlConnection = new System.Data.SqlClient.SqlConnection();
-            string strRitorno = "";
-
             try
             {
-                sqlConnection.ConnectionString = this.txtConnessioneString.Text;
-                sqlConnection.Open();
-            }
-            catch (System.Data.SqlClient.SqlException ex)
-            {
-                this.Cursor = Cursors.Default;
-                MessageBox.Show(ex.ToString(), ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
-                return;
-            }
-            var gestioneDatiSql = new GestioneDati();
-            string path = ConfigurazioniSoftware.MainDirectory + "\\Sql\\";
-            gestioneDatiSql.CheckIntegrity(sqlConnection, ref path);
-            sqlConnection.Close();
-            sqlConnection.Dispose();
-            strRitorno = "OK";
+                var sqlConnection = new System.Data.SqlClient.SqlConnection();
+                string strRitorno = "";
 
-            Configurazioni.User utentiManager = new Configurazioni.User();
-            utentiManager.ConfigurazioniSoftware = ConfigurazioniSoftware;
+                try
+                {
+                    sqlConnection.ConnectionString = this.txtConnessioneString.Text;
+                    sqlConnection.Open();
+                }
+                catch (Exception ex)
+                {
+                    this.Cursor = Cursors.Default;
+                    MessageBox.Show(ex.ToString(), ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
+                    return;
+                }
+                var gestioneDatiSql = new GestioneDati();
+                string path = ConfigurazioniSoftware.MainDirectory + "\\Sql\\";
+                gestioneDatiSql.CheckIntegrity(sqlConnection, ref path);
+                sqlConnection.Close();
+                sqlConnection.Dispose();
+                strRitorno = "OK";
 
-            strRitorno = utentiManager.Save(ConfigurazioniSoftware.CurrentUser);
-            if (strRitorno != "OK")
-            {
-                this.Cursor = Cursors.Default;
-                MessageBox.Show(strRitorno, ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
-                return;
-            }
+                Configurazioni.User utentiManager = new Configurazioni.User();
+                utentiManager.ConfigurazioniSoftware = ConfigurazioniSoftware;
 
-            var gestioneDipendenti = new Dipendenti();
-            gestioneDipendenti.ConfigurazioniSoftware = ConfigurazioniSoftware;
+                strRitorno = utentiManager.Save(ConfigurazioniSoftware.CurrentUser);
+                if (strRitorno != "OK")
+                {
+                    this.Cursor = Cursors.Default;
+                    MessageBox.Show(strRitorno, ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
+                    return;
+                }
+
+                var gestioneDipendenti = new Dipendenti();
+                gestioneDipendenti.ConfigurazioniSoftware = ConfigurazioniSoftware;
             
-            foreach (var sTmp in gestioneDipendenti.GetQualifiche(ConnectionTypeClass.Local))
-            {
-                strRitorno = gestioneDipendenti.QualificaSave(gestioneDipendenti.QualificaGetCodiceLibero(), sTmp);
-                if (strRitorno != "OK")
+                foreach (var sTmp in gestioneDipendenti.GetQualifiche(ConnectionTypeClass.Local))
                 {
-                    this.Cursor = Cursors.Default;
-                    MessageBox.Show(strRitorno, ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
-                    return;
+                    strRitorno = gestioneDipendenti.QualificaSave(gestioneDipendenti.QualificaGetCodiceLibero(), sTmp);
+                    if (strRitorno != "OK")
+                    {
+                        this.Cursor = Cursors.Default;
+                        MessageBox.Show(strRitorno, ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
+                        return;
+                    }
+                }
+
+                var dipLocaleTmp = gestioneDipendenti.Load("", ConnectionTypeClass.Local);
+                foreach (var dipendenteTmp in dipLocaleTmp)
+                {
+                    dipendenteTmp.Codice = 0;
+                    strRitorno = gestioneDipendenti.SaveOne(dipendenteTmp);
+                    if (strRitorno != "OK")
+                    {
+                        this.Cursor = Cursors.Default;
+                        MessageBox.Show(strRitorno, ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
+                        return;
+                    }
                 }
             }
-
-            var dipLocaleTmp = gestioneDipendenti.Load("", ConnectionTypeClass.Local);
-            foreach (var dipendenteTmp in dipLocaleTmp)
+            finally
             {
-                dipendenteTmp.Codice = 0;
-                strRitorno = gestioneDipendenti.SaveOne(dipendenteTmp);
-                if (strRitorno != "OK")
-                {
-                    this.Cursor = Cursors.Default;
-                    MessageBox.Show(strRitorno, ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
-                    return;
-                }
+                ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
+                this.Cursor = Cursors.Default;
             }
-
-            ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
-            this.Cursor = Cursors.Default;
         }
         #endregion
     }

@@ -70,5 +70,18 @@ namespace Dialoghi.Tests
             new Copione().Con<Opzioni.Parametri>(f => offerte = Combo(f, "cmbConnessioneTipo").Items.Count).Esegui(() => Apri(new ConfigurazioniSoftware(dati)));
             Assert.Equal(scelte, offerte);
         }
+
+        [Fact]
+        public void ConnessioneSqlSalvata_TrialScaduto_SiApreELaTiene()
+        {
+            string dati = Copione.CartellaNuova();
+            var cfg = new ConfigurazioniSoftware(dati);
+            cfg.CurrentUser.DataPrimoAvvio = DateTime.Today.AddDays(-30);
+            cfg.CurrentUser.Write();
+            cfg.CurrentOptions.ConnessioneTipo = 1;
+            cfg.CurrentOptions.Save();
+            new Copione().Con<Opzioni.Parametri>(f => Copione.Clic(f, "btnOK")).Esegui(() => Apri(new ConfigurazioniSoftware(dati)));
+            Assert.Equal(1, new ConfigurazioniSoftware(dati).CurrentOptions.ConnessioneTipo);
+        }
     }
 }

@@ -147,6 +147,29 @@ namespace Sql.Tests
         }
 
         [Fact]
+        public void AfterAFailedOkOrAlignmentTheConnectionStaysLocal()
+        {
+            var messaggi = new List<string>();
+            Ui(form =>
+            {
+                ScegliSql(form, "Data Source=127.0.0.1,1;User ID=sa;Password=sa;Connect Timeout=3");
+                messaggi.AddRange(Clicca(Campo<Button>(form, "btnOK")));
+                ScegliSql(form, "not a connection string");
+                messaggi.AddRange(Clicca(Campo<Button>(form, "btnAllineaArchivioSql")));
+                // not saved with OK first: the archive's own connection string is still empty, and the alignment stops
+                ScegliSql(form, server.ConnectionString);
+                try { Clicca(Campo<Button>(form, "btnAllineaArchivioSql")); }
+                catch (TargetInvocationException) { }
+                Assert.Equal(Cursors.Default, form.Cursor);
+            });
+            Assert.Equal(2, messaggi.Count);
+            Assert.Contains("SqlException", messaggi[0]);
+            Assert.Contains("ArgumentException", messaggi[1]);
+            Assert.Equal(0, configurazioni.CurrentOptions.ConnessioneTipo);
+            Assert.Equal(string.Empty, configurazioni.CurrentOptions.ConnessioneString);
+        }
+
+        [Fact]
         public void SqlIsOfferedOnlyWhileTheTrialIsValid()
         {
             configurazioni.CurrentUser.DataPrimoAvvio = DateTime.Today.AddDays(-TrialClass.GiorniValidita);
