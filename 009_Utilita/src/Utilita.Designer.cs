@@ -609,7 +609,10 @@ namespace Utilita
                     string S = fb.SelectedPath;
                     if (FunzioniFiles.Directory.TestaEsistenza(S + @"\" + ConfigurazioniSoftware.Constants.Application.NomeSoftware))
                         S = S + @"\" + ConfigurazioniSoftware.Constants.Application.NomeSoftware;
-                    if (MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[167], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
+                    // a backup is the folder Backup writes, named after the program, apart from the archives it replaces
+                    string percorsoScelto = Path.GetFullPath(S + @"\");
+                    bool isBackup = Path.GetFileName(S) == ConfigurazioniSoftware.Constants.Application.NomeSoftware && !percorsoScelto.StartsWith(ConfigurazioniSoftware.PercorsoFilesDB, StringComparison.OrdinalIgnoreCase) && !ConfigurazioniSoftware.PercorsoFilesDB.StartsWith(percorsoScelto, StringComparison.OrdinalIgnoreCase);
+                    if (isBackup && MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[167], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                     {
                         FunzioniFiles.Directory.Delete(ConfigurazioniSoftware.PercorsoFilesDB);
                         FunzioniFiles.Directory.Copy(S, ConfigurazioniSoftware.PercorsoFilesDB);

@@ -99,6 +99,30 @@ namespace Dialoghi.Tests
             Assert.Equal(destinazione, new ConfigurazioniSoftware(dati).CurrentOptions.PercorsoBackup);
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void Ripristino_DaArchiviODaCartellaSenzaBackup_NonToccaIDati(bool daArchivi)
+        {
+            var cfg = new ConfigurazioniSoftware(Copione.CartellaNuova());
+            string dipendenti = Archivio(cfg, "Dipendenti.xml", "v1");
+            new Copione()
+                .Con<Utilita.Utilita>(f =>
+                {
+                    // a user who answers Yes to the question and OK to the notice
+                    var utente = new System.Windows.Forms.Timer { Interval = 100 };
+                    utente.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(m => m.GetType().Name == "MessageBoxForm").SelectMany(Copione.Tutti).OfType<Button>()
+                        .OrderBy(b => b.Text.Replace("&", "") != "Yes").FirstOrDefault()?.PerformClick();
+                    utente.Start();
+                    Copione.Clic(f, "btnRestore");
+                    utente.Dispose();
+                }).Cartella(daArchivi ? Path.GetDirectoryName(dipendenti) : Copione.CartellaNuova())
+                .Con<Utilita.Utilita>(f => Copione.Clic(f, "btnAnnulla"))
+                .Esegui(() => Apri(cfg));
+
+            Assert.Equal("v1", File.ReadAllText(dipendenti));
+        }
+
         /// <summary>
         /// The archive goes to the support FTP server: pyftpdlib on 127.0.0.1:21217 (the port the code names), with the
         /// site's and the FTP server's host names pointed at 127.0.0.1 by nss_wrapper's hosts file in the child process.
