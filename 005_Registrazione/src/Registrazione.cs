@@ -400,7 +400,7 @@ namespace Registrazione
             string lnk = "http://shop.quasavan.example/help-request.php?software=" + ConfigurazioniSoftware.Constants.Application.NomeSoftware;
             if (ConfigurazioniSoftware.CurrentUser.Mail.Length > 0)
             {
-                lnk = lnk + "&email=" + ConfigurazioniSoftware.CurrentUser.Mail;
+                lnk = lnk + "&email=" + Uri.EscapeDataString(ConfigurazioniSoftware.CurrentUser.Mail);
             }
 
             withBlock36.Links[0].LinkData = lnk;
