@@ -175,17 +175,24 @@ namespace ZENRIVAN.WSSDeploy.Client
             {
                 var c = (ICommunicationObject)proxy;
 
-                // after an error the channel is aborted, so that no failing Close hides that error
-                if (invoked && c.State != CommunicationState.Faulted)
+                if (c.State != CommunicationState.Faulted)
                 {
-                    c.Close();
-                    factory.Close();
+                    // after an error, a Close that fails too gives way to the error: the channel is aborted
+                    try
+                    {
+                        c.Close();
+                    }
+                    catch (Exception) when (!invoked)
+                    {
+                        c.Abort();
+                    }
                 }
                 else
                 {
                     c.Abort();
-                    factory.Abort();
                 }
+                // the factory's one channel is done with: Abort releases the factory at once (under Mono its Close may hang)
+                factory.Abort();
             }
         }
 
