@@ -108,14 +108,18 @@ namespace VisualStudio
         public void OpenDocument(string path)
         {
             string full = FullPath(path);
-            bool inProject = Projects.Any(p => full.StartsWith(Path.GetDirectoryName(p.FullName) + Path.DirectorySeparatorChar));
-            ActiveDocument = Stand.Of<Document>("get_FullName", full, "get_Name", Path.GetFileName(full), "get_ProjectItem", inProject ? Item(full) : null);
+            ActiveDocument = Stand.Of<Document>("get_FullName", full, "get_Name", Path.GetFileName(full), "get_ProjectItem", ProjectOf(full) != null ? Item(full) : null);
             ActiveWindowCaption = Path.GetFileName(full);
+        }
+
+        private Project ProjectOf(string full)
+        {
+            return Projects.FirstOrDefault(p => full.StartsWith(Path.GetDirectoryName(p.FullName) + Path.DirectorySeparatorChar));
         }
 
         public ProjectItem Item(string full)
         {
-            Project project = Projects.FirstOrDefault(p => full.StartsWith(Path.GetDirectoryName(p.FullName) + Path.DirectorySeparatorChar))
+            Project project = ProjectOf(full)
                 ?? throw new ArgumentException(full + " is in no project of the solution");
             return Stand.Of<ProjectItem>("get_Name", Path.GetFileName(full), "get_FileCount", (short)1, "get_FileNames", F(a => full),
                 "get_ContainingProject", project);

@@ -180,9 +180,10 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
 		public static Config Create(string path)
 		{
 			Config config;
+			string configFileName = Path.Combine(path, fileName);
 			try
 			{
-				using (var stream = new FileStream(Path.Combine(path, fileName), FileMode.Open))
+				using (var stream = new FileStream(configFileName, FileMode.Open))
 				{
 					var xmlSerializer = new XmlSerializer(typeof (Config));
 					config = (Config) xmlSerializer.Deserialize(stream);
@@ -193,7 +194,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
 				config = NewConfig();
 			}
 
-			config.fullFileName = Path.Combine(path, fileName);
+			config.fullFileName = configFileName;
 			return config;
 		}
 
