@@ -19,7 +19,7 @@ namespace Excel
         {
             DataView righe = (DataView)GridToExport.DataSource;
 
-            IniziaElaborazioneEvent?.Invoke(righe.Count);
+            IniziaElaborazione?.Invoke(righe.Count);
 
             NuovoFoglio();
 
@@ -37,7 +37,7 @@ namespace Excel
                 }
                 nRiga += 1;
 
-                ContinuaElaborazioneEvent?.Invoke(FieldElaborazione.Length > 0 ? Convert.ToString(righe[i][FieldElaborazione]) : string.Empty);
+                ContinuaElaborazione?.Invoke(FieldElaborazione.Length > 0 ? Convert.ToString(righe[i][FieldElaborazione]) : string.Empty);
             }
 
             FormattaFoglio();
@@ -45,7 +45,7 @@ namespace Excel
             IWorkbook objWorkbook = Workbook;
             ExcelFunctions.ShowWorkbook(ref objWorkbook, ConfigurazioniSoftware);
 
-            ElaborazioneTerminataEvent?.Invoke();
+            ElaborazioneTerminata?.Invoke();
         }
 
         private void IntestaColonna(C1DataColumn GridColumn)

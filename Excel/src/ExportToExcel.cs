@@ -18,96 +18,13 @@ namespace Excel
         #region Elaborazione
 
         public delegate void IniziaElaborazioneEventHandler(int MaxRecord);
-        private IniziaElaborazioneEventHandler IniziaElaborazioneEvent;
-        public event IniziaElaborazioneEventHandler IniziaElaborazione
-        {
-            add
-            {
-                IniziaElaborazioneEventHandler IniziaElaborazioneEvent_Current = this.IniziaElaborazioneEvent;
-                IniziaElaborazioneEventHandler IniziaElaborazioneEvent_Previous;
-                do
-                {
-                    IniziaElaborazioneEvent_Previous = IniziaElaborazioneEvent_Current;
-                    IniziaElaborazioneEventHandler IniziaElaborazioneEvent_Combined = (IniziaElaborazioneEventHandler)System.Delegate.Combine(IniziaElaborazioneEvent_Previous, value);
-                    IniziaElaborazioneEvent_Current = System.Threading.Interlocked.CompareExchange(ref this.IniziaElaborazioneEvent, IniziaElaborazioneEvent_Combined, IniziaElaborazioneEvent_Previous);
-                }
-                while (IniziaElaborazioneEvent_Current != IniziaElaborazioneEvent_Previous);
-            }
-            remove
-            {
-                IniziaElaborazioneEventHandler IniziaElaborazioneEvent_Current = this.IniziaElaborazioneEvent;
-                IniziaElaborazioneEventHandler IniziaElaborazioneEvent_Previous;
-                do
-                {
-                    IniziaElaborazioneEvent_Previous = IniziaElaborazioneEvent_Current;
-                    IniziaElaborazioneEventHandler IniziaElaborazioneEvent_Removed = (IniziaElaborazioneEventHandler)System.Delegate.Remove(IniziaElaborazioneEvent_Previous, value);
-                    IniziaElaborazioneEvent_Current = System.Threading.Interlocked.CompareExchange(ref this.IniziaElaborazioneEvent, IniziaElaborazioneEvent_Removed, IniziaElaborazioneEvent_Previous);
-                }
-                while (IniziaElaborazioneEvent_Current != IniziaElaborazioneEvent_Previous);
-            }
-        }
-
+        public event IniziaElaborazioneEventHandler IniziaElaborazione;
 
         public delegate void ContinuaElaborazioneEventHandler(string ExecuteRecord);
-        private ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent;
-        public event ContinuaElaborazioneEventHandler ContinuaElaborazione
-        {
-            add
-            {
-                ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent_Current = this.ContinuaElaborazioneEvent;
-                ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent_Previous;
-                do
-                {
-                    ContinuaElaborazioneEvent_Previous = ContinuaElaborazioneEvent_Current;
-                    ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent_Combined = (ContinuaElaborazioneEventHandler)System.Delegate.Combine(ContinuaElaborazioneEvent_Previous, value);
-                    ContinuaElaborazioneEvent_Current = System.Threading.Interlocked.CompareExchange(ref this.ContinuaElaborazioneEvent, ContinuaElaborazioneEvent_Combined, ContinuaElaborazioneEvent_Previous);
-                }
-                while (ContinuaElaborazioneEvent_Current != ContinuaElaborazioneEvent_Previous);
-            }
-            remove
-            {
-                ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent_Current = this.ContinuaElaborazioneEvent;
-                ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent_Previous;
-                do
-                {
-                    ContinuaElaborazioneEvent_Previous = ContinuaElaborazioneEvent_Current;
-                    ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent_Removed = (ContinuaElaborazioneEventHandler)System.Delegate.Remove(ContinuaElaborazioneEvent_Previous, value);
-                    ContinuaElaborazioneEvent_Current = System.Threading.Interlocked.CompareExchange(ref this.ContinuaElaborazioneEvent, ContinuaElaborazioneEvent_Removed, ContinuaElaborazioneEvent_Previous);
-                }
-                while (ContinuaElaborazioneEvent_Current != ContinuaElaborazioneEvent_Previous);
-            }
-        }
-
+        public event ContinuaElaborazioneEventHandler ContinuaElaborazione;
 
         public delegate void ElaborazioneTerminataEventHandler();
-        private ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent;
-        public event ElaborazioneTerminataEventHandler ElaborazioneTerminata
-        {
-            add
-            {
-                ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent_Current = this.ElaborazioneTerminataEvent;
-                ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent_Previous;
-                do
-                {
-                    ElaborazioneTerminataEvent_Previous = ElaborazioneTerminataEvent_Current;
-                    ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent_Combined = (ElaborazioneTerminataEventHandler)System.Delegate.Combine(ElaborazioneTerminataEvent_Previous, value);
-                    ElaborazioneTerminataEvent_Current = System.Threading.Interlocked.CompareExchange(ref this.ElaborazioneTerminataEvent, ElaborazioneTerminataEvent_Combined, ElaborazioneTerminataEvent_Previous);
-                }
-                while (ElaborazioneTerminataEvent_Current != ElaborazioneTerminataEvent_Previous);
-            }
-            remove
-            {
-                ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent_Current = this.ElaborazioneTerminataEvent;
-                ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent_Previous;
-                do
-                {
-                    ElaborazioneTerminataEvent_Previous = ElaborazioneTerminataEvent_Current;
-                    ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent_Removed = (ElaborazioneTerminataEventHandler)System.Delegate.Remove(ElaborazioneTerminataEvent_Previous, value);
-                    ElaborazioneTerminataEvent_Current = System.Threading.Interlocked.CompareExchange(ref this.ElaborazioneTerminataEvent, ElaborazioneTerminataEvent_Removed, ElaborazioneTerminataEvent_Previous);
-                }
-                while (ElaborazioneTerminataEvent_Current != ElaborazioneTerminataEvent_Previous);
-            }
-        }
+        public event ElaborazioneTerminataEventHandler ElaborazioneTerminata;
 
         #endregion
 
