@@ -255,12 +255,11 @@ namespace Excel
             }
 
             // Autofit della dimensione delle Colonne
-            SpreadsheetGear.IRange tmp = oSheet.UsedRange.Columns;
-            tmp.AutoFit();
+            oSheet.UsedRange.Columns.AutoFit();
 
             if (ColonneDaAdattare.Count > 0)
             {
-                for (int nRow = 1, loopTo = nRiga; nRow <= loopTo; nRow++)
+                for (int nRow = 1; nRow <= nRiga; nRow++)
                 {
                     foreach (string strColumn in ColonneDaAdattare)
                     {
@@ -270,8 +269,7 @@ namespace Excel
                 }
 
                 // Autofit della dimensione delle Righe
-                tmp = oSheet.UsedRange.Rows;
-                tmp.AutoFit();
+                oSheet.UsedRange.Rows.AutoFit();
             }
 
             // formattazione delle colonne contenenti foto (sul foglio formattato)
