@@ -21,7 +21,7 @@ namespace Calendario
 	[DesignerGenerated()]
 	public partial class Visualizza : Configurazioni.MyForm
 	{
-		private ConfigurazioniSoftware default_ConfigurazioniSoftware;
+		private ConfigurazioniSoftware _ConfigurazioniSoftware;
 
 		#region Controls
 
@@ -97,12 +97,12 @@ namespace Calendario
 		{
 			get
 			{
-				return default_IsOpen;
+				return _IsOpen;
 			}
 
 			set
 			{
-				default_IsOpen = value;
+				_IsOpen = value;
 			}
 		}
 		int OldMonth = 0;
@@ -113,12 +113,12 @@ namespace Calendario
 		{
 			get
 			{
-				return default_ConfigurazioniSoftware;
+				return _ConfigurazioniSoftware;
 			}
 
 			set
 			{
-				default_ConfigurazioniSoftware = value;
+				_ConfigurazioniSoftware = value;
 			}
 		}
 		#endregion
@@ -285,17 +285,17 @@ namespace Calendario
 			CmbObj.DataSource = GestioneCommesse.Load(string.Empty, true, false, DateTime.MinValue, false);
 			CmbObj.SelectedIndex = CmbObj.Items.Count > 0 ? 0 : -1;
 
-			List<GenericListClass> Visilizzazioni = new List<GenericListClass>();
+			List<GenericListClass> Visualizzazioni = new List<GenericListClass>();
 
-			GenericListClass Visilizzazione = new GenericListClass();
-			Visilizzazione.Key = "Commessa";
-			Visilizzazione.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[876];
-			Visilizzazioni.Add(Visilizzazione);
+			GenericListClass Visualizzazione = new GenericListClass();
+			Visualizzazione.Key = "Commessa";
+			Visualizzazione.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[876];
+			Visualizzazioni.Add(Visualizzazione);
 
 			CmbObj = cmbTipoVisualizzazione2;
 			CmbObj.ValueMember = "Key";
 			CmbObj.DisplayMember = "Descrizione";
-			CmbObj.DataSource = Visilizzazioni;
+			CmbObj.DataSource = Visualizzazioni;
 			CmbObj.Definisci_MaxLenght(12);
 			CmbObj.SelectedValue = "Commessa";
 
@@ -365,7 +365,7 @@ namespace Calendario
 			this.Dispose();
 		}
 
-		private bool default_IsOpen = true;
+		private bool _IsOpen = true;
 
 		private void ConfiguraOggetti()
 		{
