@@ -189,7 +189,7 @@ namespace Calendario
             {
                 var withBlock = ConfigurazioniSoftware;
                 withBlock.DefinizioneObjStd(this, "");
-                Text = withBlock.DescrizioniInLingua[887] + " (" + withBlock.DescrizioniInLingua[(int)withBlock.Constants.StandardDescriptions.Versione] + " " + withBlock.Constants.Application.Versione + ")";
+                Text = withBlock.DescrizioniInLingua[887] + " (" + withBlock.DescrizioniInLingua[withBlock.Constants.StandardDescriptions.Versione] + " " + withBlock.Constants.Application.Versione + ")";
             }
 
             // Istanzio la classe Main Group che gestisce le variabili del
@@ -202,7 +202,7 @@ namespace Calendario
 
             // Definisco lo ToolBar Standard.
             {
-                var withBlock = (ToolBar)tlbStandard;
+                var withBlock = tlbStandard;
                 withBlock.Buttons.Add(tlbBtnHelp);
                 withBlock.ImageList = ConfigurazioniSoftware.imlStandard;
                 var withBlock1 = tlbBtnHelp;
@@ -599,13 +599,13 @@ namespace Calendario
             {
                 if (cmbOreDa.SelectedValue == null || cmbOreA.SelectedValue == null || Operators.CompareString(cmbOreDa.SelectedValue.ToString(), cmbOreA.SelectedValue.ToString(), false) >= 0)
                 {
-                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[175], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[175], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
 
                 if ((TipoVisualizzazione ?? "") == "Dipendente" && cmbCommessaCliente.SelectedValue == null)
                 {
-                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[894], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[894], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
             }

@@ -412,7 +412,7 @@ namespace Calendario
                 var withBlock = gridAppuntamenti;
                 withBlock.PosizioneRiga = checked(panelGiorno.PosizioneRiga + 1);
                 withBlock.PosizioneColonna = 1;
-                withBlock.MaxRow = (short)15;
+                withBlock.MaxRow = 15;
                 withBlock.AllowDelete = false;
                 withBlock.AllowAddNew = false;
                 withBlock.Columns.Add(gridAppuntamenti_colID);

@@ -383,12 +383,12 @@ namespace Calendario
 			calendarVisite.Width = (int)(Math.Round(950 * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo));
 
 			btnAnnulla.Top = (int)(Math.Round(calendarVisite.Top + calendarVisite.Height + (20 * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo)));
-			btnAnnulla.Left = (int)(calendarVisite.Left + calendarVisite.Width - btnAnnulla.Width);
+			btnAnnulla.Left = calendarVisite.Left + calendarVisite.Width - btnAnnulla.Width;
 
 			this.Width = (int)(Math.Round(btnAnnulla.Left + btnAnnulla.Width + (20 * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo)));
 			lblLegenda.Width = this.Width - (lblLegenda.Left * 2);
 			this.Height = (int)(Math.Round(btnAnnulla.Top + btnAnnulla.Height + (45 * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo)));
-			tlbStandard.ToolTip.Left = (int)(this.Width - tlbStandard.ToolTip.Width);
+			tlbStandard.ToolTip.Left = this.Width - tlbStandard.ToolTip.Width;
 			tlbStandard.ToolTip.Height = tlbStandard.Height;
 
 			#endregion
