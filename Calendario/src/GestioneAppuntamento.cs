@@ -399,7 +399,7 @@ namespace Calendario
             // Cambio il RETURN con il TAB.
             if (e.KeyChar == Convert.ToChar(Keys.Enter))
             {
-                SendKeys.Send(Conversions.ToString((char)9));
+                SendKeys.Send(Conversions.ToString(ControlChars.Tab));
             }
         }
 

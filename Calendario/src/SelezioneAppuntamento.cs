@@ -286,7 +286,7 @@ namespace Calendario
 
         private void Form_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == Convert.ToChar(13))
+            if (e.KeyChar == (char)Keys.Return)
                 SendKeys.Send("\t");
         }
 
