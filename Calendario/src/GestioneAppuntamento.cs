@@ -22,7 +22,7 @@ namespace Calendario
         {
             try
             {
-                if (disposing && components is object)
+                if (disposing && components != null)
                 {
                     components.Dispose();
                 }
@@ -576,7 +576,6 @@ namespace Calendario
 
         private void LoadAppuntamento()
         {
-            var Appuntamento = this.Appuntamento;
             txtID.Text = Conversions.ToString(Appuntamento.ID);
             cmbOreDa.SelectedValue = Appuntamento.OraDa;
             cmbOreA.SelectedValue = Appuntamento.OraA;

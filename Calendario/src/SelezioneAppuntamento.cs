@@ -311,8 +311,7 @@ namespace Calendario
             ConfigurazioniSoftware.ConfigurazioneStandardOggetti(this, null);
 
             // TOOLBAR
-            var withBlock = tlbBtnHelp;
-            withBlock.ToolTipText = tlbBtnHelp.ToolTipText + " (" + ConfigurazioniSoftware.Constants.Key.Help.ToString() + ")";
+            tlbBtnHelp.ToolTipText = tlbBtnHelp.ToolTipText + " (" + ConfigurazioniSoftware.Constants.Key.Help.ToString() + ")";
 
             // FORM
             btnAnnulla.Top =  checked((int)Math.Round(btnVisitaNew.Top + btnVisitaNew.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo));
@@ -476,7 +475,7 @@ namespace Calendario
             string S = e.Button.Tag.ToString();
             switch (S ?? "")
             {
-                case var @case when @case == "HELP":
+                case "HELP":
                     {
                         if (Operators.CompareString(ConfigurazioniSoftware.CurrentOptions.LinguaUtente, "ITALIANO", false) == 0)
                         {
