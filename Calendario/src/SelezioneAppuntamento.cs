@@ -434,8 +434,8 @@ namespace Calendario
         private void AggiornaGrid()
         {
             gridAppuntamenti.Visible = false;
-            string S = Filter + " AND NOT Elimina AND Data >= #" + DataConsiderataDa.ToString("MM/dd/yyyy") + "# AND Data <= #" + DataConsiderataA.ToString("MM/dd/yyyy") + "#";
-            var objView = new DataView(dtAppuntamentiComplete, S, "OraDa, OraA, Descrizione", DataViewRowState.CurrentRows);
+            string RowFilter = Filter + " AND NOT Elimina AND Data >= #" + DataConsiderataDa.ToString("MM/dd/yyyy") + "# AND Data <= #" + DataConsiderataA.ToString("MM/dd/yyyy") + "#";
+            var objView = new DataView(dtAppuntamentiComplete, RowFilter, "OraDa, OraA, Descrizione", DataViewRowState.CurrentRows);
             gridAppuntamenti.SetDataBinding(objView, string.Empty, true);
             gridAppuntamenti.MoveFirst();
             gridAppuntamenti.Visible = true;
@@ -472,8 +472,8 @@ namespace Calendario
 
         private void tlbStandard_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
         {
-            string S = e.Button.Tag.ToString();
-            switch (S ?? "")
+            string CodiceFunzione = e.Button.Tag.ToString();
+            switch (CodiceFunzione ?? "")
             {
                 case "HELP":
                     {
@@ -540,18 +540,18 @@ namespace Calendario
                 objDataRow["ID"] = objGestioneAppuntamento.Appuntamento.ID;
                 objDataRow["Data"] = objGestioneAppuntamento.Appuntamento.Data;
                 objDataRow["CommessaID"] = objGestioneAppuntamento.Appuntamento.CommessaID;
-                string S = string.Empty;
+                string Descrizione = string.Empty;
                 foreach (var appDipendente in objGestioneAppuntamento.Appuntamento.AppuntamentoDipendenti)
                 {
-                    if (S.Length > 0)
-                        S += ", ";
-                    S += GestioneDipendenti.GetDipendente_ByID(appDipendente.IDDipendente).Cognome;
+                    if (Descrizione.Length > 0)
+                        Descrizione += ", ";
+                    Descrizione += GestioneDipendenti.GetDipendente_ByID(appDipendente.IDDipendente).Cognome;
                 }
 
                 // in the view by employee the column shows the commessa, as Visualizza fills it
                 if ((TipoVisualizzazione ?? "") == "Dipendente")
-                    S = new Configurazioni.Commesse { ConfigurazioniSoftware = ConfigurazioniSoftware }.GetCommessa_ByCodice(objGestioneAppuntamento.Appuntamento.CommessaID).Descrizione;
-                objDataRow["Descrizione"] = S;
+                    Descrizione = new Configurazioni.Commesse { ConfigurazioniSoftware = ConfigurazioniSoftware }.GetCommessa_ByCodice(objGestioneAppuntamento.Appuntamento.CommessaID).Descrizione;
+                objDataRow["Descrizione"] = Descrizione;
                 objDataRow["OraDa"] = objGestioneAppuntamento.Appuntamento.OraDa;
                 objDataRow["OraA"] = objGestioneAppuntamento.Appuntamento.OraA;
                 objDataRow["Promemoria"] = objGestioneAppuntamento.Appuntamento.Promemoria;
