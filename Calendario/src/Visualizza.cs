@@ -21,7 +21,7 @@ namespace Calendario
 	[DesignerGenerated()]
 	public partial class Visualizza : Configurazioni.MyForm
 	{
-		private ConfigurazioniSoftware default_ConfigurazioniSoftware;
+		private ConfigurazioniSoftware _ConfigurazioniSoftware;
 
 		#region Controls
 
@@ -97,12 +97,12 @@ namespace Calendario
 		{
 			get
 			{
-				return default_IsOpen;
+				return _IsOpen;
 			}
 
 			set
 			{
-				default_IsOpen = value;
+				_IsOpen = value;
 			}
 		}
 		int OldMonth = 0;
@@ -113,12 +113,12 @@ namespace Calendario
 		{
 			get
 			{
-				return default_ConfigurazioniSoftware;
+				return _ConfigurazioniSoftware;
 			}
 
 			set
 			{
-				default_ConfigurazioniSoftware = value;
+				_ConfigurazioniSoftware = value;
 			}
 		}
 		#endregion
@@ -285,17 +285,17 @@ namespace Calendario
 			CmbObj.DataSource = GestioneCommesse.Load(string.Empty, true, false, DateTime.MinValue, false);
 			CmbObj.SelectedIndex = CmbObj.Items.Count > 0 ? 0 : -1;
 
-			List<GenericListClass> Visilizzazioni = new List<GenericListClass>();
+			List<GenericListClass> Visualizzazioni = new List<GenericListClass>();
 
-			GenericListClass Visilizzazione = new GenericListClass();
-			Visilizzazione.Key = "Commessa";
-			Visilizzazione.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[876];
-			Visilizzazioni.Add(Visilizzazione);
+			GenericListClass Visualizzazione = new GenericListClass();
+			Visualizzazione.Key = "Commessa";
+			Visualizzazione.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[876];
+			Visualizzazioni.Add(Visualizzazione);
 
 			CmbObj = cmbTipoVisualizzazione2;
 			CmbObj.ValueMember = "Key";
 			CmbObj.DisplayMember = "Descrizione";
-			CmbObj.DataSource = Visilizzazioni;
+			CmbObj.DataSource = Visualizzazioni;
 			CmbObj.Definisci_MaxLenght(12);
 			CmbObj.SelectedValue = "Commessa";
 
@@ -365,7 +365,7 @@ namespace Calendario
 			this.Dispose();
 		}
 
-		private bool default_IsOpen = true;
+		private bool _IsOpen = true;
 
 		private void ConfiguraOggetti()
 		{
@@ -383,12 +383,12 @@ namespace Calendario
 			calendarVisite.Width = (int)(Math.Round(950 * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo));
 
 			btnAnnulla.Top = (int)(Math.Round(calendarVisite.Top + calendarVisite.Height + (20 * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo)));
-			btnAnnulla.Left = (int)(calendarVisite.Left + calendarVisite.Width - btnAnnulla.Width);
+			btnAnnulla.Left = calendarVisite.Left + calendarVisite.Width - btnAnnulla.Width;
 
 			this.Width = (int)(Math.Round(btnAnnulla.Left + btnAnnulla.Width + (20 * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo)));
 			lblLegenda.Width = this.Width - (lblLegenda.Left * 2);
 			this.Height = (int)(Math.Round(btnAnnulla.Top + btnAnnulla.Height + (45 * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo)));
-			tlbStandard.ToolTip.Left = (int)(this.Width - tlbStandard.ToolTip.Width);
+			tlbStandard.ToolTip.Left = this.Width - tlbStandard.ToolTip.Width;
 			tlbStandard.ToolTip.Height = tlbStandard.Height;
 
 			#endregion
