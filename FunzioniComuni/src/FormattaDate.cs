@@ -30,10 +30,10 @@ namespace FunzioniComuni
 		public string Converti_to_SQL(string Data)
 		{
 			//QUERY
-			string retVal5;
+			string retVal;
 			if (Data.Length == 0)
 			{
-				retVal5 = "CONVERT(DATETIME, '1800-01-01' , 102)";
+				retVal = "CONVERT(DATETIME, '1800-01-01' , 102)";
 			}
 			else
 			{
@@ -44,14 +44,14 @@ namespace FunzioniComuni
 				{
 					// With any time part, the text is M-d-yyyy H:m:s; a midnight value uses
 					// yyyy-M-d. No component is zero-padded.
-					retVal5 = "CONVERT(DATETIME,'" + dtData.Month + "-" + dtData.Day + "-" + dtData.Year + " " + dtData.Hour + ":" + dtData.Minute + ":" + dtData.Second + "', 102)";
+					retVal = "CONVERT(DATETIME,'" + dtData.Month + "-" + dtData.Day + "-" + dtData.Year + " " + dtData.Hour + ":" + dtData.Minute + ":" + dtData.Second + "', 102)";
 				}
 				else
 				{
-					retVal5 = "CONVERT(DATETIME,'" + dtData.Year + "-" + dtData.Month + "-" + dtData.Day + "', 102)";
+					retVal = "CONVERT(DATETIME,'" + dtData.Year + "-" + dtData.Month + "-" + dtData.Day + "', 102)";
 				}
 			}
-			return retVal5;
+			return retVal;
 		}
 
 		/// <summary>
@@ -63,17 +63,17 @@ namespace FunzioniComuni
 
 			dtData = Data;
 			//QUERY
-			string retVal6;
+			string retVal;
 			//Controllo se ci sono secondi altrimenti non vengono messi in query
 			if (dtData.Hour > 0 || dtData.Minute > 0 || dtData.Second > 0)
 			{
-				retVal6 = "CONVERT(DATETIME,'" + dtData.Month + "-" + dtData.Day + "-" + dtData.Year + " " + dtData.Hour + ":" + dtData.Minute + ":" + dtData.Second + "', 102)";
+				retVal = "CONVERT(DATETIME,'" + dtData.Month + "-" + dtData.Day + "-" + dtData.Year + " " + dtData.Hour + ":" + dtData.Minute + ":" + dtData.Second + "', 102)";
 			}
 			else
 			{
-				retVal6 = "CONVERT(DATETIME,'" + dtData.Year + "-" + dtData.Month + "-" + dtData.Day + "', 102)";
+				retVal = "CONVERT(DATETIME,'" + dtData.Year + "-" + dtData.Month + "-" + dtData.Day + "', 102)";
 			}
-			return retVal6;
+			return retVal;
 		}
 
 		/// <summary>
@@ -82,10 +82,10 @@ namespace FunzioniComuni
 		/// </summary>
 		public string Converti_to_SQL_SP(string Data)
 		{
-			string retVal7;
+			string retVal;
 			if (Data.Length == 0)
 			{
-				retVal7 = "1800-01-01";
+				retVal = "1800-01-01";
 			}
 			else
 			{
@@ -94,14 +94,14 @@ namespace FunzioniComuni
 				//Controllo se ci sono secondi altrimenti non vengono messi in query
 				if (dtData.Hour > 0 || dtData.Minute > 0 || dtData.Second > 0)
 				{
-					retVal7 = dtData.Month + "-" + dtData.Day + "-" + dtData.Year + " " + dtData.Hour + ":" + dtData.Minute + ":" + dtData.Second;
+					retVal = dtData.Month + "-" + dtData.Day + "-" + dtData.Year + " " + dtData.Hour + ":" + dtData.Minute + ":" + dtData.Second;
 				}
 				else
 				{
-					retVal7 = dtData.Year + "-" + dtData.Month + "-" + dtData.Day;
+					retVal = dtData.Year + "-" + dtData.Month + "-" + dtData.Day;
 				}
 			}
-			return retVal7;
+			return retVal;
 		}
 
 		public string Converti_to_SQL_SP(DateTime Data)
@@ -109,17 +109,17 @@ namespace FunzioniComuni
 			//Funzione per poter utilizzare questo oggetto globale.
 
 			dtData = Data;
-			string retVal8;
+			string retVal;
 			//Controllo se ci sono secondi altrimenti non vengono messi in query
 			if (dtData.Hour > 0 || dtData.Minute > 0 || dtData.Second > 0)
 			{
-				retVal8 = dtData.Month + "-" + dtData.Day + "-" + dtData.Year + " " + dtData.Hour + ":" + dtData.Minute + ":" + dtData.Second;
+				retVal = dtData.Month + "-" + dtData.Day + "-" + dtData.Year + " " + dtData.Hour + ":" + dtData.Minute + ":" + dtData.Second;
 			}
 			else
 			{
-				retVal8 = dtData.Year + "-" + dtData.Month + "-" + dtData.Day;
+				retVal = dtData.Year + "-" + dtData.Month + "-" + dtData.Day;
 			}
-			return retVal8;
+			return retVal;
 		}
 		#endregion
 
