@@ -129,14 +129,11 @@ namespace FunzioniComuni.GestioneDB
             System.Data.SqlClient.SqlDataAdapter adpArchivio = new System.Data.SqlClient.SqlDataAdapter();
             System.Data.SqlClient.SqlCommand cmdArchivio = new System.Data.SqlClient.SqlCommand();
 
-            System.Data.SqlClient.SqlCommand argSelectCommand = cmdArchivio;
-
             foreach (var Parametro in ParametriSql)
-                argSelectCommand.Parameters.AddWithValue(Parametro.Nome, RuntimeHelpers.GetObjectValue(Parametro.Valore));
-            argSelectCommand.CommandText = strSP;
-            System.Data.SqlClient.SqlCommand argSelectCommand1 = argSelectCommand;
-            argSelectCommand1.CommandType = System.Data.CommandType.StoredProcedure;
-            argSelectCommand1.Connection = cnArchivio;
+                cmdArchivio.Parameters.AddWithValue(Parametro.Nome, RuntimeHelpers.GetObjectValue(Parametro.Valore));
+            cmdArchivio.CommandText = strSP;
+            cmdArchivio.CommandType = System.Data.CommandType.StoredProcedure;
+            cmdArchivio.Connection = cnArchivio;
             adpArchivio.SelectCommand = cmdArchivio;
             return adpArchivio;
 
