@@ -14,7 +14,7 @@ namespace FunzioniComuni.GestioneDB
         }
 
         /// <summary>
-        /// Maps the DATA_TYPE value that sp_columns returns to a DbType. If no row comes back, nID
+        /// Maps the DATA_TYPE value that sp_columns returns to a DbType. If no row comes back, nTipoDato
         /// stays 0, which matches no group, so the result is Object.
         /// </summary>
         public System.Data.DbType TipoCampo(ref System.Data.SqlClient.SqlConnection Conn, string Tabella, string Campo)
@@ -24,7 +24,7 @@ namespace FunzioniComuni.GestioneDB
             System.Data.DbType tmpDatoVariant = default;
             System.Data.SqlClient.SqlDataReader rstDati;
             
-            double nID = default;
+            double nTipoDato = default;
 
             System.Data.SqlClient.SqlConnection CONN = new System.Data.SqlClient.SqlConnection();
 
@@ -47,34 +47,32 @@ namespace FunzioniComuni.GestioneDB
             // 'O''Brien'.
             Parametro.Valore = "sp_columns @column_name = '" + Campo.Replace("'", "''") + "', @table_name = '" + Tabella.Replace("'", "''") + "'";
             ParametriSql.Add(Parametro);
-            string argstrSP = "usp_GenericSP";
-            rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref argstrSP, ref ParametriSql);
-            var downref = rstDati;
+            string strSP = "usp_GenericSP";
+            rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref strSP, ref ParametriSql);
             if (rstDati.Read())
             {
-                nID = Conversions.ToDouble(rstDati["DATA_TYPE"]);
+                nTipoDato = Conversions.ToDouble(rstDati["DATA_TYPE"]);
             }
 
-            downref.Close();
-            downref.Dispose();
+            rstDati.Close();
+            rstDati.Dispose();
             CONN.Close();
             CONN.Dispose();
-            var argswitch_expr = nID;
             // Codes are grouped into String, Date, Double and Boolean. Any code not listed yields
             // Object.
-            if (argswitch_expr == -10d || argswitch_expr == -9d || argswitch_expr == -8d || argswitch_expr == -1d || argswitch_expr == 1d || argswitch_expr == 10d || argswitch_expr == 12d)
+            if (nTipoDato == -10d || nTipoDato == -9d || nTipoDato == -8d || nTipoDato == -1d || nTipoDato == 1d || nTipoDato == 10d || nTipoDato == 12d)
             {
                 tmpDatoVariant = System.Data.DbType.String;
             }
-            else if (argswitch_expr == -2d || argswitch_expr == 93d || argswitch_expr == 11d)
+            else if (nTipoDato == -2d || nTipoDato == 93d || nTipoDato == 11d)
             {
                 tmpDatoVariant = System.Data.DbType.Date;
             }
-            else if (argswitch_expr == -5d || argswitch_expr == -6d || argswitch_expr == 4d || argswitch_expr == 5d|| argswitch_expr == 7d || argswitch_expr == 8d)
+            else if (nTipoDato == -5d || nTipoDato == -6d || nTipoDato == 4d || nTipoDato == 5d|| nTipoDato == 7d || nTipoDato == 8d)
             {
                 tmpDatoVariant = System.Data.DbType.Double;
             }
-            else if (argswitch_expr == -7d)
+            else if (nTipoDato == -7d)
             {
                 tmpDatoVariant = System.Data.DbType.Boolean;
             }
@@ -141,9 +139,8 @@ namespace FunzioniComuni.GestioneDB
                 Parametro.Nome = "@SqlCommand";
                 Parametro.Valore = strQuery;
                 ParametriSql.Add(Parametro);
-                string argstrSP = "usp_GenericSP";
-                rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref argstrSP, ref ParametriSql);
-                var downref = rstDati;
+                string strSP = "usp_GenericSP";
+                rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref strSP, ref ParametriSql);
                 // A SELECT without FROM always returns exactly one row, so the result of Read is
                 // not checked.
                 rstDati.Read();
@@ -162,8 +159,8 @@ namespace FunzioniComuni.GestioneDB
                     DimensioneRet = 5000;
                 }
 
-                downref.Close();
-                downref.Dispose();
+                rstDati.Close();
+                rstDati.Dispose();
                 CONN.Close();
                 CONN.Dispose();
             }
@@ -249,10 +246,10 @@ namespace FunzioniComuni.GestioneDB
             Parametro.Nome = "@SqlCommand";
             Parametro.Valore = strQuery;
             ParametriSql.Add(Parametro);
-            string argstrSP = "usp_GenericSP";
+            string strSP = "usp_GenericSP";
             try
             {
-                rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref argstrSP, ref ParametriSql);
+                rstDati = FunzioniDb.SP_RestituisciDataReader(CONN, ref strSP, ref ParametriSql);
                 rstDati.Read();
                 if (rstDati["Lunghezza"] != System.DBNull.Value)
                 {
