@@ -16,26 +16,25 @@ namespace FunzioniComuni
         /// </summary>
         public void Rotate(string ImageFile, RotationTypeEnum RotationType, string FileNameNew)
         {
-            var MyImage = new Bitmap(ImageFile);
-            using (var withBlock = MyImage)
+            using (var MyImage = new Bitmap(ImageFile))
             {
                 switch (RotationType)
                 {
                     case RotationTypeEnum.Rotate90:
                         {
-                            withBlock.RotateFlip(RotateFlipType.Rotate90FlipNone);
+                            MyImage.RotateFlip(RotateFlipType.Rotate90FlipNone);
                             break;
                         }
 
                     case RotationTypeEnum.RotateOnX:
                         {
-                            withBlock.RotateFlip(RotateFlipType.RotateNoneFlipX);
+                            MyImage.RotateFlip(RotateFlipType.RotateNoneFlipX);
                             break;
                         }
                 }
 
-                withBlock.Save(FileNameNew);
-                withBlock.Dispose();
+                MyImage.Save(FileNameNew);
+                MyImage.Dispose();
             }
         }
     }
