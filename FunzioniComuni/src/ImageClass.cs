@@ -140,7 +140,7 @@ namespace FunzioniComuni
 
 				// The geometry follows SaveToFile: the target size. For example, a 1200x800
 				// original with dimImg 300 gives "300x200", and an 800x1200 one "200x300".
-				int dimImg = (int)Math.Max(dimHeight, dimWidth);
+				int dimImg = Math.Max(dimHeight, dimWidth);
 
 				//Comando per effettuare il resize
 
