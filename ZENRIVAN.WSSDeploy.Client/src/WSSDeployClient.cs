@@ -90,34 +90,34 @@ namespace ZENRIVAN.WSSDeploy.Client
         {
             get
             {
-                NetTcpBinding Configuration = new NetTcpBinding
+                NetTcpBinding binding = new NetTcpBinding
                                                   {
                                                       TransactionFlow = false
                                                   };
                 if (Certificate != null)
                 {
-                    Configuration.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
-                    Configuration.Security.Transport.ClientCredentialType = TcpClientCredentialType.Certificate;
-                    Configuration.Security.Mode = SecurityMode.Transport;
+                    binding.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
+                    binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Certificate;
+                    binding.Security.Mode = SecurityMode.Transport;
                 }
                 else
                 {
-                    Configuration.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
-                    Configuration.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
-                    Configuration.Security.Mode = SecurityMode.None;
+                    binding.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
+                    binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
+                    binding.Security.Mode = SecurityMode.None;
                 }
 
-                Configuration.MaxReceivedMessageSize = Config.MaxReceivedMessageSize;
-                Configuration.MaxBufferSize = Config.MaxBufferSize;
-                Configuration.MaxBufferPoolSize = Config.MaxBufferPoolSize;
+                binding.MaxReceivedMessageSize = Config.MaxReceivedMessageSize;
+                binding.MaxBufferSize = Config.MaxBufferSize;
+                binding.MaxBufferPoolSize = Config.MaxBufferPoolSize;
 
-                Configuration.SendTimeout = new TimeSpan(0, 1, 0);
-                Configuration.ReceiveTimeout = new TimeSpan(0, 1, 0);
-                Configuration.OpenTimeout = new TimeSpan(0, 1, 0);
-                Configuration.CloseTimeout = new TimeSpan(0, 1, 0);
+                binding.SendTimeout = new TimeSpan(0, 1, 0);
+                binding.ReceiveTimeout = new TimeSpan(0, 1, 0);
+                binding.OpenTimeout = new TimeSpan(0, 1, 0);
+                binding.CloseTimeout = new TimeSpan(0, 1, 0);
 
-                Configuration.ReaderQuotas.MaxArrayLength = Config.ReaderQuotas_MaxArrayLength;
-                return Configuration;
+                binding.ReaderQuotas.MaxArrayLength = Config.ReaderQuotas_MaxArrayLength;
+                return binding;
             }
         }
         #endregion
