@@ -173,23 +173,23 @@ namespace ZENRIVAN.WSSDeploy.Client
             }
             finally
             {
-                var c = (ICommunicationObject)proxy;
+                var channel = (ICommunicationObject)proxy;
 
-                if (c.State != CommunicationState.Faulted)
+                if (channel.State != CommunicationState.Faulted)
                 {
                     // after an error, a Close that fails too gives way to the error: the channel is aborted
                     try
                     {
-                        c.Close();
+                        channel.Close();
                     }
                     catch (Exception) when (!invoked)
                     {
-                        c.Abort();
+                        channel.Abort();
                     }
                 }
                 else
                 {
-                    c.Abort();
+                    channel.Abort();
                 }
                 // the factory's one channel is done with: Abort releases the factory at once (under Mono its Close may hang)
                 factory.Abort();
