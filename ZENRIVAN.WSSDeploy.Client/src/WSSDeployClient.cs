@@ -454,8 +454,8 @@ namespace ZENRIVAN.WSSDeploy.Client
 
             if (other is RootFile)
             {
-                RootFile temp = other as RootFile;
-                return string.Equals(Path, temp.Path) && string.Equals(DeploymentPath, temp.DeploymentPath);
+                RootFile otherFile = other as RootFile;
+                return string.Equals(Path, otherFile.Path) && string.Equals(DeploymentPath, otherFile.DeploymentPath);
             }
 
             return false;
