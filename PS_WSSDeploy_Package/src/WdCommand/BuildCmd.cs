@@ -19,7 +19,7 @@ namespace PS_WSSDeploy_Package.WdCommand
             BuildCmd cmd = new BuildCmd();
 
             CommandID menuCommandID = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, 
-                260);
+                (int)PkgCmdIDList.cmdidBuildCommand);
             MenuCommand menuItem = new MenuCommand(
                 new EventHandler(cmd.Callback), menuCommandID );
             menuCmdService.AddCommand( menuItem );

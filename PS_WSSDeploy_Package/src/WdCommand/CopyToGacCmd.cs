@@ -11,7 +11,7 @@ namespace PS_WSSDeploy_Package.WdCommand
         public static BaseCmd Create(OleMenuCommandService menuCmdService)
         {
             CopyToGacCmd cmd = new CopyToGacCmd();
-            CommandID menuCommandID = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, 0x10a);
+            CommandID menuCommandID = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, (int)PkgCmdIDList.cmdidCopyToGacCommand);
             MenuCommand menuItem = new MenuCommand(cmd.Callback, menuCommandID);
             menuCmdService.AddCommand(menuItem);
             return cmd;

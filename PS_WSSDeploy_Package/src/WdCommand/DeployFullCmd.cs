@@ -14,7 +14,7 @@ namespace PS_WSSDeploy_Package.WdCommand
 		public static BaseCmd Create(OleMenuCommandService menuCmdService)
 		{
 			var command = new DeployFullCmd();
-			var heheCmdID = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, 261);
+			var heheCmdID = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, (int)PkgCmdIDList.cmdidDeployCommand);
 			var heheCmdItem = new MenuCommand(command.Callback, heheCmdID);
 
 			menuCmdService.AddCommand(heheCmdItem);

@@ -16,7 +16,7 @@ namespace PS_WSSDeploy_Package.WdCommand
             StartRemoteDebuggerCmd cmd = new StartRemoteDebuggerCmd();
 
             CommandID menuCommandID = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, 
-                268);
+                (int)PkgCmdIDList.cmdidStartRemoteDebuggerCommand);
             MenuCommand menuItem = new MenuCommand(
                 new EventHandler(cmd.Callback), menuCommandID );
             menuCmdService.AddCommand( menuItem );
