@@ -14,10 +14,10 @@ namespace PS_WSSDeploy_Package.WdCommand
 		public static BaseCmd Create(OleMenuCommandService menuCmdService)
 		{
 			var command = new DeployFullCmd();
-			var heheCmdID = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, (int)PkgCmdIDList.cmdidDeployCommand);
-			var heheCmdItem = new MenuCommand(command.Callback, heheCmdID);
+			var menuCommandId = new CommandID(GuidList.guidPS_WSSDeploy_PackageCmdSet, (int)PkgCmdIDList.cmdidDeployCommand);
+			var menuItem = new MenuCommand(command.Callback, menuCommandId);
 
-			menuCmdService.AddCommand(heheCmdItem);
+			menuCmdService.AddCommand(menuItem);
 
 			return command;
 		}
