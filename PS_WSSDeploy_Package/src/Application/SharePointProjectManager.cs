@@ -57,7 +57,7 @@ namespace PS_WSSDeploy_Package.Application
 
         public static string GetWspName(string projectFullName)
         {
-            return Service.Projects[projectFullName].Package.Model.Name + ".wsp";
+            return Service.Projects[projectFullName].Package.Model.Name + Utils.Constants.WspExt;
         }
 
         public static List<RootFile> GetRootFiles(string projectName)
@@ -99,7 +99,7 @@ namespace PS_WSSDeploy_Package.Application
                     {
                         if (spProjItem.ProjectItemId == keyValuePair.Key)
                         {
-                            spProjItem.DeploymentLocation = spProjItem.DeploymentLocation.Replace("{FeatureName}", keyValuePair.Value);
+                            spProjItem.DeploymentLocation = spProjItem.DeploymentLocation.Replace(Utils.Constants.FeatureNameToken, keyValuePair.Value);
                         }
                     }
                 }
@@ -107,8 +107,8 @@ namespace PS_WSSDeploy_Package.Application
 
             foreach (var spProjItem in itemsWithDeplymentPath)
             {
-                if(spProjItem.DeploymentLocation.Contains("{FeatureName}")) continue;
-                rootFiles.Add(new RootFile() { Path = spProjItem.FullPath, DeploymentPath = spProjItem.DeploymentLocation.Replace("{SharePointRoot}",string.Empty) + spProjItem.Name });
+                if(spProjItem.DeploymentLocation.Contains(Utils.Constants.FeatureNameToken)) continue;
+                rootFiles.Add(new RootFile() { Path = spProjItem.FullPath, DeploymentPath = spProjItem.DeploymentLocation.Replace(Utils.Constants.RootToken,string.Empty) + spProjItem.Name });
             }
 
 

@@ -149,7 +149,7 @@ namespace PS_WSSDeploy_Package.WdCommand
                     return SharePointProjectManager.GetWspName(ProjectFullName);
                 }
 
-                return ProjectName + ".wsp";
+                return ProjectName + Utils.Constants.WspExt;
 			}
 		}
 
@@ -170,10 +170,10 @@ namespace PS_WSSDeploy_Package.WdCommand
 		{
 			get
 			{
-				if (Directory.Exists(Path.Combine(ProjectPath, "12" )))
-					return "12";
-				if (Directory.Exists(Path.Combine(ProjectPath, "14" ) ))
-					return "14";
+				if (Directory.Exists(Path.Combine(ProjectPath, Utils.Constants.Root12Name )))
+					return Utils.Constants.Root12Name;
+				if (Directory.Exists(Path.Combine(ProjectPath, Utils.Constants.Root14Name ) ))
+					return Utils.Constants.Root14Name;
 				return "";
 			}
 		}
