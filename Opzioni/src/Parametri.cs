@@ -114,11 +114,9 @@ namespace Opzioni
 
             this.Visible = false;
 
-            ConfigurazioniSoftware _but = ConfigurazioniSoftware;
-            _but.DefinizioneObjStd(this, "");
+            ConfigurazioniSoftware.DefinizioneObjStd(this, "");
 
-            this.Text = _but.DescrizioniInLingua[13] + " (" + _but.DescrizioniInLingua[1] + " " + _but.Constants.Application.Versione + ")";
-            _but = null;
+            this.Text = ConfigurazioniSoftware.DescrizioniInLingua[13] + " (" + ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.StandardDescriptions.Versione] + " " + ConfigurazioniSoftware.Constants.Application.Versione + ")";
 
             tlbStandard.Buttons.Add(tlbBtnHelp);
             tlbStandard.ImageList = ConfigurazioniSoftware.imlStandard;
@@ -156,10 +154,7 @@ namespace Opzioni
 
             cmbConnessioneTipo.PosizioneRiga = lblConnessioneTipo.PosizioneRiga;
             cmbConnessioneTipo.PosizioneColonna = lblConnessioneTipo.PosizioneColonna + 1;
-            {
-                System.Drawing.Rectangle withBlock = Screen.PrimaryScreen.Bounds;
-                cmbConnessioneTipo.Width = (int)Math.Round(withBlock.Width * 0.15);
-            }
+            cmbConnessioneTipo.Width = (int)Math.Round(Screen.PrimaryScreen.Bounds.Width * 0.15);
             cmbConnessioneTipo.DropDownStyle = ComboBoxStyle.DropDownList;
             cmbConnessioneTipo.Items.Add(ConfigurazioniSoftware.DescrizioniInLingua[863]);
             if (ConfigurazioniSoftware.CurrentUser.Trial.Validita == ControlloTrialResult.Valido)
@@ -177,10 +172,7 @@ namespace Opzioni
 
                 txtConnessioneString.PosizioneRiga = lblConnessioneString.PosizioneRiga;
                 txtConnessioneString.PosizioneColonna = lblConnessioneString.PosizioneColonna + 1;
-                {
-                    System.Drawing.Rectangle withBlock = Screen.PrimaryScreen.Bounds;
-                    txtConnessioneString.Width = (int)Math.Round(withBlock.Width * 0.3);
-                }
+                txtConnessioneString.Width = (int)Math.Round(Screen.PrimaryScreen.Bounds.Width * 0.3);
                 panelConnessione.Controls.Add(txtConnessioneString);
 
                 btnAllineaArchivioSql.PosizioneRiga = lblConnessioneString.PosizioneRiga;
@@ -410,8 +402,7 @@ namespace Opzioni
 
         private void cmbConnessioneTipo_SelectedValueChanged(object sender, System.EventArgs e)
         {
-            var connessioneTipo = this.cmbConnessioneTipo.SelectedIndex;
-            this.btnAllineaArchivioSql.Visible = connessioneTipo > 0;
+            this.btnAllineaArchivioSql.Visible = this.cmbConnessioneTipo.SelectedIndex > 0;
         }
 
         private void tlbStandard_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
