@@ -136,12 +136,12 @@ namespace Opzioni
             cmbLingua.DropDownStyle = ComboBoxStyle.DropDownList;
             this.Controls.Add(cmbLingua);
 
-            var _Lingua = new Configurazioni.Lingue();
-            _Lingua.ConfigurazioniSoftware = ConfigurazioniSoftware;
+            var lingue = new Configurazioni.Lingue();
+            lingue.ConfigurazioniSoftware = ConfigurazioniSoftware;
             cmbLingua.DisplayMember = "Descrizione";
             cmbLingua.ValueMember = "Descrizione";
-            cmbLingua.DataSource = _Lingua.Load();
-            _Lingua = null;
+            cmbLingua.DataSource = lingue.Load();
+            lingue = null;
 
             panelConnessione.PosizioneRiga = cmbLingua.PosizioneRiga + 1;
             panelConnessione.Visible = false;
@@ -525,9 +525,9 @@ namespace Opzioni
                 var gestioneDipendenti = new Dipendenti();
                 gestioneDipendenti.ConfigurazioniSoftware = ConfigurazioniSoftware;
             
-                foreach (var sTmp in gestioneDipendenti.GetQualifiche(ConnectionTypeClass.Local))
+                foreach (var qualifica in gestioneDipendenti.GetQualifiche(ConnectionTypeClass.Local))
                 {
-                    strRitorno = gestioneDipendenti.QualificaSave(gestioneDipendenti.QualificaGetCodiceLibero(), sTmp);
+                    strRitorno = gestioneDipendenti.QualificaSave(gestioneDipendenti.QualificaGetCodiceLibero(), qualifica);
                     if (strRitorno != "OK")
                     {
                         this.Cursor = Cursors.Default;
@@ -537,11 +537,10 @@ namespace Opzioni
                     }
                 }
 
-                var dipLocaleTmp = gestioneDipendenti.Load("", ConnectionTypeClass.Local);
-                foreach (var dipendenteTmp in dipLocaleTmp)
+                foreach (var dipendente in gestioneDipendenti.Load("", ConnectionTypeClass.Local))
                 {
-                    dipendenteTmp.Codice = 0;
-                    strRitorno = gestioneDipendenti.SaveOne(dipendenteTmp);
+                    dipendente.Codice = 0;
+                    strRitorno = gestioneDipendenti.SaveOne(dipendente);
                     if (strRitorno != "OK")
                     {
                         this.Cursor = Cursors.Default;
