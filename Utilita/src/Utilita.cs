@@ -180,127 +180,89 @@ namespace Utilita
 
             Visible = false;
 
-            var DefinizioneOggetto = ConfigurazioniSoftware;
-            DefinizioneOggetto.DefinizioneObjStd(this, "");
+            ConfigurazioniSoftware.DefinizioneObjStd(this, "");
 
-            Text = DefinizioneOggetto.DescrizioniInLingua[709] + " (" + DefinizioneOggetto.DescrizioniInLingua[1] + " " + DefinizioneOggetto.Constants.Application.Versione + ")";
-            DefinizioneOggetto = null;
+            Text = ConfigurazioniSoftware.DescrizioniInLingua[709] + " (" + ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.StandardDescriptions.Versione] + " " + ConfigurazioniSoftware.Constants.Application.Versione + ")";
 
-            {
-                var withBlock = tlbStandard;
-                withBlock.Buttons.Add(tlbBtnHelp);
-                withBlock.ImageList = ConfigurazioniSoftware.imlStandard;
-                {
-                    var withBlock1 = tlbBtnHelp;
-                    withBlock1.ImageKey = "HELP";
-                    withBlock1.IndiceDescrizione = 3;
-                    withBlock1.Tag = "HELP";
-                }
+            tlbStandard.Buttons.Add(tlbBtnHelp);
+            tlbStandard.ImageList = ConfigurazioniSoftware.imlStandard;
+            tlbBtnHelp.ImageKey = "HELP";
+            tlbBtnHelp.IndiceDescrizione = 3;
+            tlbBtnHelp.Tag = "HELP";
 
-                Controls.Add(tlbStandard);
+            Controls.Add(tlbStandard);
 
-                lblOrari.IndiceDescrizione = 711;
-                Controls.Add(lblOrari);
+            lblOrari.IndiceDescrizione = 711;
+            Controls.Add(lblOrari);
 
-                panelOrari.PosizioneRiga = 1;
-                Controls.Add(panelOrari);
+            panelOrari.PosizioneRiga = 1;
+            Controls.Add(panelOrari);
 
-                {
-                    var withBlock2 = chkDipendenti;
-                    withBlock2.PosizioneRiga = 1;
-                    withBlock2.PosizioneColonna = 1;
-                    panelOrari.Controls.Add(chkDipendenti);
-                }
+            chkDipendenti.PosizioneRiga = 1;
+            chkDipendenti.PosizioneColonna = 1;
+            panelOrari.Controls.Add(chkDipendenti);
 
-                {
-                    var withBlock3 = lblDipendenti;
-                    withBlock3.IndiceDescrizione = 710;
-                    withBlock3.PosizioneRiga = chkDipendenti.PosizioneRiga;
-                    panelOrari.Controls.Add(lblDipendenti);
-                }
+            lblDipendenti.IndiceDescrizione = 710;
+            lblDipendenti.PosizioneRiga = chkDipendenti.PosizioneRiga;
+            panelOrari.Controls.Add(lblDipendenti);
 
-                {
-                    var withBlock4 = chkOrariAll;
-                    withBlock4.PosizioneRiga = chkDipendenti.PosizioneRiga + 1;
-                    withBlock4.PosizioneColonna = chkDipendenti.PosizioneColonna;
-                    panelOrari.Controls.Add(chkOrariAll);
-                }
+            chkOrariAll.PosizioneRiga = chkDipendenti.PosizioneRiga + 1;
+            chkOrariAll.PosizioneColonna = chkDipendenti.PosizioneColonna;
+            panelOrari.Controls.Add(chkOrariAll);
 
-                {
-                    var withBlock5 = lblOrariAll;
-                    withBlock5.IndiceDescrizione = 713;
-                    withBlock5.PosizioneRiga = chkOrariAll.PosizioneRiga;
-                    panelOrari.Controls.Add(lblOrariAll);
-                }
+            lblOrariAll.IndiceDescrizione = 713;
+            lblOrariAll.PosizioneRiga = chkOrariAll.PosizioneRiga;
+            panelOrari.Controls.Add(lblOrariAll);
 
-                {
-                    var withBlock6 = lblOrariMese;
-                    withBlock6.IndiceDescrizione = 82;
-                    withBlock6.PosizioneRiga = chkOrariAll.PosizioneRiga + 1;
-                    withBlock6.PosizioneColonna = chkOrariAll.PosizioneColonna;
-                    panelOrari.Controls.Add(lblOrariMese);
-                }
+            lblOrariMese.IndiceDescrizione = 82;
+            lblOrariMese.PosizioneRiga = chkOrariAll.PosizioneRiga + 1;
+            lblOrariMese.PosizioneColonna = chkOrariAll.PosizioneColonna;
+            panelOrari.Controls.Add(lblOrariMese);
 
-                {
-                    var withBlock7 = cmbOrariMese;
-                    withBlock7.PosizioneRiga = lblOrariMese.PosizioneRiga;
-                    withBlock7.PosizioneColonna = lblOrariMese.PosizioneColonna + 1;
-                    withBlock7.DropDownStyle = ComboBoxStyle.DropDownList;
-                    panelOrari.Controls.Add(cmbOrariMese);
+            cmbOrariMese.PosizioneRiga = lblOrariMese.PosizioneRiga;
+            cmbOrariMese.PosizioneColonna = lblOrariMese.PosizioneColonna + 1;
+            cmbOrariMese.DropDownStyle = ComboBoxStyle.DropDownList;
+            panelOrari.Controls.Add(cmbOrariMese);
 
-                    {
-                        var withBlock8 = cmbOrariMese;
-                        var _GenericListClass = new GenericListClass();
-                        _GenericListClass.ID = 0;
-                        _GenericListClass.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[712];
-                        withBlock8.Items.Add(_GenericListClass);
-                        foreach (GenericListClass item in ConfigurazioniSoftware.GlobalMesi)
-                            withBlock8.Items.Add(item);
-                        withBlock8.ValueMember = "ID";
-                        withBlock8.DisplayMember = "Descrizione";
-                        withBlock8.SelectedIndex = 0;
-                    }
-                }
+            var _GenericListClass = new GenericListClass();
+            _GenericListClass.ID = 0;
+            _GenericListClass.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[712];
+            cmbOrariMese.Items.Add(_GenericListClass);
+            foreach (GenericListClass item in ConfigurazioniSoftware.GlobalMesi)
+                cmbOrariMese.Items.Add(item);
+            cmbOrariMese.ValueMember = "ID";
+            cmbOrariMese.DisplayMember = "Descrizione";
+            cmbOrariMese.SelectedIndex = 0;
 
-                {
-                    var withBlock9 = lblOrariAnno;
-                    withBlock9.IndiceDescrizione = 83;
-                    withBlock9.PosizioneRiga = lblOrariMese.PosizioneRiga;
-                    withBlock9.PosizioneColonna = cmbOrariMese.PosizioneColonna + 1;
-                    panelOrari.Controls.Add(lblOrariAnno);
-                }
+            lblOrariAnno.IndiceDescrizione = 83;
+            lblOrariAnno.PosizioneRiga = lblOrariMese.PosizioneRiga;
+            lblOrariAnno.PosizioneColonna = cmbOrariMese.PosizioneColonna + 1;
+            panelOrari.Controls.Add(lblOrariAnno);
 
-                {
-                    var withBlock10 = txtOrariAnno;
-                    withBlock10.PosizioneRiga = lblOrariAnno.PosizioneRiga;
-                    withBlock10.PosizioneColonna = lblOrariAnno.PosizioneColonna + 1;
-                    withBlock10.Definisci_Limiti(9999, 2000, 0);
-                    withBlock10.Text = string.Empty;
-                    panelOrari.Controls.Add(txtOrariAnno);
-                }
+            txtOrariAnno.PosizioneRiga = lblOrariAnno.PosizioneRiga;
+            txtOrariAnno.PosizioneColonna = lblOrariAnno.PosizioneColonna + 1;
+            txtOrariAnno.Definisci_Limiti(9999, 2000, 0);
+            txtOrariAnno.Text = string.Empty;
+            panelOrari.Controls.Add(txtOrariAnno);
 
-                btnBackup.IndiceDescrizione = 756;
-                Controls.Add(btnBackup);
+            btnBackup.IndiceDescrizione = 756;
+            Controls.Add(btnBackup);
 
-                btnRestore.IndiceDescrizione = 757;
-                Controls.Add(btnRestore);
+            btnRestore.IndiceDescrizione = 757;
+            Controls.Add(btnRestore);
 
-                btnInvioArchivio.IndiceDescrizione = 726;
-                Controls.Add(btnInvioArchivio);
+            btnInvioArchivio.IndiceDescrizione = 726;
+            Controls.Add(btnInvioArchivio);
 
-                {
-                    var withBlock11 = btnOK;
-                    withBlock11.IndiceDescrizione = 17;
-                    withBlock11.PosizioneRiga = txtOrariAnno.PosizioneRiga + 1;
-                    panelOrari.Controls.Add(btnOK);
-                }
+            btnOK.IndiceDescrizione = ConfigurazioniSoftware.Constants.StandardDescriptions.OK;
+            btnOK.PosizioneRiga = txtOrariAnno.PosizioneRiga + 1;
+            panelOrari.Controls.Add(btnOK);
 
-                btnAnnulla.IndiceDescrizione = 9;
-                Controls.Add(btnAnnulla);
+            btnAnnulla.IndiceDescrizione = ConfigurazioniSoftware.Constants.StandardDescriptions.Annulla;
+            Controls.Add(btnAnnulla);
 
-                // inizializzo il form
-                ConfiguraOggetti();
-            }
+            // inizializzo il form
+            ConfiguraOggetti();
 
             Visible = true;
         }
@@ -686,10 +648,7 @@ namespace Utilita
                 }
                 else
                 {
-                    {
-                        var withBlock = ConfigurazioniSoftware;
-                        MessageBox.Show(withBlock.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Connessione], withBlock.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    }
+                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Connessione], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
