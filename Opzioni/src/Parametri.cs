@@ -222,15 +222,15 @@ namespace Opzioni
             cmbOrariOrdineVisualizzazione.DropDownStyle = ComboBoxStyle.DropDownList;
             this.Controls.Add(cmbOrariOrdineVisualizzazione);
 
-            var genericClassOrd = new GenericListClass();
-            genericClassOrd.Key = "Codice";
-            genericClassOrd.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[801];
-            cmbOrariOrdineVisualizzazione.Items.Add(genericClassOrd);
+            var orariPerCodice = new GenericListClass();
+            orariPerCodice.Key = "Codice";
+            orariPerCodice.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[801];
+            cmbOrariOrdineVisualizzazione.Items.Add(orariPerCodice);
 
-            var genericClassOrd2 = new GenericListClass();
-            genericClassOrd2.Key = "Descrizione";
-            genericClassOrd2.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[802];
-            cmbOrariOrdineVisualizzazione.Items.Add(genericClassOrd2);
+            var orariPerDescrizione = new GenericListClass();
+            orariPerDescrizione.Key = "Descrizione";
+            orariPerDescrizione.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[802];
+            cmbOrariOrdineVisualizzazione.Items.Add(orariPerDescrizione);
 
             cmbOrariOrdineVisualizzazione.ValueMember = "Key";
             cmbOrariOrdineVisualizzazione.DisplayMember = "Descrizione";
@@ -255,15 +255,15 @@ namespace Opzioni
             cmbCommesseOrdineVisualizzazione.DropDownStyle = ComboBoxStyle.DropDownList;
             this.Controls.Add(cmbCommesseOrdineVisualizzazione);
 
-            var genericClassComm = new GenericListClass();
-            genericClassComm.Key = "Codice";
-            genericClassComm.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[801];
-            cmbCommesseOrdineVisualizzazione.Items.Add(genericClassComm);
+            var commessePerCodice = new GenericListClass();
+            commessePerCodice.Key = "Codice";
+            commessePerCodice.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[801];
+            cmbCommesseOrdineVisualizzazione.Items.Add(commessePerCodice);
 
-            var genericClassComm2 = new GenericListClass();
-            genericClassComm2.Key = "Descrizione";
-            genericClassComm2.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[802];
-            cmbCommesseOrdineVisualizzazione.Items.Add(genericClassComm2);
+            var commessePerDescrizione = new GenericListClass();
+            commessePerDescrizione.Key = "Descrizione";
+            commessePerDescrizione.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[802];
+            cmbCommesseOrdineVisualizzazione.Items.Add(commessePerDescrizione);
 
             cmbCommesseOrdineVisualizzazione.ValueMember = "Key";
             cmbCommesseOrdineVisualizzazione.DisplayMember = "Descrizione";
