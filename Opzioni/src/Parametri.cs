@@ -114,11 +114,9 @@ namespace Opzioni
 
             this.Visible = false;
 
-            ConfigurazioniSoftware _but = ConfigurazioniSoftware;
-            _but.DefinizioneObjStd(this, "");
+            ConfigurazioniSoftware.DefinizioneObjStd(this, "");
 
-            this.Text = _but.DescrizioniInLingua[13] + " (" + _but.DescrizioniInLingua[1] + " " + _but.Constants.Application.Versione + ")";
-            _but = null;
+            this.Text = ConfigurazioniSoftware.DescrizioniInLingua[13] + " (" + ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.StandardDescriptions.Versione] + " " + ConfigurazioniSoftware.Constants.Application.Versione + ")";
 
             tlbStandard.Buttons.Add(tlbBtnHelp);
             tlbStandard.ImageList = ConfigurazioniSoftware.imlStandard;
@@ -138,12 +136,12 @@ namespace Opzioni
             cmbLingua.DropDownStyle = ComboBoxStyle.DropDownList;
             this.Controls.Add(cmbLingua);
 
-            var _Lingua = new Configurazioni.Lingue();
-            _Lingua.ConfigurazioniSoftware = ConfigurazioniSoftware;
+            var lingue = new Configurazioni.Lingue();
+            lingue.ConfigurazioniSoftware = ConfigurazioniSoftware;
             cmbLingua.DisplayMember = "Descrizione";
             cmbLingua.ValueMember = "Descrizione";
-            cmbLingua.DataSource = _Lingua.Load();
-            _Lingua = null;
+            cmbLingua.DataSource = lingue.Load();
+            lingue = null;
 
             panelConnessione.PosizioneRiga = cmbLingua.PosizioneRiga + 1;
             panelConnessione.Visible = false;
@@ -156,10 +154,7 @@ namespace Opzioni
 
             cmbConnessioneTipo.PosizioneRiga = lblConnessioneTipo.PosizioneRiga;
             cmbConnessioneTipo.PosizioneColonna = lblConnessioneTipo.PosizioneColonna + 1;
-            {
-                System.Drawing.Rectangle withBlock = Screen.PrimaryScreen.Bounds;
-                cmbConnessioneTipo.Width = (int)Math.Round(withBlock.Width * 0.15);
-            }
+            cmbConnessioneTipo.Width = (int)Math.Round(Screen.PrimaryScreen.Bounds.Width * 0.15);
             cmbConnessioneTipo.DropDownStyle = ComboBoxStyle.DropDownList;
             cmbConnessioneTipo.Items.Add(ConfigurazioniSoftware.DescrizioniInLingua[863]);
             if (ConfigurazioniSoftware.CurrentUser.Trial.Validita == ControlloTrialResult.Valido)
@@ -177,10 +172,7 @@ namespace Opzioni
 
                 txtConnessioneString.PosizioneRiga = lblConnessioneString.PosizioneRiga;
                 txtConnessioneString.PosizioneColonna = lblConnessioneString.PosizioneColonna + 1;
-                {
-                    System.Drawing.Rectangle withBlock = Screen.PrimaryScreen.Bounds;
-                    txtConnessioneString.Width = (int)Math.Round(withBlock.Width * 0.3);
-                }
+                txtConnessioneString.Width = (int)Math.Round(Screen.PrimaryScreen.Bounds.Width * 0.3);
                 panelConnessione.Controls.Add(txtConnessioneString);
 
                 btnAllineaArchivioSql.PosizioneRiga = lblConnessioneString.PosizioneRiga;
@@ -230,15 +222,15 @@ namespace Opzioni
             cmbOrariOrdineVisualizzazione.DropDownStyle = ComboBoxStyle.DropDownList;
             this.Controls.Add(cmbOrariOrdineVisualizzazione);
 
-            var genericClassOrd = new GenericListClass();
-            genericClassOrd.Key = "Codice";
-            genericClassOrd.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[801];
-            cmbOrariOrdineVisualizzazione.Items.Add(genericClassOrd);
+            var orariPerCodice = new GenericListClass();
+            orariPerCodice.Key = "Codice";
+            orariPerCodice.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[801];
+            cmbOrariOrdineVisualizzazione.Items.Add(orariPerCodice);
 
-            var genericClassOrd2 = new GenericListClass();
-            genericClassOrd2.Key = "Descrizione";
-            genericClassOrd2.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[802];
-            cmbOrariOrdineVisualizzazione.Items.Add(genericClassOrd2);
+            var orariPerDescrizione = new GenericListClass();
+            orariPerDescrizione.Key = "Descrizione";
+            orariPerDescrizione.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[802];
+            cmbOrariOrdineVisualizzazione.Items.Add(orariPerDescrizione);
 
             cmbOrariOrdineVisualizzazione.ValueMember = "Key";
             cmbOrariOrdineVisualizzazione.DisplayMember = "Descrizione";
@@ -263,15 +255,15 @@ namespace Opzioni
             cmbCommesseOrdineVisualizzazione.DropDownStyle = ComboBoxStyle.DropDownList;
             this.Controls.Add(cmbCommesseOrdineVisualizzazione);
 
-            var genericClassComm = new GenericListClass();
-            genericClassComm.Key = "Codice";
-            genericClassComm.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[801];
-            cmbCommesseOrdineVisualizzazione.Items.Add(genericClassComm);
+            var commessePerCodice = new GenericListClass();
+            commessePerCodice.Key = "Codice";
+            commessePerCodice.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[801];
+            cmbCommesseOrdineVisualizzazione.Items.Add(commessePerCodice);
 
-            var genericClassComm2 = new GenericListClass();
-            genericClassComm2.Key = "Descrizione";
-            genericClassComm2.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[802];
-            cmbCommesseOrdineVisualizzazione.Items.Add(genericClassComm2);
+            var commessePerDescrizione = new GenericListClass();
+            commessePerDescrizione.Key = "Descrizione";
+            commessePerDescrizione.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[802];
+            cmbCommesseOrdineVisualizzazione.Items.Add(commessePerDescrizione);
 
             cmbCommesseOrdineVisualizzazione.ValueMember = "Key";
             cmbCommesseOrdineVisualizzazione.DisplayMember = "Descrizione";
@@ -410,8 +402,7 @@ namespace Opzioni
 
         private void cmbConnessioneTipo_SelectedValueChanged(object sender, System.EventArgs e)
         {
-            var connessioneTipo = this.cmbConnessioneTipo.SelectedIndex;
-            this.btnAllineaArchivioSql.Visible = connessioneTipo > 0;
+            this.btnAllineaArchivioSql.Visible = this.cmbConnessioneTipo.SelectedIndex > 0;
         }
 
         private void tlbStandard_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
@@ -534,9 +525,9 @@ namespace Opzioni
                 var gestioneDipendenti = new Dipendenti();
                 gestioneDipendenti.ConfigurazioniSoftware = ConfigurazioniSoftware;
             
-                foreach (var sTmp in gestioneDipendenti.GetQualifiche(ConnectionTypeClass.Local))
+                foreach (var qualifica in gestioneDipendenti.GetQualifiche(ConnectionTypeClass.Local))
                 {
-                    strRitorno = gestioneDipendenti.QualificaSave(gestioneDipendenti.QualificaGetCodiceLibero(), sTmp);
+                    strRitorno = gestioneDipendenti.QualificaSave(gestioneDipendenti.QualificaGetCodiceLibero(), qualifica);
                     if (strRitorno != "OK")
                     {
                         this.Cursor = Cursors.Default;
@@ -546,11 +537,10 @@ namespace Opzioni
                     }
                 }
 
-                var dipLocaleTmp = gestioneDipendenti.Load("", ConnectionTypeClass.Local);
-                foreach (var dipendenteTmp in dipLocaleTmp)
+                foreach (var dipendente in gestioneDipendenti.Load("", ConnectionTypeClass.Local))
                 {
-                    dipendenteTmp.Codice = 0;
-                    strRitorno = gestioneDipendenti.SaveOne(dipendenteTmp);
+                    dipendente.Codice = 0;
+                    strRitorno = gestioneDipendenti.SaveOne(dipendente);
                     if (strRitorno != "OK")
                     {
                         this.Cursor = Cursors.Default;
