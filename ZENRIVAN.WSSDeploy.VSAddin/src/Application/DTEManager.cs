@@ -15,7 +15,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Application
     {
         private OutputWindow applicationOutputWindow;
         private OutputWindowPane buildWindow;
-        private static readonly object lockFlag = new object();
+        private static readonly object instanceLock = new object();
         private static DTEManager instance;
 
         private DTEManager(DTE2 application, AddIn addInInst)
@@ -130,7 +130,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Application
                 // The lock stops two threads that read Instance at the same time from each
                 // creating an instance. The constructor reads Connect.Application and
                 // Connect.AddInInstance, so both must be set before the first access.
-                lock (lockFlag)
+                lock (instanceLock)
                 {
                     return instance ??
                         (instance = new DTEManager(Connect.Application, Connect.AddInInstance));

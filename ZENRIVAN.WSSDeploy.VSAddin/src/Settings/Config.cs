@@ -72,62 +72,62 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
 		public static byte[] key = new byte[16];
 		public static byte[] iv = new byte[16];
 
-		private ServerInfo ActiveServerInfo;
+		private ServerInfo activeServerInfo;
 		private string _activeServerName;
 
 		public string ServerName
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.ServerName : "Invalid server name"; }
+			get { return activeServerInfo != null ? activeServerInfo.ServerName : "Invalid server name"; }
 		}
 
 		public string ServicePort
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.ServicePort : "Invalid server port"; }
+			get { return activeServerInfo != null ? activeServerInfo.ServicePort : "Invalid server port"; }
 		}
 
 		public bool UseTargetPath
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.UseTargetPath : false; }
+			get { return activeServerInfo != null ? activeServerInfo.UseTargetPath : false; }
 		}
 
 		public bool UseAllContentUrls
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.UseAllContentUrls : false; }
+			get { return activeServerInfo != null ? activeServerInfo.UseAllContentUrls : false; }
 		}
 
 		public string RemoteDebuggerLogin
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.RemoteDebuggerLogin : string.Empty; }
+			get { return activeServerInfo != null ? activeServerInfo.RemoteDebuggerLogin : string.Empty; }
 		}
 
 		public string RemoteDebuggerPassword
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.GetRemoteDebuggerPassword() : string.Empty; }
+			get { return activeServerInfo != null ? activeServerInfo.GetRemoteDebuggerPassword() : string.Empty; }
 		}
 
 		public bool RecycleAppPoolsBeforeCopyToGAC
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.RecycleAppPoolsBeforeCopyToGAC : true; }
+			get { return activeServerInfo != null ? activeServerInfo.RecycleAppPoolsBeforeCopyToGAC : true; }
 		}
 
 		public bool UseCertificate
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.UseCertificate : false; }
+			get { return activeServerInfo != null ? activeServerInfo.UseCertificate : false; }
 		}
 
 		public string CertificateFileName
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.CertificateFileName : string.Empty; }
+			get { return activeServerInfo != null ? activeServerInfo.CertificateFileName : string.Empty; }
 		}
 
 		public string CertificateFilePassword
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.GetCertificateFilePassword() : string.Empty; }
+			get { return activeServerInfo != null ? activeServerInfo.GetCertificateFilePassword() : string.Empty; }
 		}
 
 		public string IdentityDnsName
 		{
-			get { return ActiveServerInfo != null ? ActiveServerInfo.IdentityDnsName : string.Empty; }
+			get { return activeServerInfo != null ? activeServerInfo.IdentityDnsName : string.Empty; }
 		}
 
 		#region Factory Methods
@@ -149,7 +149,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
 			set
 			{
 				_activeServerName = value;
-				ActiveServerInfo = GetActiveServerInfo();
+				activeServerInfo = GetActiveServerInfo();
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 
 		#region Private Fields
 
-		private static readonly TaskQueue _TaskQueue = new TaskQueue();
+		private static readonly TaskQueue taskQueue = new TaskQueue();
 
 		#endregion
 
@@ -150,12 +150,12 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 
 		protected static void AddTask(Task task)
 		{
-			_TaskQueue.Enqueue(task);
+			taskQueue.Enqueue(task);
 		}
 
 		private static void ClearAllTasks()
 		{
-			_TaskQueue.Clear();
+			taskQueue.Clear();
 		}
 
 		protected static void ClearResultCounter()

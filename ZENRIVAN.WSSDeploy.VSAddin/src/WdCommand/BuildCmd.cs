@@ -63,9 +63,9 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
                 StringBuilder sb = new StringBuilder(string.Format("-BuildWSP true -WSPName \"{0}\" ", WSPFileName));
                 if (!AppConfig.UseTargetPath)
                     sb.Append(string.Format(" -Excludepaths \"{0}\"", Path.GetDirectoryName(ProjectTargetPath)));
-                WSPBuildTask t = new WSPBuildTask(ProjectPath, sb.ToString());
+                WSPBuildTask wspBuild = new WSPBuildTask(ProjectPath, sb.ToString());
                 // WSPBuildTask counts its own success or failure.
-                t.TaskExecute();
+                wspBuild.TaskExecute();
             }
             catch (Exception ex)
             {

@@ -55,12 +55,12 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 			if (gacDirectoryExist)
 			{
 				string exceptionText;
-				var res = Copy(Client.CopyToGAC, GACFolderPath, out exceptionText);
+				var copiedCount = Copy(Client.CopyToGAC, GACFolderPath, out exceptionText);
 
-				if (res > 0)
+				if (copiedCount > 0)
 				{
 					DTEManager.Instance.WriteBuildWindow(
-						string.Format("Copy to GAC \"{0}\": succeeded ({1} copied)", GACFolderPath, res));
+						string.Format("Copy to GAC \"{0}\": succeeded ({1} copied)", GACFolderPath, copiedCount));
 					ResultCounter.Succeeded++;
 				}
 				else
@@ -82,9 +82,9 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 				if (targetFileExist)
 				{
 					string exceptionText;
-					var res = Copy(Client.CopyTargetToGAC, targetFullFileName, out exceptionText);
+					var copiedCount = Copy(Client.CopyTargetToGAC, targetFullFileName, out exceptionText);
 
-					if (res > 0)
+					if (copiedCount > 0)
 					{
 						DTEManager.Instance.WriteBuildWindow(
 							string.Format("Copy to GAC \"{0}\": succeeded", targetFullFileName));
@@ -108,19 +108,19 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 
 		private int Copy(CopyAction action, string path, out string errorText)
 		{
-			var res = 0;
+			var copiedCount = 0;
 			errorText = string.Empty;
 
 			try
 			{
-				res = action(path);
+				copiedCount = action(path);
 			}
 			catch (Exception e)
 			{
 				errorText = e.Message;
 			}
 
-			return res;
+			return copiedCount;
 		}
 	}
 }
