@@ -44,8 +44,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin
                 // Adds the add-in's directory as a value name, with empty data, under the
                 // LookInFolders key in the 32-bit registry view. This makes the 32-bit IDE on a
                 // 64-bit machine search that folder for add-in files.
-                RegistryKey localMachine = Registry.LocalMachine;
-                using RegistryKey registryKey = localMachine.OpenSubKey(
+                using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(
                     "SOFTWARE\\Wow6432Node\\Microsoft\\VisualStudio\\9.0\\AutomationOptions\\LookInFolders", true);
                 // "AssemblyPath" is supplied by the install context and names this assembly, so
                 // its directory is the add-in folder.
@@ -62,8 +61,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin
         {
             try
             {
-                RegistryKey localMachine = Registry.LocalMachine;
-                using RegistryKey registryKey = localMachine.OpenSubKey(
+                using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(
                     "SOFTWARE\\Wow6432Node\\Microsoft\\VisualStudio\\9.0\\AutomationOptions\\LookInFolders", true);
                 string assemblyDirectory = Path.GetDirectoryName(this.Context.Parameters["AssemblyPath"]);
                 // DeleteValue throws when the value is absent. That case is caught and logged, so

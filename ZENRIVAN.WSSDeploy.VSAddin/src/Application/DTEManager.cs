@@ -222,8 +222,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Application
             ProjectItem selectedItem = null;
             if (this.Application.SelectedItems.Count > 0)
             {
-                SelectedItem selItem = this.Application.SelectedItems.Item(1);
-                selectedItem = selItem.ProjectItem;
+                selectedItem = this.Application.SelectedItems.Item(1).ProjectItem;
             }
 
             return selectedItem;
