@@ -16,8 +16,8 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
         public static BaseCmd Create(bool beginGroup, CommandBar[] commandbars)
         {
             BuildCmd cmd = new BuildCmd();
-            cmd.CommandInstance = (DTEManager.Instance.Menu.CreateCommand("BUILDWSP", "&Build WSP", "Build WSP file from current project", "Global::Ctrl+`,B",
-                new ExecuteDelegate(cmd.Execute), new StatusDelegate(cmd.Status)));
+            cmd.CommandInstance = DTEManager.Instance.Menu.CreateCommand("BUILDWSP", "&Build WSP", "Build WSP file from current project", "Global::Ctrl+`,B",
+                cmd.Execute, cmd.Status);
            
             if (DTEManager.Instance.Menu != null)
             {
@@ -48,7 +48,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
         /// </summary>
         public override void DoPreExecute()
         {
-            ((_Solution)DTEManager.Instance.Application.Solution).SolutionBuild.Build(true);
+            DTEManager.Instance.Application.Solution.SolutionBuild.Build(true);
             base.DoPreExecute();
         }
 
@@ -58,7 +58,7 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
             // queued separately.
             try
             {
-                ((_Solution)DTEManager.Instance.Application.Solution).SolutionBuild.Build(true);
+                DTEManager.Instance.Application.Solution.SolutionBuild.Build(true);
                 // Keep these arguments identical to the ones built in DoExecute.
                 StringBuilder sb = new StringBuilder(string.Format("-BuildWSP true -WSPName \"{0}\" ", WSPFileName));
                 if (!AppConfig.UseTargetPath)

@@ -15,8 +15,8 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
         public static BaseCmd Create(bool beginGroup, CommandBar[] commandbars)
         {
             KillRemoteDebuggerCmd cmd = new KillRemoteDebuggerCmd();
-            cmd.CommandInstance = (DTEManager.Instance.Menu.CreateCommand("KILLREMOTEDEBUGGER", "&Kill remote debugger", "Kill remote debugger monitor", "Global::Ctrl+`,K", 
-                new ExecuteDelegate(cmd.Execute), new StatusDelegate(cmd.Status)));
+            cmd.CommandInstance = DTEManager.Instance.Menu.CreateCommand("KILLREMOTEDEBUGGER", "&Kill remote debugger", "Kill remote debugger monitor", "Global::Ctrl+`,K", 
+                cmd.Execute, cmd.Status);
            
             if (DTEManager.Instance.Menu != null)
             {
