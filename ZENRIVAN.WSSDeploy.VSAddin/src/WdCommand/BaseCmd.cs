@@ -15,10 +15,6 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 {
 	public abstract class BaseCmd : IWdCmd
 	{
-		#region Protected Fields
-
-		#endregion
-
 		#region Private Fields
 
 		private static readonly TaskQueue taskQueue = new TaskQueue();
