@@ -39,28 +39,26 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.Settings
 		{
 			if (RemoteDebuggerPassword == null) return string.Empty;
 
-			var str = Utils.Crypto.DecryptStringFromBytes_AES(RemoteDebuggerPassword, Config.key, Config.iv);
-			return string.IsNullOrEmpty(str) ? string.Empty : str;
+			var password = Utils.Crypto.DecryptStringFromBytes_AES(RemoteDebuggerPassword, Config.key, Config.iv);
+			return string.IsNullOrEmpty(password) ? string.Empty : password;
 		}
 
-		public void SetRemoteDebuggerPassword(string str)
+		public void SetRemoteDebuggerPassword(string password)
 		{
-			var bytes = string.IsNullOrEmpty(str) ? null : Utils.Crypto.EncryptStringToBytes_AES(str, Config.key, Config.iv);
-			RemoteDebuggerPassword = bytes;
+			RemoteDebuggerPassword = string.IsNullOrEmpty(password) ? null : Utils.Crypto.EncryptStringToBytes_AES(password, Config.key, Config.iv);
 		}
 
 		public string GetCertificateFilePassword()
 		{
 			if (CertificateFilePassword == null) return string.Empty;
 
-			var str = Utils.Crypto.DecryptStringFromBytes_AES(CertificateFilePassword, Config.key, Config.iv);
-			return string.IsNullOrEmpty(str) ? string.Empty : str;
+			var password = Utils.Crypto.DecryptStringFromBytes_AES(CertificateFilePassword, Config.key, Config.iv);
+			return string.IsNullOrEmpty(password) ? string.Empty : password;
 		}
 
-		public void SetCertificateFilePassword(string str)
+		public void SetCertificateFilePassword(string password)
 		{
-			var bytes = string.IsNullOrEmpty(str) ? null : Utils.Crypto.EncryptStringToBytes_AES(str, Config.key, Config.iv);
-			CertificateFilePassword = bytes;
+			CertificateFilePassword = string.IsNullOrEmpty(password) ? null : Utils.Crypto.EncryptStringToBytes_AES(password, Config.key, Config.iv);
 		}
 	}
 
