@@ -15,13 +15,9 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 {
 	public abstract class BaseCmd : IWdCmd
 	{
-		#region Protected Fields
-
-		#endregion
-
 		#region Private Fields
 
-		private static readonly TaskQueue _TaskQueue = new TaskQueue();
+		private static readonly TaskQueue taskQueue = new TaskQueue();
 
 		#endregion
 
@@ -150,12 +146,12 @@ namespace ZENRIVAN.WSSDeploy.VSAddin.WdCommand
 
 		protected static void AddTask(Task task)
 		{
-			_TaskQueue.Enqueue(task);
+			taskQueue.Enqueue(task);
 		}
 
 		private static void ClearAllTasks()
 		{
-			_TaskQueue.Clear();
+			taskQueue.Clear();
 		}
 
 		protected static void ClearResultCounter()
