@@ -517,7 +517,7 @@ namespace Calendario
                 withBlock.ConfigurazioniSoftware = ConfigurazioniSoftware;
                 foreach (Configurazioni.DipendenteClass DipendenteElement in withBlock.Load(""))
                 {
-                    if (DipendenteElement.get_IsAttivo(Appuntamento.Data) == true)
+                    if (DipendenteElement.IsAttivo(Appuntamento.Data) == true)
                     {
                         {
                             var VItem = new ValueItem();

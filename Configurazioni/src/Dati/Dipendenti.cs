@@ -20,7 +20,7 @@ namespace Configurazioni
         public string NomeCompleto => (Cognome + " " + Nome).Trim();
 
         /// <summary>Whether the employee is employed on the date.</summary>
-        public bool get_IsAttivo(DateTime data)
+        public bool IsAttivo(DateTime data)
         {
             return DataAssunzione.Date <= data.Date && (DataLicenziamento == DateTime.MinValue || DataLicenziamento.Date >= data.Date);
         }
