@@ -28,94 +28,13 @@ namespace WordExport
     public class ExportToWord
     {
         public delegate void IniziaElaborazioneEventHandler(int MaxRecord);
-        private IniziaElaborazioneEventHandler IniziaElaborazioneEvent;
-        public event IniziaElaborazioneEventHandler IniziaElaborazione
-        {
-            add
-            {
-                IniziaElaborazioneEventHandler iniziaElaborazioneEvent = IniziaElaborazioneEvent;
-                IniziaElaborazioneEventHandler iniziaElaborazioneEventHandler;
-                do
-                {
-                    iniziaElaborazioneEventHandler = iniziaElaborazioneEvent;
-                    IniziaElaborazioneEventHandler value2 = (IniziaElaborazioneEventHandler)System.Delegate.Combine(iniziaElaborazioneEventHandler, value);
-                    iniziaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref IniziaElaborazioneEvent, value2, iniziaElaborazioneEventHandler);
-                }
-                while ((object)iniziaElaborazioneEvent != iniziaElaborazioneEventHandler);
-            }
-            remove
-            {
-                IniziaElaborazioneEventHandler iniziaElaborazioneEvent = IniziaElaborazioneEvent;
-                IniziaElaborazioneEventHandler iniziaElaborazioneEventHandler;
-                do
-                {
-                    iniziaElaborazioneEventHandler = iniziaElaborazioneEvent;
-                    IniziaElaborazioneEventHandler value2 = (IniziaElaborazioneEventHandler)System.Delegate.Remove(iniziaElaborazioneEventHandler, value);
-                    iniziaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref IniziaElaborazioneEvent, value2, iniziaElaborazioneEventHandler);
-                }
-                while ((object)iniziaElaborazioneEvent != iniziaElaborazioneEventHandler);
-            }
-        }
+        public event IniziaElaborazioneEventHandler IniziaElaborazione;
 
         public delegate void ContinuaElaborazioneEventHandler(string ExecuteRecord);
-        private ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent;
-        public event ContinuaElaborazioneEventHandler ContinuaElaborazione
-        {
-            add
-            {
-                ContinuaElaborazioneEventHandler continuaElaborazioneEvent = ContinuaElaborazioneEvent;
-                ContinuaElaborazioneEventHandler continuaElaborazioneEventHandler;
-                do
-                {
-                    continuaElaborazioneEventHandler = continuaElaborazioneEvent;
-                    ContinuaElaborazioneEventHandler value2 = (ContinuaElaborazioneEventHandler)System.Delegate.Combine(continuaElaborazioneEventHandler, value);
-                    continuaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref ContinuaElaborazioneEvent, value2, continuaElaborazioneEventHandler);
-                }
-                while ((object)continuaElaborazioneEvent != continuaElaborazioneEventHandler);
-            }
-            remove
-            {
-                ContinuaElaborazioneEventHandler continuaElaborazioneEvent = ContinuaElaborazioneEvent;
-                ContinuaElaborazioneEventHandler continuaElaborazioneEventHandler;
-                do
-                {
-                    continuaElaborazioneEventHandler = continuaElaborazioneEvent;
-                    ContinuaElaborazioneEventHandler value2 = (ContinuaElaborazioneEventHandler)System.Delegate.Remove(continuaElaborazioneEventHandler, value);
-                    continuaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref ContinuaElaborazioneEvent, value2, continuaElaborazioneEventHandler);
-                }
-                while ((object)continuaElaborazioneEvent != continuaElaborazioneEventHandler);
-            }
-        }
+        public event ContinuaElaborazioneEventHandler ContinuaElaborazione;
 
         public delegate void ElaborazioneTerminataEventHandler();
-        private ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent;
-        public event ElaborazioneTerminataEventHandler ElaborazioneTerminata
-        {
-            add
-            {
-                ElaborazioneTerminataEventHandler elaborazioneTerminataEvent = ElaborazioneTerminataEvent;
-                ElaborazioneTerminataEventHandler elaborazioneTerminataEventHandler;
-                do
-                {
-                    elaborazioneTerminataEventHandler = elaborazioneTerminataEvent;
-                    ElaborazioneTerminataEventHandler value2 = (ElaborazioneTerminataEventHandler)System.Delegate.Combine(elaborazioneTerminataEventHandler, value);
-                    elaborazioneTerminataEvent = System.Threading.Interlocked.CompareExchange(ref ElaborazioneTerminataEvent, value2, elaborazioneTerminataEventHandler);
-                }
-                while ((object)elaborazioneTerminataEvent != elaborazioneTerminataEventHandler);
-            }
-            remove
-            {
-                ElaborazioneTerminataEventHandler elaborazioneTerminataEvent = ElaborazioneTerminataEvent;
-                ElaborazioneTerminataEventHandler elaborazioneTerminataEventHandler;
-                do
-                {
-                    elaborazioneTerminataEventHandler = elaborazioneTerminataEvent;
-                    ElaborazioneTerminataEventHandler value2 = (ElaborazioneTerminataEventHandler)System.Delegate.Remove(elaborazioneTerminataEventHandler, value);
-                    elaborazioneTerminataEvent = System.Threading.Interlocked.CompareExchange(ref ElaborazioneTerminataEvent, value2, elaborazioneTerminataEventHandler);
-                }
-                while ((object)elaborazioneTerminataEvent != elaborazioneTerminataEventHandler);
-            }
-        }
+        public event ElaborazioneTerminataEventHandler ElaborazioneTerminata;
 
 
 
@@ -163,7 +82,7 @@ namespace WordExport
             Configurazioni.Dipendenti ConfigDipendenti = new Configurazioni.Dipendenti();
             ConfigDipendenti.ConfigurazioniSoftware = ConfigurazioniSoftware;
 
-            IniziaElaborazioneEvent?.Invoke(IDDipendenti.Count);
+            IniziaElaborazione?.Invoke(IDDipendenti.Count);
 
             // Word is quit at the end of each run, so each run starts its own
             objWord = new NetOffice.WordApi.Application();
@@ -179,7 +98,7 @@ namespace WordExport
                     DipendenteClass Dipendente = ConfigDipendenti.GetDipendente_ByID(IDDipendente);
 
 
-                    ContinuaElaborazioneEvent?.Invoke(Dipendente.NomeCompleto);
+                    ContinuaElaborazione?.Invoke(Dipendente.NomeCompleto);
 
                     if (Dipendente.Codice > 0)
                     {
@@ -354,7 +273,7 @@ namespace WordExport
 
 
 
-                ElaborazioneTerminataEvent?.Invoke();
+                ElaborazioneTerminata?.Invoke();
             }
 
         }
