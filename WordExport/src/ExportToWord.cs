@@ -164,55 +164,55 @@ namespace WordExport
                             {
                                 item.Select();
 
-                                List<GenericListClass> GenericList1 = new List<GenericListClass>();
-                                GenericListClass objGenericList1 = new GenericListClass();
+                                List<GenericListClass> ShapeGenericList = new List<GenericListClass>();
+                                GenericListClass objShapeGenericList = new GenericListClass();
 
 
-                                objGenericList1.Key = "<<Societa_RagioneSociale>>";
-                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
-                                GenericList1.Add(objGenericList1);
+                                objShapeGenericList.Key = "<<Societa_RagioneSociale>>";
+                                objShapeGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
+                                ShapeGenericList.Add(objShapeGenericList);
 
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Societa_Indirizzo>>";
-                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.Indirizzo;
-                                GenericList1.Add(objGenericList1);
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Societa_Indirizzo>>";
+                                objShapeGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.Indirizzo;
+                                ShapeGenericList.Add(objShapeGenericList);
 
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Societa_Citta>>";
-                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.CAP + " " + ConfigurazioniSoftware.CurrentUser.Citta + " (" + ConfigurazioniSoftware.CurrentUser.Provincia + ")";
-                                GenericList1.Add(objGenericList1);
-
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Societa_Piva>>";
-                                objGenericList1.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[DescrizioniInLingua.PartitaIva] + ": " + ConfigurazioniSoftware.CurrentUser.PartitaIva;
-                                GenericList1.Add(objGenericList1);
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Societa_Citta>>";
+                                objShapeGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.CAP + " " + ConfigurazioniSoftware.CurrentUser.Citta + " (" + ConfigurazioniSoftware.CurrentUser.Provincia + ")";
+                                ShapeGenericList.Add(objShapeGenericList);
 
 
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Tes_Dip>>";
-                                objGenericList1.Descrizione = Dipendente.NomeCompleto;
-                                GenericList1.Add(objGenericList1);
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Tes_DataNascita>>";
-                                objGenericList1.Descrizione = Dipendente.DataNascita.ToShortDateString();
-                                GenericList1.Add(objGenericList1);
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Tes_DataAss>>";
-                                objGenericList1.Descrizione = Dipendente.DataAssunzione.ToShortDateString();
-                                GenericList1.Add(objGenericList1);
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Tes_Matricola>>";
-                                objGenericList1.Descrizione = Dipendente.Matricola;
-                                GenericList1.Add(objGenericList1);
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Societa_Piva>>";
+                                objShapeGenericList.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[DescrizioniInLingua.PartitaIva] + ": " + ConfigurazioniSoftware.CurrentUser.PartitaIva;
+                                ShapeGenericList.Add(objShapeGenericList);
 
 
 
-                                ReplaceTemplateText(GenericList1);
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Tes_Dip>>";
+                                objShapeGenericList.Descrizione = Dipendente.NomeCompleto;
+                                ShapeGenericList.Add(objShapeGenericList);
+
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Tes_DataNascita>>";
+                                objShapeGenericList.Descrizione = Dipendente.DataNascita.ToShortDateString();
+                                ShapeGenericList.Add(objShapeGenericList);
+
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Tes_DataAss>>";
+                                objShapeGenericList.Descrizione = Dipendente.DataAssunzione.ToShortDateString();
+                                ShapeGenericList.Add(objShapeGenericList);
+
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Tes_Matricola>>";
+                                objShapeGenericList.Descrizione = Dipendente.Matricola;
+                                ShapeGenericList.Add(objShapeGenericList);
+
+
+
+                                ReplaceTemplateText(ShapeGenericList);
 
 
                                 if (objWord.Selection.Bookmarks.Count > 0)
