@@ -143,18 +143,18 @@ namespace Excel
             DataTable tabella = ((System.Data.DataView)(this.GridToExport.DataSource)).Table;
             if (tabella.Columns.Contains(GridColumn.DataField))
             {
-                IWorksheet objCella = Worksheet;
+                IWorksheet oSheet = Worksheet;
 
                 if (tabella.Columns[GridColumn.DataField].DataType == typeof(System.String))
                 {
                     if (GridColumn.Value.ToString().Contains(Environment.NewLine))
                     {
                         if (GridColumn.Value.ToString().Length > 32767)
-                            objCella.Cells[nRiga, nColonna].Value = GridColumn.Value.ToString().Substring(0, 32767).Trim().Replace(Environment.NewLine, "\n");
+                            oSheet.Cells[nRiga, nColonna].Value = GridColumn.Value.ToString().Substring(0, 32767).Trim().Replace(Environment.NewLine, "\n");
                         else
-                            objCella.Cells[nRiga, nColonna].Value = GridColumn.Value.ToString().Replace(Environment.NewLine, "\n");
+                            oSheet.Cells[nRiga, nColonna].Value = GridColumn.Value.ToString().Replace(Environment.NewLine, "\n");
 
-                        this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.ACapoAutomatico);
+                        this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.ACapoAutomatico);
 
                         if (!ColonneDaAdattare.Contains("@" + nColonna.ToString() + "@"))
                         {
@@ -164,11 +164,11 @@ namespace Excel
                     else if (GridColumn.Value.ToString().Length > 100)
                     {
                         if (GridColumn.Value.ToString().Length > 32767)
-                            objCella.Cells[nRiga, nColonna].Value = GridColumn.Value.ToString().Substring(0, 32767).Trim().Replace(Environment.NewLine, "\n");
+                            oSheet.Cells[nRiga, nColonna].Value = GridColumn.Value.ToString().Substring(0, 32767).Trim().Replace(Environment.NewLine, "\n");
                         else
-                            objCella.Cells[nRiga, nColonna].Value = GridColumn.Value.ToString();
+                            oSheet.Cells[nRiga, nColonna].Value = GridColumn.Value.ToString();
 
-                        this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.ACapoAutomatico);
+                        this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.ACapoAutomatico);
 
                         if (!ColonneDaAdattare.Contains("@" + nColonna.ToString() + "@"))
                         {
@@ -177,11 +177,11 @@ namespace Excel
                     }
                     else
                     {
-                        this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.Format_Text);
-                        objCella.Cells[nRiga, nColonna].Value = GridColumn.Value;
+                        this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.Format_Text);
+                        oSheet.Cells[nRiga, nColonna].Value = GridColumn.Value;
                     }
 
-                    this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Sinistra);
+                    this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Sinistra);
                 }
                 else if (tabella.Columns[GridColumn.DataField].DataType == typeof(System.Double) ||
                          tabella.Columns[GridColumn.DataField].DataType == typeof(System.Int32))
@@ -193,19 +193,19 @@ namespace Excel
                         {
                             //vado ad esportare il testo, non il valore perchè c'è un dizionario che traduce
                             //il valore in testo e quindi scrivo quello perchè mi da più informazioni
-                            objCella.Cells[nRiga, nColonna].Value = GridColumn.Text;
+                            oSheet.Cells[nRiga, nColonna].Value = GridColumn.Text;
                         }
                         else
                         {
-                            objCella.Cells[nRiga, nColonna].Value = GridColumn.Value;
+                            oSheet.Cells[nRiga, nColonna].Value = GridColumn.Value;
                         }
                     }
 
-                    this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Destra);
+                    this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Destra);
                 }
                 else if (tabella.Columns[GridColumn.DataField].DataType == typeof(System.DateTime))
                 {
-                    this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.Format_Text);
+                    this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.Format_Text);
 
                     //Mi serve fare questa verifica altrimenti da errore nel caso di colonna null
                     if (GridColumn.Value != System.DBNull.Value)
@@ -214,33 +214,33 @@ namespace Excel
                         {
                             //vado ad esportare il testo, non il valore perchè c'è un dizionario che traduce
                             //il valore in testo e quindi scrivo quello perchè mi da più informazioni
-                            objCella.Cells[nRiga, nColonna].Value = GridColumn.Text;
+                            oSheet.Cells[nRiga, nColonna].Value = GridColumn.Text;
                         }
                         else
                         {
-                            objCella.Cells[nRiga, nColonna].Value = Convert.ToDateTime(GridColumn.Value.ToString()).Date.ToString("d");
+                            oSheet.Cells[nRiga, nColonna].Value = Convert.ToDateTime(GridColumn.Value.ToString()).Date.ToString("d");
                         }
                     }
 
-                    this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Destra);
+                    this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Destra);
                 }
                 else if (tabella.Columns[GridColumn.DataField].DataType == typeof(System.Boolean))
                 {
                     if (GridColumn.Value == System.DBNull.Value || Conversions.ToBoolean(GridColumn.Value) == false)
                     {
-                        objCella.Cells[nRiga, nColonna].Value = "-";
+                        oSheet.Cells[nRiga, nColonna].Value = "-";
                     }
                     else
                     {
-                        objCella.Cells[nRiga, nColonna].Value = "X";
+                        oSheet.Cells[nRiga, nColonna].Value = "X";
                     }
 
-                    this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Centrato);
+                    this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Centrato);
                 }
 
-                this.ExcelFunctions.FormatCell(objCella.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoVerticale_Centrato);
+                this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoVerticale_Centrato);
 
-                objCella = null;
+                oSheet = null;
             }
         }
 
