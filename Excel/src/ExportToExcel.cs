@@ -108,17 +108,17 @@ namespace Excel
 
             ColonneDaAdattare.Clear();
 
-            IWorksheet objXLR = Worksheet;
+            IWorksheet oSheet = Worksheet;
 
             if (GridToExport.Caption.Length > 0)
             {
-                this.ExcelFunctions.FormatCell(objXLR.Cells[nRiga, nColonna], ExcelEnum.tFormat.Format_Text);
-                objXLR.Cells[nRiga, nColonna].Value = GridToExport.Caption;
-                this.ExcelFunctions.FormatCell(objXLR.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Centrato);
-                this.ExcelFunctions.FormatCell(objXLR.Cells[nRiga, nColonna], ExcelEnum.tFormat.Format_BordatoGrigio);
-                this.ExcelFunctions.FormatCell(objXLR.Cells[nRiga, nColonna], ExcelEnum.tFormat.Font_Bold);
+                this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.Format_Text);
+                oSheet.Cells[nRiga, nColonna].Value = GridToExport.Caption;
+                this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.AlineamentoOrizzontale_Centrato);
+                this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.Format_BordatoGrigio);
+                this.ExcelFunctions.FormatCell(oSheet.Cells[nRiga, nColonna], ExcelEnum.tFormat.Font_Bold);
 
-                objXLR.Range[this.ExcelFunctions.StringaColonna(nColonna) + (nRiga + 1).ToString() + ":" +
+                oSheet.Range[this.ExcelFunctions.StringaColonna(nColonna) + (nRiga + 1).ToString() + ":" +
                              this.ExcelFunctions.StringaColonna(nColonna + this.GridToExport.Columns.Count - 2) + (nRiga + 1).ToString()].Merge();
                 //-2 perchè quello corrente non c'è ancora e poi deve partire da 0
 
@@ -135,7 +135,7 @@ namespace Excel
                 nRiga += 1;
             }
 
-            objXLR = null;
+            oSheet = null;
         }
 
         private void FormatText(C1.Win.C1TrueDBGrid.C1DataColumn GridColumn)
