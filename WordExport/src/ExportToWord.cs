@@ -28,94 +28,13 @@ namespace WordExport
     public class ExportToWord
     {
         public delegate void IniziaElaborazioneEventHandler(int MaxRecord);
-        private IniziaElaborazioneEventHandler IniziaElaborazioneEvent;
-        public event IniziaElaborazioneEventHandler IniziaElaborazione
-        {
-            add
-            {
-                IniziaElaborazioneEventHandler iniziaElaborazioneEvent = IniziaElaborazioneEvent;
-                IniziaElaborazioneEventHandler iniziaElaborazioneEventHandler;
-                do
-                {
-                    iniziaElaborazioneEventHandler = iniziaElaborazioneEvent;
-                    IniziaElaborazioneEventHandler value2 = (IniziaElaborazioneEventHandler)System.Delegate.Combine(iniziaElaborazioneEventHandler, value);
-                    iniziaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref IniziaElaborazioneEvent, value2, iniziaElaborazioneEventHandler);
-                }
-                while ((object)iniziaElaborazioneEvent != iniziaElaborazioneEventHandler);
-            }
-            remove
-            {
-                IniziaElaborazioneEventHandler iniziaElaborazioneEvent = IniziaElaborazioneEvent;
-                IniziaElaborazioneEventHandler iniziaElaborazioneEventHandler;
-                do
-                {
-                    iniziaElaborazioneEventHandler = iniziaElaborazioneEvent;
-                    IniziaElaborazioneEventHandler value2 = (IniziaElaborazioneEventHandler)System.Delegate.Remove(iniziaElaborazioneEventHandler, value);
-                    iniziaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref IniziaElaborazioneEvent, value2, iniziaElaborazioneEventHandler);
-                }
-                while ((object)iniziaElaborazioneEvent != iniziaElaborazioneEventHandler);
-            }
-        }
+        public event IniziaElaborazioneEventHandler IniziaElaborazione;
 
         public delegate void ContinuaElaborazioneEventHandler(string ExecuteRecord);
-        private ContinuaElaborazioneEventHandler ContinuaElaborazioneEvent;
-        public event ContinuaElaborazioneEventHandler ContinuaElaborazione
-        {
-            add
-            {
-                ContinuaElaborazioneEventHandler continuaElaborazioneEvent = ContinuaElaborazioneEvent;
-                ContinuaElaborazioneEventHandler continuaElaborazioneEventHandler;
-                do
-                {
-                    continuaElaborazioneEventHandler = continuaElaborazioneEvent;
-                    ContinuaElaborazioneEventHandler value2 = (ContinuaElaborazioneEventHandler)System.Delegate.Combine(continuaElaborazioneEventHandler, value);
-                    continuaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref ContinuaElaborazioneEvent, value2, continuaElaborazioneEventHandler);
-                }
-                while ((object)continuaElaborazioneEvent != continuaElaborazioneEventHandler);
-            }
-            remove
-            {
-                ContinuaElaborazioneEventHandler continuaElaborazioneEvent = ContinuaElaborazioneEvent;
-                ContinuaElaborazioneEventHandler continuaElaborazioneEventHandler;
-                do
-                {
-                    continuaElaborazioneEventHandler = continuaElaborazioneEvent;
-                    ContinuaElaborazioneEventHandler value2 = (ContinuaElaborazioneEventHandler)System.Delegate.Remove(continuaElaborazioneEventHandler, value);
-                    continuaElaborazioneEvent = System.Threading.Interlocked.CompareExchange(ref ContinuaElaborazioneEvent, value2, continuaElaborazioneEventHandler);
-                }
-                while ((object)continuaElaborazioneEvent != continuaElaborazioneEventHandler);
-            }
-        }
+        public event ContinuaElaborazioneEventHandler ContinuaElaborazione;
 
         public delegate void ElaborazioneTerminataEventHandler();
-        private ElaborazioneTerminataEventHandler ElaborazioneTerminataEvent;
-        public event ElaborazioneTerminataEventHandler ElaborazioneTerminata
-        {
-            add
-            {
-                ElaborazioneTerminataEventHandler elaborazioneTerminataEvent = ElaborazioneTerminataEvent;
-                ElaborazioneTerminataEventHandler elaborazioneTerminataEventHandler;
-                do
-                {
-                    elaborazioneTerminataEventHandler = elaborazioneTerminataEvent;
-                    ElaborazioneTerminataEventHandler value2 = (ElaborazioneTerminataEventHandler)System.Delegate.Combine(elaborazioneTerminataEventHandler, value);
-                    elaborazioneTerminataEvent = System.Threading.Interlocked.CompareExchange(ref ElaborazioneTerminataEvent, value2, elaborazioneTerminataEventHandler);
-                }
-                while ((object)elaborazioneTerminataEvent != elaborazioneTerminataEventHandler);
-            }
-            remove
-            {
-                ElaborazioneTerminataEventHandler elaborazioneTerminataEvent = ElaborazioneTerminataEvent;
-                ElaborazioneTerminataEventHandler elaborazioneTerminataEventHandler;
-                do
-                {
-                    elaborazioneTerminataEventHandler = elaborazioneTerminataEvent;
-                    ElaborazioneTerminataEventHandler value2 = (ElaborazioneTerminataEventHandler)System.Delegate.Remove(elaborazioneTerminataEventHandler, value);
-                    elaborazioneTerminataEvent = System.Threading.Interlocked.CompareExchange(ref ElaborazioneTerminataEvent, value2, elaborazioneTerminataEventHandler);
-                }
-                while ((object)elaborazioneTerminataEvent != elaborazioneTerminataEventHandler);
-            }
-        }
+        public event ElaborazioneTerminataEventHandler ElaborazioneTerminata;
 
 
 
@@ -163,7 +82,7 @@ namespace WordExport
             Configurazioni.Dipendenti ConfigDipendenti = new Configurazioni.Dipendenti();
             ConfigDipendenti.ConfigurazioniSoftware = ConfigurazioniSoftware;
 
-            IniziaElaborazioneEvent?.Invoke(IDDipendenti.Count);
+            IniziaElaborazione?.Invoke(IDDipendenti.Count);
 
             // Word is quit at the end of each run, so each run starts its own
             objWord = new NetOffice.WordApi.Application();
@@ -179,7 +98,7 @@ namespace WordExport
                     DipendenteClass Dipendente = ConfigDipendenti.GetDipendente_ByID(IDDipendente);
 
 
-                    ContinuaElaborazioneEvent?.Invoke(Dipendente.NomeCompleto);
+                    ContinuaElaborazione?.Invoke(Dipendente.NomeCompleto);
 
                     if (Dipendente.Codice > 0)
                     {
@@ -245,55 +164,55 @@ namespace WordExport
                             {
                                 item.Select();
 
-                                List<GenericListClass> GenericList1 = new List<GenericListClass>();
-                                GenericListClass objGenericList1 = new GenericListClass();
+                                List<GenericListClass> ShapeGenericList = new List<GenericListClass>();
+                                GenericListClass objShapeGenericList = new GenericListClass();
 
 
-                                objGenericList1.Key = "<<Societa_RagioneSociale>>";
-                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
-                                GenericList1.Add(objGenericList1);
+                                objShapeGenericList.Key = "<<Societa_RagioneSociale>>";
+                                objShapeGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
+                                ShapeGenericList.Add(objShapeGenericList);
 
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Societa_Indirizzo>>";
-                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.Indirizzo;
-                                GenericList1.Add(objGenericList1);
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Societa_Indirizzo>>";
+                                objShapeGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.Indirizzo;
+                                ShapeGenericList.Add(objShapeGenericList);
 
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Societa_Citta>>";
-                                objGenericList1.Descrizione = ConfigurazioniSoftware.CurrentUser.CAP + " " + ConfigurazioniSoftware.CurrentUser.Citta + " (" + ConfigurazioniSoftware.CurrentUser.Provincia + ")";
-                                GenericList1.Add(objGenericList1);
-
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Societa_Piva>>";
-                                objGenericList1.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[DescrizioniInLingua.PartitaIva] + ": " + ConfigurazioniSoftware.CurrentUser.PartitaIva;
-                                GenericList1.Add(objGenericList1);
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Societa_Citta>>";
+                                objShapeGenericList.Descrizione = ConfigurazioniSoftware.CurrentUser.CAP + " " + ConfigurazioniSoftware.CurrentUser.Citta + " (" + ConfigurazioniSoftware.CurrentUser.Provincia + ")";
+                                ShapeGenericList.Add(objShapeGenericList);
 
 
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Tes_Dip>>";
-                                objGenericList1.Descrizione = Dipendente.NomeCompleto;
-                                GenericList1.Add(objGenericList1);
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Tes_DataNascita>>";
-                                objGenericList1.Descrizione = Dipendente.DataNascita.ToShortDateString();
-                                GenericList1.Add(objGenericList1);
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Tes_DataAss>>";
-                                objGenericList1.Descrizione = Dipendente.DataAssunzione.ToShortDateString();
-                                GenericList1.Add(objGenericList1);
-
-                                objGenericList1 = new GenericListClass();
-                                objGenericList1.Key = "<<Tes_Matricola>>";
-                                objGenericList1.Descrizione = Dipendente.Matricola;
-                                GenericList1.Add(objGenericList1);
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Societa_Piva>>";
+                                objShapeGenericList.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[DescrizioniInLingua.PartitaIva] + ": " + ConfigurazioniSoftware.CurrentUser.PartitaIva;
+                                ShapeGenericList.Add(objShapeGenericList);
 
 
 
-                                ReplaceTemplateText(GenericList1);
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Tes_Dip>>";
+                                objShapeGenericList.Descrizione = Dipendente.NomeCompleto;
+                                ShapeGenericList.Add(objShapeGenericList);
+
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Tes_DataNascita>>";
+                                objShapeGenericList.Descrizione = Dipendente.DataNascita.ToShortDateString();
+                                ShapeGenericList.Add(objShapeGenericList);
+
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Tes_DataAss>>";
+                                objShapeGenericList.Descrizione = Dipendente.DataAssunzione.ToShortDateString();
+                                ShapeGenericList.Add(objShapeGenericList);
+
+                                objShapeGenericList = new GenericListClass();
+                                objShapeGenericList.Key = "<<Tes_Matricola>>";
+                                objShapeGenericList.Descrizione = Dipendente.Matricola;
+                                ShapeGenericList.Add(objShapeGenericList);
+
+
+
+                                ReplaceTemplateText(ShapeGenericList);
 
 
                                 if (objWord.Selection.Bookmarks.Count > 0)
@@ -354,7 +273,7 @@ namespace WordExport
 
 
 
-                ElaborazioneTerminataEvent?.Invoke();
+                ElaborazioneTerminata?.Invoke();
             }
 
         }
