@@ -303,18 +303,12 @@ namespace Utilita
             lblOrariAll.Left = (int)Math.Round(chkOrariAll.Left + chkOrariAll.Width + 10d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
             txtOrariAnno.Text = DateAndTime.Now.Date.Year.ToString();
 
-            {
-                var withBlock = panelOrari;
-                withBlock.Left = (int)Math.Round(20d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
-            }
+            panelOrari.Left = (int)Math.Round(20d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
 
-            {
-                var withBlock1 = btnBackup;
-                withBlock1.Width = panelOrari.Width;
-                withBlock1.Height = btnOK.Height;
-                withBlock1.Top = (int)Math.Round(panelOrari.Top + panelOrari.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
-                withBlock1.Left = (int)Math.Round(panelOrari.Left + (panelOrari.Width - withBlock1.Width) / 2d);
-            }
+            btnBackup.Width = panelOrari.Width;
+            btnBackup.Height = btnOK.Height;
+            btnBackup.Top = (int)Math.Round(panelOrari.Top + panelOrari.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+            btnBackup.Left = (int)Math.Round(panelOrari.Left + (panelOrari.Width - btnBackup.Width) / 2d);
 
             btnRestore.Width = btnBackup.Width;
             btnRestore.Height = btnOK.Height;
@@ -328,11 +322,8 @@ namespace Utilita
             btnInvioArchivio.Top = (int)Math.Round(btnRestore.Top + btnRestore.Height + 15d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
             btnInvioArchivio.Left = btnBackup.Left;
 
-            {
-                var withBlock2 = btnAnnulla;
-                withBlock2.Top = (int)Math.Round(btnInvioArchivio.Top + btnInvioArchivio.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
-                withBlock2.Left = panelOrari.Left + panelOrari.Width - withBlock2.Width;
-            }
+            btnAnnulla.Top = (int)Math.Round(btnInvioArchivio.Top + btnInvioArchivio.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+            btnAnnulla.Left = panelOrari.Left + panelOrari.Width - btnAnnulla.Width;
 
             btnOK.Left = (int)Math.Round((double)(panelOrari.Width - btnOK.Width) / 2);
 
@@ -346,11 +337,8 @@ namespace Utilita
             }
 
             // posiziono la barra degli strumenti all'ultimo bottone a destra
-            {
-                var withBlock3 = tlbStandard.ToolTip;
-                withBlock3.Left = Width - withBlock3.Width;
-                withBlock3.Height = tlbStandard.Height;
-            }
+            tlbStandard.ToolTip.Left = Width - tlbStandard.ToolTip.Width;
+            tlbStandard.ToolTip.Height = tlbStandard.Height;
 
             CenterToScreen();
         }
