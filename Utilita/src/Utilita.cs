@@ -222,10 +222,10 @@ namespace Utilita
             cmbOrariMese.DropDownStyle = ComboBoxStyle.DropDownList;
             panelOrari.Controls.Add(cmbOrariMese);
 
-            var _GenericListClass = new GenericListClass();
-            _GenericListClass.ID = 0;
-            _GenericListClass.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[712];
-            cmbOrariMese.Items.Add(_GenericListClass);
+            var allMonths = new GenericListClass();
+            allMonths.ID = 0;
+            allMonths.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[712];
+            cmbOrariMese.Items.Add(allMonths);
             foreach (GenericListClass item in ConfigurazioniSoftware.GlobalMesi)
                 cmbOrariMese.Items.Add(item);
             cmbOrariMese.ValueMember = "ID";
@@ -455,7 +455,7 @@ namespace Utilita
                         {
                             var DirPath = Directories[i];
                             var Files = Directory.GetFiles(DirPath);
-                            for (int j = 0, loopTo = Files.Length - 1; j <= loopTo; j++)
+                            for (int j = 0; j <= Files.Length - 1; j++)
                             {
                                 var FilePath = Files[j];
                                 if (Path.GetFileName(FilePath).ToUpper().StartsWith("GESTIONEORARI", StringComparison.Ordinal))
@@ -603,24 +603,24 @@ namespace Utilita
 
                     if (FunzioniWeb.ApriFtp("ftp.support.example", "<FTP_USER>", "<FTP_PASSWORD>", 21217))
                     {
-                        Waiting Wait = new();
-                        Wait.ConfigurazioniSoftware = ConfigurazioniSoftware;
-                        var ob = new Thread(Wait.WaitingStart);
-                        Wait.LastExecutionProgress.Add(60);
-                        Wait.OperationsInProgress.Add(ConfigurazioniSoftware.DescrizioniInLingua[893]); // Invio archivio
-                        ob.Start();
+                        Waiting waiting = new();
+                        waiting.ConfigurazioniSoftware = ConfigurazioniSoftware;
+                        var waitingThread = new Thread(waiting.WaitingStart);
+                        waiting.LastExecutionProgress.Add(60);
+                        waiting.OperationsInProgress.Add(ConfigurazioniSoftware.DescrizioniInLingua[893]); // Invio archivio
+                        waitingThread.Start();
 
-                        var b = FunzioniWeb.Directory.Upload(ConfigurazioniSoftware.PercorsoFilesDB, ConfigurazioniSoftware.Constants.Site.ArchiviPath + "/" + FunzioniWeb.Directory.FindFreePath(ConfigurazioniSoftware.Constants.Site.ArchiviPath, S), "*.xml", false);
+                        var uploaded = FunzioniWeb.Directory.Upload(ConfigurazioniSoftware.PercorsoFilesDB, ConfigurazioniSoftware.Constants.Site.ArchiviPath + "/" + FunzioniWeb.Directory.FindFreePath(ConfigurazioniSoftware.Constants.Site.ArchiviPath, S), "*.xml", false);
                         FunzioniWeb.Close();
 
-                        Wait.ActiveOperation += 1;
+                        waiting.ActiveOperation += 1;
                         do
                         {
                         }
-                        while (Wait.IsAlive);
+                        while (waiting.IsAlive);
 
                         // Messaggio conclusivo
-                        if (b)
+                        if (uploaded)
                         {
                             MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[148], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
