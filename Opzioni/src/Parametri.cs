@@ -423,22 +423,20 @@ namespace Opzioni
 
         private void btnOK_Click(object sender, System.EventArgs e)
         {
-            var _Opzioni = ConfigurazioniSoftware.CurrentOptions;
-
-            if (_Opzioni.LinguaUtente != cmbLingua.Text.ToUpper())
+            if (ConfigurazioniSoftware.CurrentOptions.LinguaUtente != cmbLingua.Text.ToUpper())
             {
-                _Opzioni.LinguaUtente = cmbLingua.Text.ToUpper();
-                _Opzioni.IsLinguaModificata = true;
+                ConfigurazioniSoftware.CurrentOptions.LinguaUtente = cmbLingua.Text.ToUpper();
+                ConfigurazioniSoftware.CurrentOptions.IsLinguaModificata = true;
             }
             // no choice shown (a stored SQL connection the combo does not offer): the connection stays as it is
-            if (this.cmbConnessioneTipo.SelectedIndex >= 0 && (_Opzioni.ConnessioneTipo != this.cmbConnessioneTipo.SelectedIndex || _Opzioni.ConnessioneString != this.txtConnessioneString.Text.Trim()))
+            if (this.cmbConnessioneTipo.SelectedIndex >= 0 && (ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo != this.cmbConnessioneTipo.SelectedIndex || ConfigurazioniSoftware.CurrentOptions.ConnessioneString != this.txtConnessioneString.Text.Trim()))
             {
-                int connessioneTipoTmp = _Opzioni.ConnessioneTipo;
-                string connessioneStringTmp = _Opzioni.ConnessioneString;
-                _Opzioni.ConnessioneTipo = this.cmbConnessioneTipo.SelectedIndex;
-                _Opzioni.ConnessioneString = this.txtConnessioneString.Text.Trim();
+                int connessioneTipoTmp = ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo;
+                string connessioneStringTmp = ConfigurazioniSoftware.CurrentOptions.ConnessioneString;
+                ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = this.cmbConnessioneTipo.SelectedIndex;
+                ConfigurazioniSoftware.CurrentOptions.ConnessioneString = this.txtConnessioneString.Text.Trim();
 
-                if (_Opzioni.ConnessioneTipo == 1)
+                if (ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo == 1)
                 {
                     var sqlConnection = new System.Data.SqlClient.SqlConnection();
                     try
@@ -449,8 +447,8 @@ namespace Opzioni
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.ToString(), ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                        _Opzioni.ConnessioneTipo = connessioneTipoTmp;
-                        _Opzioni.ConnessioneString = connessioneStringTmp;
+                        ConfigurazioniSoftware.CurrentOptions.ConnessioneTipo = connessioneTipoTmp;
+                        ConfigurazioniSoftware.CurrentOptions.ConnessioneString = connessioneStringTmp;
                         return;
                     }
                     var gestioneDatiSql = new GestioneDati();
@@ -463,19 +461,18 @@ namespace Opzioni
 
             if (this.cmbSfondo.Text.Trim().Length == 0)
             {
-                _Opzioni.FileSfondo = string.Empty;
+                ConfigurazioniSoftware.CurrentOptions.FileSfondo = string.Empty;
             }
             else
             {
-                _Opzioni.FileSfondo = ConfigurazioniSoftware.PercorsoFilesSfondi + this.cmbSfondo.Text;
+                ConfigurazioniSoftware.CurrentOptions.FileSfondo = ConfigurazioniSoftware.PercorsoFilesSfondi + this.cmbSfondo.Text;
             }
 
-            _Opzioni.OrariOrdineVisualizza = ((GenericListClass)this.cmbOrariOrdineVisualizzazione.SelectedItem).Key;
-            _Opzioni.CommesseOrdineVisualizza = ((GenericListClass)this.cmbCommesseOrdineVisualizzazione.SelectedItem).Key;
-            _Opzioni.HasGestioneSede = this.chkHasGestioneSede.Checked;
+            ConfigurazioniSoftware.CurrentOptions.OrariOrdineVisualizza = ((GenericListClass)this.cmbOrariOrdineVisualizzazione.SelectedItem).Key;
+            ConfigurazioniSoftware.CurrentOptions.CommesseOrdineVisualizza = ((GenericListClass)this.cmbCommesseOrdineVisualizzazione.SelectedItem).Key;
+            ConfigurazioniSoftware.CurrentOptions.HasGestioneSede = this.chkHasGestioneSede.Checked;
 
-            _Opzioni.Save();
-            _Opzioni = null;
+            ConfigurazioniSoftware.CurrentOptions.Save();
 
             this.Dispose();
         }
