@@ -73,17 +73,17 @@ namespace Utilita
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = chkDipendenti_CheckStateChanged;
+                EventHandler handler = chkDipendenti_CheckStateChanged;
                 if (_chkDipendenti is not null)
                 {
-                    _chkDipendenti.CheckStateChanged -= obj;
+                    _chkDipendenti.CheckStateChanged -= handler;
                 }
 
                 _chkDipendenti = value;
 
                 if (_chkDipendenti is not null)
                 {
-                    _chkDipendenti.CheckStateChanged += obj;
+                    _chkDipendenti.CheckStateChanged += handler;
                 }
             }
         }
@@ -98,17 +98,17 @@ namespace Utilita
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = chkOrariAll_CheckStateChanged;
+                EventHandler handler = chkOrariAll_CheckStateChanged;
                 if (_chkOrariAll is not null)
                 {
-                    _chkOrariAll.CheckStateChanged -= obj;
+                    _chkOrariAll.CheckStateChanged -= handler;
                 }
 
                 _chkOrariAll = value;
 
                 if (_chkOrariAll is not null)
                 {
-                    _chkOrariAll.CheckStateChanged += obj;
+                    _chkOrariAll.CheckStateChanged += handler;
                 }
             }
         }
@@ -389,8 +389,8 @@ namespace Utilita
 
         private void tlbStandard_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
         {
-            string S = e.Button.Tag.ToString();
-            if (S == "HELP")
+            string key = e.Button.Tag.ToString();
+            if (key == "HELP")
             {
                 if (ConfigurazioniSoftware.CurrentOptions.LinguaUtente == "ITALIANO")
                 {
