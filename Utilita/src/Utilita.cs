@@ -73,17 +73,17 @@ namespace Utilita
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = chkDipendenti_CheckStateChanged;
+                EventHandler handler = chkDipendenti_CheckStateChanged;
                 if (_chkDipendenti is not null)
                 {
-                    _chkDipendenti.CheckStateChanged -= obj;
+                    _chkDipendenti.CheckStateChanged -= handler;
                 }
 
                 _chkDipendenti = value;
 
                 if (_chkDipendenti is not null)
                 {
-                    _chkDipendenti.CheckStateChanged += obj;
+                    _chkDipendenti.CheckStateChanged += handler;
                 }
             }
         }
@@ -98,17 +98,17 @@ namespace Utilita
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = chkOrariAll_CheckStateChanged;
+                EventHandler handler = chkOrariAll_CheckStateChanged;
                 if (_chkOrariAll is not null)
                 {
-                    _chkOrariAll.CheckStateChanged -= obj;
+                    _chkOrariAll.CheckStateChanged -= handler;
                 }
 
                 _chkOrariAll = value;
 
                 if (_chkOrariAll is not null)
                 {
-                    _chkOrariAll.CheckStateChanged += obj;
+                    _chkOrariAll.CheckStateChanged += handler;
                 }
             }
         }
@@ -222,10 +222,10 @@ namespace Utilita
             cmbOrariMese.DropDownStyle = ComboBoxStyle.DropDownList;
             panelOrari.Controls.Add(cmbOrariMese);
 
-            var _GenericListClass = new GenericListClass();
-            _GenericListClass.ID = 0;
-            _GenericListClass.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[712];
-            cmbOrariMese.Items.Add(_GenericListClass);
+            var allMonths = new GenericListClass();
+            allMonths.ID = 0;
+            allMonths.Descrizione = ConfigurazioniSoftware.DescrizioniInLingua[712];
+            cmbOrariMese.Items.Add(allMonths);
             foreach (GenericListClass item in ConfigurazioniSoftware.GlobalMesi)
                 cmbOrariMese.Items.Add(item);
             cmbOrariMese.ValueMember = "ID";
@@ -303,18 +303,12 @@ namespace Utilita
             lblOrariAll.Left = (int)Math.Round(chkOrariAll.Left + chkOrariAll.Width + 10d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
             txtOrariAnno.Text = DateAndTime.Now.Date.Year.ToString();
 
-            {
-                var withBlock = panelOrari;
-                withBlock.Left = (int)Math.Round(20d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
-            }
+            panelOrari.Left = (int)Math.Round(20d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
 
-            {
-                var withBlock1 = btnBackup;
-                withBlock1.Width = panelOrari.Width;
-                withBlock1.Height = btnOK.Height;
-                withBlock1.Top = (int)Math.Round(panelOrari.Top + panelOrari.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
-                withBlock1.Left = (int)Math.Round(panelOrari.Left + (panelOrari.Width - withBlock1.Width) / 2d);
-            }
+            btnBackup.Width = panelOrari.Width;
+            btnBackup.Height = btnOK.Height;
+            btnBackup.Top = (int)Math.Round(panelOrari.Top + panelOrari.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+            btnBackup.Left = (int)Math.Round(panelOrari.Left + (panelOrari.Width - btnBackup.Width) / 2d);
 
             btnRestore.Width = btnBackup.Width;
             btnRestore.Height = btnOK.Height;
@@ -328,11 +322,8 @@ namespace Utilita
             btnInvioArchivio.Top = (int)Math.Round(btnRestore.Top + btnRestore.Height + 15d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
             btnInvioArchivio.Left = btnBackup.Left;
 
-            {
-                var withBlock2 = btnAnnulla;
-                withBlock2.Top = (int)Math.Round(btnInvioArchivio.Top + btnInvioArchivio.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
-                withBlock2.Left = panelOrari.Left + panelOrari.Width - withBlock2.Width;
-            }
+            btnAnnulla.Top = (int)Math.Round(btnInvioArchivio.Top + btnInvioArchivio.Height + 20d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+            btnAnnulla.Left = panelOrari.Left + panelOrari.Width - btnAnnulla.Width;
 
             btnOK.Left = (int)Math.Round((double)(panelOrari.Width - btnOK.Width) / 2);
 
@@ -346,11 +337,8 @@ namespace Utilita
             }
 
             // posiziono la barra degli strumenti all'ultimo bottone a destra
-            {
-                var withBlock3 = tlbStandard.ToolTip;
-                withBlock3.Left = Width - withBlock3.Width;
-                withBlock3.Height = tlbStandard.Height;
-            }
+            tlbStandard.ToolTip.Left = Width - tlbStandard.ToolTip.Width;
+            tlbStandard.ToolTip.Height = tlbStandard.Height;
 
             CenterToScreen();
         }
@@ -401,8 +389,8 @@ namespace Utilita
 
         private void tlbStandard_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
         {
-            string S = e.Button.Tag.ToString();
-            if (S == "HELP")
+            string key = e.Button.Tag.ToString();
+            if (key == "HELP")
             {
                 if (ConfigurazioniSoftware.CurrentOptions.LinguaUtente == "ITALIANO")
                 {
@@ -467,7 +455,7 @@ namespace Utilita
                         {
                             var DirPath = Directories[i];
                             var Files = Directory.GetFiles(DirPath);
-                            for (int j = 0, loopTo = Files.Length - 1; j <= loopTo; j++)
+                            for (int j = 0; j <= Files.Length - 1; j++)
                             {
                                 var FilePath = Files[j];
                                 if (Path.GetFileName(FilePath).ToUpper().StartsWith("GESTIONEORARI", StringComparison.Ordinal))
@@ -615,24 +603,24 @@ namespace Utilita
 
                     if (FunzioniWeb.ApriFtp("ftp.support.example", "<FTP_USER>", "<FTP_PASSWORD>", 21217))
                     {
-                        Waiting Wait = new();
-                        Wait.ConfigurazioniSoftware = ConfigurazioniSoftware;
-                        var ob = new Thread(Wait.WaitingStart);
-                        Wait.LastExecutionProgress.Add(60);
-                        Wait.OperationsInProgress.Add(ConfigurazioniSoftware.DescrizioniInLingua[893]); // Invio archivio
-                        ob.Start();
+                        Waiting waiting = new();
+                        waiting.ConfigurazioniSoftware = ConfigurazioniSoftware;
+                        var waitingThread = new Thread(waiting.WaitingStart);
+                        waiting.LastExecutionProgress.Add(60);
+                        waiting.OperationsInProgress.Add(ConfigurazioniSoftware.DescrizioniInLingua[893]); // Invio archivio
+                        waitingThread.Start();
 
-                        var b = FunzioniWeb.Directory.Upload(ConfigurazioniSoftware.PercorsoFilesDB, ConfigurazioniSoftware.Constants.Site.ArchiviPath + "/" + FunzioniWeb.Directory.FindFreePath(ConfigurazioniSoftware.Constants.Site.ArchiviPath, S), "*.xml", false);
+                        var uploaded = FunzioniWeb.Directory.Upload(ConfigurazioniSoftware.PercorsoFilesDB, ConfigurazioniSoftware.Constants.Site.ArchiviPath + "/" + FunzioniWeb.Directory.FindFreePath(ConfigurazioniSoftware.Constants.Site.ArchiviPath, S), "*.xml", false);
                         FunzioniWeb.Close();
 
-                        Wait.ActiveOperation += 1;
+                        waiting.ActiveOperation += 1;
                         do
                         {
                         }
-                        while (Wait.IsAlive);
+                        while (waiting.IsAlive);
 
                         // Messaggio conclusivo
-                        if (b)
+                        if (uploaded)
                         {
                             MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[148], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
