@@ -151,88 +151,66 @@ namespace Appunti
             ConfigurazioniSoftware.DefinizioneObjStd(this, "");
 
             //impostazione di carattere generale
-            Text = ConfigurazioniSoftware.DescrizioniInLingua[741] + " (" + ConfigurazioniSoftware.DescrizioniInLingua[1] + " " + ConfigurazioniSoftware.Constants.Application.Versione + ")";
+            Text = ConfigurazioniSoftware.DescrizioniInLingua[741] + " (" + ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.StandardDescriptions.Versione] + " " + ConfigurazioniSoftware.Constants.Application.Versione + ")";
             MinimizeBox = false;
             MaximizeBox = false;
             GestioneDipendenti.ConfigurazioniSoftware = ConfigurazioniSoftware;
 
             //Aggiunge delle toolbar standcard
-            {
-                var withBlock = tlbStandard;
-                withBlock.Buttons.Add(tlbBtnHelp);
-                withBlock.ImageList = ConfigurazioniSoftware.imlStandard;
-                tlbBtnHelp.ImageKey = "HELP";
-                tlbBtnHelp.IndiceDescrizione = 3;
-                tlbBtnHelp.Tag = "HELP";
-                Controls.Add(tlbStandard);
-
-            }
+            tlbStandard.Buttons.Add(tlbBtnHelp);
+            tlbStandard.ImageList = ConfigurazioniSoftware.imlStandard;
+            tlbBtnHelp.ImageKey = "HELP";
+            tlbBtnHelp.IndiceDescrizione = 3;
+            tlbBtnHelp.Tag = "HELP";
+            Controls.Add(tlbStandard);
 
             //aggiunge oggetti al controllo
-            {
-                var withBlock1 = txtID;
-                withBlock1.Enabled = false;
-                withBlock1.Visible = false;
-                withBlock1.Text = AppuntoVisualizzato.ID.ToString();
-                Controls.Add(txtID);
-            }
-            {
-                var withBlock2 = lblData;
-                withBlock2.IndiceDescrizione = 742;
-                withBlock2.PosizioneRiga = 1;
-                withBlock2.PosizioneColonna = 1;
-                Controls.Add(lblData);
-            }
-            {
-                var withBlock3 = txtData;
-                withBlock3.PosizioneRiga = lblData.PosizioneRiga;
-                withBlock3.PosizioneColonna = 2;
-                withBlock3.Text = AppuntoVisualizzato.DataSegnalazione.ToShortDateString();
-                withBlock3.Font = new Font("Trebuchet MS", Convert.ToSingle(10 * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), System.Drawing.FontStyle.Regular);
-                withBlock3.ForeColor = Color.Blue;
-                Controls.Add(txtData);
-            }
+            txtID.Enabled = false;
+            txtID.Visible = false;
+            txtID.Text = AppuntoVisualizzato.ID.ToString();
+            Controls.Add(txtID);
+            lblData.IndiceDescrizione = 742;
+            lblData.PosizioneRiga = 1;
+            lblData.PosizioneColonna = 1;
+            Controls.Add(lblData);
+            txtData.PosizioneRiga = lblData.PosizioneRiga;
+            txtData.PosizioneColonna = 2;
+            txtData.Text = AppuntoVisualizzato.DataSegnalazione.ToShortDateString();
+            txtData.Font = new Font("Trebuchet MS", Convert.ToSingle(10 * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), System.Drawing.FontStyle.Regular);
+            txtData.ForeColor = Color.Blue;
+            Controls.Add(txtData);
 
-            {
-                var withBlock4 = txtNota;
-                withBlock4.PosizioneRiga = lblData.PosizioneRiga + 1;
-                withBlock4.Text = AppuntoVisualizzato.Nota;
-                if (AppuntoVisualizzato.DipendenteID > 0)
-                    withBlock4.Text = withBlock4.Text + Environment.NewLine + "(" + ConfigurazioniSoftware.DescrizioniInLingua[902] + ": " + GestioneDipendenti.GetDipendente_ByID(AppuntoVisualizzato.DipendenteID).NomeCompleto + ")";
-                withBlock4.Font = new Font("Trebuchet MS", Convert.ToSingle(14 * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), System.Drawing.FontStyle.Regular);
-                withBlock4.ForeColor = Color.Blue;
-                withBlock4.AutoSize = false;
-                withBlock4.Width = Convert.ToInt32(Math.Round(500 * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo));
-                withBlock4.Height = withBlock4.Height * 10;
-                Controls.Add(txtNota);
-            }
+            txtNota.PosizioneRiga = lblData.PosizioneRiga + 1;
+            txtNota.Text = AppuntoVisualizzato.Nota;
+            if (AppuntoVisualizzato.DipendenteID > 0)
+                txtNota.Text = txtNota.Text + Environment.NewLine + "(" + ConfigurazioniSoftware.DescrizioniInLingua[902] + ": " + GestioneDipendenti.GetDipendente_ByID(AppuntoVisualizzato.DipendenteID).NomeCompleto + ")";
+            txtNota.Font = new Font("Trebuchet MS", Convert.ToSingle(14 * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), System.Drawing.FontStyle.Regular);
+            txtNota.ForeColor = Color.Blue;
+            txtNota.AutoSize = false;
+            txtNota.Width = Convert.ToInt32(Math.Round(500 * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo));
+            txtNota.Height = txtNota.Height * 10;
+            Controls.Add(txtNota);
 
             StringCollection Valori = new StringCollection() { ConfigurazioniSoftware.DescrizioniInLingua[743], ConfigurazioniSoftware.DescrizioniInLingua[744], ConfigurazioniSoftware.DescrizioniInLingua[745] };
+            cmbRiproponi.PosizioneRiga = txtNota.PosizioneRiga + 1;
+            cmbRiproponi.DropDownStyle = ComboBoxStyle.DropDownList;
+            int MaxLenght = 0;
+
+            foreach (var item in Valori)
             {
-                var withBlock5 = cmbRiproponi;
-                withBlock5.PosizioneRiga = txtNota.PosizioneRiga + 1;
-                withBlock5.DropDownStyle = ComboBoxStyle.DropDownList;
-                int MaxLenght = 0;
-
-                foreach (var item in Valori)
-                {
-                    withBlock5.Items.Add(item);
-                    if (item.Trim().Length > MaxLenght)
-                        MaxLenght = item.Trim().Length;
-                }
-                withBlock5.Definisci_MaxLenght(MaxLenght);
-                withBlock5.SelectedIndex = 0;                
-                Controls.Add(cmbRiproponi);
-
+                cmbRiproponi.Items.Add(item);
+                if (item.Trim().Length > MaxLenght)
+                    MaxLenght = item.Trim().Length;
             }
-            {
-                var withBlock6 = txtRiproponiData;
-                withBlock6.PosizioneRiga = cmbRiproponi.PosizioneRiga;
-                withBlock6.Visible = false;
-                Controls.Add(txtRiproponiData);
+            cmbRiproponi.Definisci_MaxLenght(MaxLenght);
+            cmbRiproponi.SelectedIndex = 0;                
+            Controls.Add(cmbRiproponi);
 
-            }
-            btnOK.IndiceDescrizione = 17;
+            txtRiproponiData.PosizioneRiga = cmbRiproponi.PosizioneRiga;
+            txtRiproponiData.Visible = false;
+            Controls.Add(txtRiproponiData);
+
+            btnOK.IndiceDescrizione = ConfigurazioniSoftware.Constants.StandardDescriptions.OK;
             Controls.Add(btnOK);
             ConfiguraOggetti();
             this.Visible = true;
