@@ -17,10 +17,10 @@ namespace Appunti
 
         public Segnalazione() : base()
         {
-            Load += new EventHandler(Spese_Load);
-            KeyPress += new KeyPressEventHandler(Spese_KeyPress);
-            KeyDown += new KeyEventHandler(Spese_KeyDown);
-            FormClosing += new FormClosingEventHandler(Appunti_FormClosing);
+            Load += new EventHandler(Segnalazione_Load);
+            KeyPress += new KeyPressEventHandler(Segnalazione_KeyPress);
+            KeyDown += new KeyEventHandler(Segnalazione_KeyDown);
+            FormClosing += new FormClosingEventHandler(Segnalazione_FormClosing);
             cmbRiproponi = new MyComboBox(1d);
             tlbStandard = new MyToolBar();
             btnOK = new MyButton(1d);
@@ -144,7 +144,7 @@ namespace Appunti
             }
         }
 
-        private void Spese_Load(object sender, EventArgs e)
+        private void Segnalazione_Load(object sender, EventArgs e)
         {
             this.Visible = false;
             // inizializzazione l'oggetto connessione
@@ -219,13 +219,13 @@ namespace Appunti
 
 
         // imposta il tasto di TAB quando si preme invio
-        private void Spese_KeyPress(object sender, KeyPressEventArgs e)
+        private void Segnalazione_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (e.KeyChar == (char)13)
+            if (e.KeyChar == (char)Keys.Return)
                 SendKeys.Send("\t");
         }
 
-        private void Spese_KeyDown(object sender, KeyEventArgs e)
+        private void Segnalazione_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == ConfigurazioniSoftware.Constants.Key.Help)
             {
@@ -236,7 +236,7 @@ namespace Appunti
             }
         }
 
-        private void Appunti_FormClosing(object sender, FormClosingEventArgs e)
+        private void Segnalazione_FormClosing(object sender, FormClosingEventArgs e)
         {
             SalvaAppunto();
             this.Dispose();
@@ -306,7 +306,7 @@ namespace Appunti
         private void SalvaAppunto()
         {
             List<AppuntoClass> Appunti = new();
-            Configurazioni.Appunti NuovoAppunto = new()
+            Configurazioni.Appunti GestioneAppunti = new()
             {
                 ConfigurazioniSoftware = ConfigurazioniSoftware
             };
@@ -314,7 +314,7 @@ namespace Appunti
             {
                 AppuntoVisualizzato.DaSegnalare = false;
                 Appunti.Add(AppuntoVisualizzato);
-                NuovoAppunto.Save(Appunti);
+                GestioneAppunti.Save(Appunti);
             }
             else if (txtRiproponiData.Visible)
             {
@@ -328,7 +328,7 @@ namespace Appunti
                     Nota = AppuntoVisualizzato.Nota
                 };
                 Appunti.Add(NuovoSegnalazione);
-                NuovoAppunto.Save(Appunti);
+                GestioneAppunti.Save(Appunti);
             }
         }
 
