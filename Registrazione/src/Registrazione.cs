@@ -183,245 +183,205 @@ namespace Registrazione
             btnAnnulla.Click += btnAnnulla_Click;
             Visible = false;
             ConfigurazioniSoftware.DefinizioneObjStd(this, "");
-            Text = ConfigurazioniSoftware.DescrizioniInLingua[19] + " (" + ConfigurazioniSoftware.DescrizioniInLingua[1] + " " + ConfigurazioniSoftware.Constants.Application.Versione + ")";
-            var withBlock = tlbStandard;
-            withBlock.Buttons.Add(tlbBtnHelp);
-            withBlock.ImageList = ConfigurazioniSoftware.imlStandard;
-            var withBlock1 = tlbBtnHelp;
-            withBlock1.ImageKey = "HELP";
-            withBlock1.IndiceDescrizione = 3;
-            withBlock1.Tag = "HELP";
+            Text = ConfigurazioniSoftware.DescrizioniInLingua[19] + " (" + ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.StandardDescriptions.Versione] + " " + ConfigurazioniSoftware.Constants.Application.Versione + ")";
+            tlbStandard.Buttons.Add(tlbBtnHelp);
+            tlbStandard.ImageList = ConfigurazioniSoftware.imlStandard;
+            tlbBtnHelp.ImageKey = "HELP";
+            tlbBtnHelp.IndiceDescrizione = 3;
+            tlbBtnHelp.Tag = "HELP";
             Controls.Add(tlbStandard);
             panelPersonaFisica.PosizioneRiga = 1;
             Controls.Add(panelPersonaFisica);
-            var withBlock2 = lblCognome;
-            withBlock2.IndiceDescrizione = 20;
-            withBlock2.PosizioneRiga = 1;
-            withBlock2.PosizioneColonna = 1;
+            lblCognome.IndiceDescrizione = 20;
+            lblCognome.PosizioneRiga = 1;
+            lblCognome.PosizioneColonna = 1;
             panelPersonaFisica.Controls.Add(lblCognome);
-            var withBlock3 = txtCognome;
-            withBlock3.PosizioneRiga = lblCognome.PosizioneRiga;
-            withBlock3.PosizioneColonna = lblCognome.PosizioneColonna + 1;
-            withBlock3.Text = ConfigurazioniSoftware.CurrentUser.Cognome;
-            withBlock3.Definisci_MaxLenght(100);
+            txtCognome.PosizioneRiga = lblCognome.PosizioneRiga;
+            txtCognome.PosizioneColonna = lblCognome.PosizioneColonna + 1;
+            txtCognome.Text = ConfigurazioniSoftware.CurrentUser.Cognome;
+            txtCognome.Definisci_MaxLenght(100);
             panelPersonaFisica.Controls.Add(txtCognome);
-            var withBlock4 = lblNome;
-            withBlock4.IndiceDescrizione = 21;
-            withBlock4.PosizioneRiga = lblCognome.PosizioneRiga + 1;
-            withBlock4.PosizioneColonna = lblCognome.PosizioneColonna;
+            lblNome.IndiceDescrizione = 21;
+            lblNome.PosizioneRiga = lblCognome.PosizioneRiga + 1;
+            lblNome.PosizioneColonna = lblCognome.PosizioneColonna;
             panelPersonaFisica.Controls.Add(lblNome);
-            var withBlock5 = txtNome;
-            withBlock5.PosizioneRiga = lblNome.PosizioneRiga;
-            withBlock5.PosizioneColonna = txtCognome.PosizioneColonna;
-            withBlock5.Text = ConfigurazioniSoftware.CurrentUser.Nome;
-            withBlock5.Definisci_MaxLenght(100);
+            txtNome.PosizioneRiga = lblNome.PosizioneRiga;
+            txtNome.PosizioneColonna = txtCognome.PosizioneColonna;
+            txtNome.Text = ConfigurazioniSoftware.CurrentUser.Nome;
+            txtNome.Definisci_MaxLenght(100);
             panelPersonaFisica.Controls.Add(txtNome);
-            var withBlock6 = lblCodiceFiscale;
-            withBlock6.IndiceDescrizione = 22;
-            withBlock6.PosizioneRiga = lblNome.PosizioneRiga + 1;
-            withBlock6.PosizioneColonna = lblCognome.PosizioneColonna;
+            lblCodiceFiscale.IndiceDescrizione = 22;
+            lblCodiceFiscale.PosizioneRiga = lblNome.PosizioneRiga + 1;
+            lblCodiceFiscale.PosizioneColonna = lblCognome.PosizioneColonna;
             panelPersonaFisica.Controls.Add(lblCodiceFiscale);
-            var withBlock7 = txtCodiceFiscale;
-            withBlock7.PosizioneRiga = lblCodiceFiscale.PosizioneRiga;
-            withBlock7.PosizioneColonna = txtCognome.PosizioneColonna;
-            withBlock7.Text = ConfigurazioniSoftware.CurrentUser.CodiceFiscale;
-            withBlock7.Definisci_MaxLenght(50);
+            txtCodiceFiscale.PosizioneRiga = lblCodiceFiscale.PosizioneRiga;
+            txtCodiceFiscale.PosizioneColonna = txtCognome.PosizioneColonna;
+            txtCodiceFiscale.Text = ConfigurazioniSoftware.CurrentUser.CodiceFiscale;
+            txtCodiceFiscale.Definisci_MaxLenght(50);
             panelPersonaFisica.Controls.Add(txtCodiceFiscale);
             panelPersonaGiuridica.PosizioneRiga = panelPersonaFisica.PosizioneRiga + 1;
             Controls.Add(panelPersonaGiuridica);
-            var withBlock8 = lblRagioneSociale;
-            withBlock8.IndiceDescrizione = 23;
-            withBlock8.PosizioneRiga = 1;
-            withBlock8.PosizioneColonna = 1;
+            lblRagioneSociale.IndiceDescrizione = 23;
+            lblRagioneSociale.PosizioneRiga = 1;
+            lblRagioneSociale.PosizioneColonna = 1;
             panelPersonaGiuridica.Controls.Add(lblRagioneSociale);
-            var withBlock9 = txtRagioneSociale;
-            withBlock9.PosizioneRiga = lblRagioneSociale.PosizioneRiga;
-            withBlock9.PosizioneColonna = lblRagioneSociale.PosizioneColonna + 1;
-            withBlock9.Text = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
-            withBlock9.Definisci_MaxLenght(100);
+            txtRagioneSociale.PosizioneRiga = lblRagioneSociale.PosizioneRiga;
+            txtRagioneSociale.PosizioneColonna = lblRagioneSociale.PosizioneColonna + 1;
+            txtRagioneSociale.Text = ConfigurazioniSoftware.CurrentUser.RagioneSociale;
+            txtRagioneSociale.Definisci_MaxLenght(100);
             panelPersonaGiuridica.Controls.Add(txtRagioneSociale);
-            var withBlock10 = lblPartitaIva;
-            withBlock10.IndiceDescrizione = 24;
-            withBlock10.PosizioneRiga = lblRagioneSociale.PosizioneRiga + 1;
-            withBlock10.PosizioneColonna = lblRagioneSociale.PosizioneColonna;
+            lblPartitaIva.IndiceDescrizione = Configurazioni.ClassConstants.DescrizioniInLingua.PartitaIva;
+            lblPartitaIva.PosizioneRiga = lblRagioneSociale.PosizioneRiga + 1;
+            lblPartitaIva.PosizioneColonna = lblRagioneSociale.PosizioneColonna;
             panelPersonaGiuridica.Controls.Add(lblPartitaIva);
-            var withBlock11 = txtPartitaIva;
-            withBlock11.PosizioneRiga = lblPartitaIva.PosizioneRiga;
-            withBlock11.PosizioneColonna = txtRagioneSociale.PosizioneColonna;
-            withBlock11.Text = ConfigurazioniSoftware.CurrentUser.PartitaIva;
-            withBlock11.Definisci_MaxLenght(30);
+            txtPartitaIva.PosizioneRiga = lblPartitaIva.PosizioneRiga;
+            txtPartitaIva.PosizioneColonna = txtRagioneSociale.PosizioneColonna;
+            txtPartitaIva.Text = ConfigurazioniSoftware.CurrentUser.PartitaIva;
+            txtPartitaIva.Definisci_MaxLenght(30);
             panelPersonaGiuridica.Controls.Add(txtPartitaIva);
-            var withBlock12 = lblCodiceFiscaleAzienda;
-            withBlock12.IndiceDescrizione = 22;
-            withBlock12.PosizioneRiga = lblPartitaIva.PosizioneRiga;
+            lblCodiceFiscaleAzienda.IndiceDescrizione = 22;
+            lblCodiceFiscaleAzienda.PosizioneRiga = lblPartitaIva.PosizioneRiga;
             panelPersonaGiuridica.Controls.Add(lblCodiceFiscaleAzienda);
-            var withBlock13 = txtCodiceFiscaleAzienda;
-            withBlock13.PosizioneRiga = lblPartitaIva.PosizioneRiga;
-            withBlock13.Text = ConfigurazioniSoftware.CurrentUser.CodiceFiscaleAzienda;
-            withBlock13.Definisci_MaxLenght(30);
+            txtCodiceFiscaleAzienda.PosizioneRiga = lblPartitaIva.PosizioneRiga;
+            txtCodiceFiscaleAzienda.Text = ConfigurazioniSoftware.CurrentUser.CodiceFiscaleAzienda;
+            txtCodiceFiscaleAzienda.Definisci_MaxLenght(30);
             panelPersonaGiuridica.Controls.Add(txtCodiceFiscaleAzienda);
-            var withBlock14 = lblCodiceDestinatario;
-            withBlock14.IndiceDescrizione = 903;
-            withBlock14.PosizioneRiga = lblPartitaIva.PosizioneRiga;
+            lblCodiceDestinatario.IndiceDescrizione = 903;
+            lblCodiceDestinatario.PosizioneRiga = lblPartitaIva.PosizioneRiga;
             panelPersonaGiuridica.Controls.Add(lblCodiceDestinatario);
-            var withBlock15 = txtCodiceDestinatario;
-            withBlock15.PosizioneRiga = lblPartitaIva.PosizioneRiga;
-            withBlock15.Text = ConfigurazioniSoftware.CurrentUser.CodiceDestinatario;
-            withBlock15.Definisci_MaxLenght(20);
+            txtCodiceDestinatario.PosizioneRiga = lblPartitaIva.PosizioneRiga;
+            txtCodiceDestinatario.Text = ConfigurazioniSoftware.CurrentUser.CodiceDestinatario;
+            txtCodiceDestinatario.Definisci_MaxLenght(20);
             panelPersonaGiuridica.Controls.Add(txtCodiceDestinatario);
-            var withBlock16 = lblIndirizzo;
-            withBlock16.IndiceDescrizione = 25;
-            withBlock16.PosizioneRiga = lblPartitaIva.PosizioneRiga + 1;
-            withBlock16.PosizioneColonna = 1;
+            lblIndirizzo.IndiceDescrizione = 25;
+            lblIndirizzo.PosizioneRiga = lblPartitaIva.PosizioneRiga + 1;
+            lblIndirizzo.PosizioneColonna = 1;
             Controls.Add(lblIndirizzo);
-            var withBlock17 = txtIndirizzo;
-            withBlock17.PosizioneRiga = lblIndirizzo.PosizioneRiga;
-            withBlock17.PosizioneColonna = 2;
-            withBlock17.Text = ConfigurazioniSoftware.CurrentUser.Indirizzo;
-            withBlock17.Definisci_MaxLenght(100);
-            withBlock17.IndiceMsg = 156;
+            txtIndirizzo.PosizioneRiga = lblIndirizzo.PosizioneRiga;
+            txtIndirizzo.PosizioneColonna = 2;
+            txtIndirizzo.Text = ConfigurazioniSoftware.CurrentUser.Indirizzo;
+            txtIndirizzo.Definisci_MaxLenght(100);
+            txtIndirizzo.IndiceMsg = 156;
             Controls.Add(txtIndirizzo);
-            var withBlock18 = lblCap;
-            withBlock18.IndiceDescrizione = 26;
-            withBlock18.PosizioneRiga = lblIndirizzo.PosizioneRiga + 1;
-            withBlock18.PosizioneColonna = lblIndirizzo.PosizioneColonna;
+            lblCap.IndiceDescrizione = 26;
+            lblCap.PosizioneRiga = lblIndirizzo.PosizioneRiga + 1;
+            lblCap.PosizioneColonna = lblIndirizzo.PosizioneColonna;
             Controls.Add(lblCap);
-            var withBlock19 = txtCap;
-            withBlock19.PosizioneRiga = lblCap.PosizioneRiga;
-            withBlock19.PosizioneColonna = txtIndirizzo.PosizioneColonna;
-            withBlock19.Text = ConfigurazioniSoftware.CurrentUser.CAP;
-            withBlock19.Definisci_MaxLenght(8);
-            withBlock19.IndiceMsg = 157;
+            txtCap.PosizioneRiga = lblCap.PosizioneRiga;
+            txtCap.PosizioneColonna = txtIndirizzo.PosizioneColonna;
+            txtCap.Text = ConfigurazioniSoftware.CurrentUser.CAP;
+            txtCap.Definisci_MaxLenght(8);
+            txtCap.IndiceMsg = 157;
             Controls.Add(txtCap);
-            var withBlock20 = lblCitta;
-            withBlock20.IndiceDescrizione = 27;
-            withBlock20.PosizioneRiga = lblCap.PosizioneRiga;
+            lblCitta.IndiceDescrizione = 27;
+            lblCitta.PosizioneRiga = lblCap.PosizioneRiga;
             Controls.Add(lblCitta);
-            var withBlock21 = txtCitta;
-            withBlock21.PosizioneRiga = lblCitta.PosizioneRiga;
-            withBlock21.Text = ConfigurazioniSoftware.CurrentUser.Citta;
-            withBlock21.Definisci_MaxLenght(65);
-            withBlock21.IndiceMsg = 158;
+            txtCitta.PosizioneRiga = lblCitta.PosizioneRiga;
+            txtCitta.Text = ConfigurazioniSoftware.CurrentUser.Citta;
+            txtCitta.Definisci_MaxLenght(65);
+            txtCitta.IndiceMsg = 158;
             Controls.Add(txtCitta);
-            var withBlock22 = lblProvincia;
-            withBlock22.IndiceDescrizione = 28;
-            withBlock22.PosizioneRiga = lblCap.PosizioneRiga;
+            lblProvincia.IndiceDescrizione = 28;
+            lblProvincia.PosizioneRiga = lblCap.PosizioneRiga;
             Controls.Add(lblProvincia);
-            var withBlock23 = txtProvincia;
-            withBlock23.PosizioneRiga = lblProvincia.PosizioneRiga;
-            withBlock23.Text = ConfigurazioniSoftware.CurrentUser.Provincia;
-            withBlock23.Definisci_MaxLenght(5);
+            txtProvincia.PosizioneRiga = lblProvincia.PosizioneRiga;
+            txtProvincia.Text = ConfigurazioniSoftware.CurrentUser.Provincia;
+            txtProvincia.Definisci_MaxLenght(5);
             Controls.Add(txtProvincia);
-            var withBlock24 = lblNazione;
-            withBlock24.IndiceDescrizione = 29;
-            withBlock24.PosizioneRiga = lblCap.PosizioneRiga + 1;
-            withBlock24.PosizioneColonna = lblIndirizzo.PosizioneColonna;
+            lblNazione.IndiceDescrizione = 29;
+            lblNazione.PosizioneRiga = lblCap.PosizioneRiga + 1;
+            lblNazione.PosizioneColonna = lblIndirizzo.PosizioneColonna;
             Controls.Add(lblNazione);
-            var withBlock25 = txtNazione;
-            withBlock25.PosizioneRiga = lblNazione.PosizioneRiga;
-            withBlock25.PosizioneColonna = txtIndirizzo.PosizioneColonna;
-            withBlock25.IndiceMsg = 106;
-            withBlock25.Text = ConfigurazioniSoftware.CurrentUser.Nazione;
-            withBlock25.Definisci_MaxLenght(50);
+            txtNazione.PosizioneRiga = lblNazione.PosizioneRiga;
+            txtNazione.PosizioneColonna = txtIndirizzo.PosizioneColonna;
+            txtNazione.IndiceMsg = 106;
+            txtNazione.Text = ConfigurazioniSoftware.CurrentUser.Nazione;
+            txtNazione.Definisci_MaxLenght(50);
             Controls.Add(txtNazione);
-            var withBlock26 = lblTelefono;
-            withBlock26.IndiceDescrizione = 719;
-            withBlock26.PosizioneRiga = lblNazione.PosizioneRiga + 1;
-            withBlock26.PosizioneColonna = lblIndirizzo.PosizioneColonna;
+            lblTelefono.IndiceDescrizione = 719;
+            lblTelefono.PosizioneRiga = lblNazione.PosizioneRiga + 1;
+            lblTelefono.PosizioneColonna = lblIndirizzo.PosizioneColonna;
             Controls.Add(lblTelefono);
-            var withBlock27 = txtTelefono;
-            withBlock27.PosizioneRiga = lblTelefono.PosizioneRiga;
-            withBlock27.PosizioneColonna = txtIndirizzo.PosizioneColonna;
-            withBlock27.Text = ConfigurazioniSoftware.CurrentUser.Telefono;
-            withBlock27.Definisci_MaxLenght(40);
+            txtTelefono.PosizioneRiga = lblTelefono.PosizioneRiga;
+            txtTelefono.PosizioneColonna = txtIndirizzo.PosizioneColonna;
+            txtTelefono.Text = ConfigurazioniSoftware.CurrentUser.Telefono;
+            txtTelefono.Definisci_MaxLenght(40);
             Controls.Add(txtTelefono);
-            var withBlock28 = lblFax;
-            withBlock28.IndiceDescrizione = 720;
-            withBlock28.PosizioneRiga = lblTelefono.PosizioneRiga;
+            lblFax.IndiceDescrizione = 720;
+            lblFax.PosizioneRiga = lblTelefono.PosizioneRiga;
             Controls.Add(lblFax);
-            var withBlock29 = txtFax;
-            withBlock29.PosizioneRiga = lblFax.PosizioneRiga;
-            withBlock29.Text = ConfigurazioniSoftware.CurrentUser.Fax;
-            withBlock29.Definisci_MaxLenght(40);
+            txtFax.PosizioneRiga = lblFax.PosizioneRiga;
+            txtFax.Text = ConfigurazioniSoftware.CurrentUser.Fax;
+            txtFax.Definisci_MaxLenght(40);
             Controls.Add(txtFax);
-            var withBlock30 = lblMail;
-            withBlock30.IndiceDescrizione = 30;
-            withBlock30.PosizioneRiga = lblFax.PosizioneRiga + 1;
-            withBlock30.PosizioneColonna = lblIndirizzo.PosizioneColonna;
+            lblMail.IndiceDescrizione = 30;
+            lblMail.PosizioneRiga = lblFax.PosizioneRiga + 1;
+            lblMail.PosizioneColonna = lblIndirizzo.PosizioneColonna;
             Controls.Add(lblMail);
-            var withBlock31 = txtMail;
-            withBlock31.PosizioneRiga = lblMail.PosizioneRiga;
-            withBlock31.PosizioneColonna = txtIndirizzo.PosizioneColonna;
-            withBlock31.IndiceMsg = 110;
-            withBlock31.Text = ConfigurazioniSoftware.CurrentUser.Mail;
-            withBlock31.Definisci_MaxLenght(50);
+            txtMail.PosizioneRiga = lblMail.PosizioneRiga;
+            txtMail.PosizioneColonna = txtIndirizzo.PosizioneColonna;
+            txtMail.IndiceMsg = 110;
+            txtMail.Text = ConfigurazioniSoftware.CurrentUser.Mail;
+            txtMail.Definisci_MaxLenght(50);
             Controls.Add(txtMail);
-            var withBlock32 = lblRegistrazione;
-            withBlock32.IndiceDescrizione = 32;
-            withBlock32.PosizioneRiga = lblMail.PosizioneRiga + 1;
-            withBlock32.PosizioneColonna = lblMail.PosizioneColonna;
+            lblRegistrazione.IndiceDescrizione = 32;
+            lblRegistrazione.PosizioneRiga = lblMail.PosizioneRiga + 1;
+            lblRegistrazione.PosizioneColonna = lblMail.PosizioneColonna;
             Controls.Add(lblRegistrazione);
-            var withBlock33 = txtRegistrazione;
-            withBlock33.PosizioneRiga = lblRegistrazione.PosizioneRiga;
-            withBlock33.PosizioneColonna = txtMail.PosizioneColonna;
-            withBlock33.CharacterCasing = CharacterCasing.Upper;
-            withBlock33.Text = ConfigurazioniSoftware.CurrentUser.License.RegistrationKey;
-            withBlock33.Definisci_MaxLenght(10);
+            txtRegistrazione.PosizioneRiga = lblRegistrazione.PosizioneRiga;
+            txtRegistrazione.PosizioneColonna = txtMail.PosizioneColonna;
+            txtRegistrazione.CharacterCasing = CharacterCasing.Upper;
+            txtRegistrazione.Text = ConfigurazioniSoftware.CurrentUser.License.RegistrationKey;
+            txtRegistrazione.Definisci_MaxLenght(10);
             Controls.Add(txtRegistrazione);
-            var withBlock34 = lblSito;
-            withBlock34.AutoSize = false;
-            withBlock34.Font = new Font("Trebuchet MS", (float)(14d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), FontStyle.Regular, GraphicsUnit.Point);
-            withBlock34.Width = (int)Math.Round(200d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
-            withBlock34.Height = (int)Math.Round(withBlock34.Height * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
-            withBlock34.IndiceDescrizione = 33;
+            lblSito.AutoSize = false;
+            lblSito.Font = new Font("Trebuchet MS", (float)(14d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), FontStyle.Regular, GraphicsUnit.Point);
+            lblSito.Width = (int)Math.Round(200d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
+            lblSito.Height = (int)Math.Round(lblSito.Height * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo);
+            lblSito.IndiceDescrizione = 33;
             Controls.Add(lblSito);
-            var withBlock35 = txtSito;
-            withBlock35.Font = new Font("Trebuchet MS", (float)(14d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), FontStyle.Regular, GraphicsUnit.Point);
-            withBlock35.ForeColor = Color.Blue;
-            withBlock35.Text = "www.quasavan.example";
-            withBlock35.Cursor = Cursors.Hand;
-            withBlock35.MsgConnessione = ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Connessione];
+            txtSito.Font = new Font("Trebuchet MS", (float)(14d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), FontStyle.Regular, GraphicsUnit.Point);
+            txtSito.ForeColor = Color.Blue;
+            txtSito.Text = "www.quasavan.example";
+            txtSito.Cursor = Cursors.Hand;
+            txtSito.MsgConnessione = ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Connessione];
             if (Operators.CompareString(ConfigurazioniSoftware.CurrentOptions.LinguaUtente, "ITALIANO", false) == 0)
             {
-                withBlock35.Links[0].LinkData = ConfigurazioniSoftware.Constants.Site.WebUrl + "/it/";
+                txtSito.Links[0].LinkData = ConfigurazioniSoftware.Constants.Site.WebUrl + "/it/";
             }
             else
             {
-                withBlock35.Links[0].LinkData = ConfigurazioniSoftware.Constants.Site.WebUrl;
+                txtSito.Links[0].LinkData = ConfigurazioniSoftware.Constants.Site.WebUrl;
             }
 
             Controls.Add(txtSito);
-            var withBlock36 = txtSupport;
-            withBlock36.Font = new Font("Trebuchet MS", (float)(14d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), FontStyle.Regular, GraphicsUnit.Point);
-            withBlock36.ForeColor = Color.Blue;
-            withBlock36.Cursor = Cursors.Hand;
-            withBlock36.MsgConnessione = ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Connessione];
-            withBlock36.Text = ConfigurazioniSoftware.DescrizioniInLingua[34];
+            txtSupport.Font = new Font("Trebuchet MS", (float)(14d * ConfigurazioniSoftware.Constants.Screen.Height_FattoreMoltiplicativo), FontStyle.Regular, GraphicsUnit.Point);
+            txtSupport.ForeColor = Color.Blue;
+            txtSupport.Cursor = Cursors.Hand;
+            txtSupport.MsgConnessione = ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Connessione];
+            txtSupport.Text = ConfigurazioniSoftware.DescrizioniInLingua[34];
             string lnk = "http://shop.quasavan.example/help-request.php?software=" + ConfigurazioniSoftware.Constants.Application.NomeSoftware;
             if (ConfigurazioniSoftware.CurrentUser.Mail.Length > 0)
             {
                 lnk = lnk + "&email=" + Uri.EscapeDataString(ConfigurazioniSoftware.CurrentUser.Mail);
             }
 
-            withBlock36.Links[0].LinkData = lnk;
+            txtSupport.Links[0].LinkData = lnk;
             Controls.Add(txtSupport);
-            var withBlock37 = btnAnnulla;
-            withBlock37.IndiceDescrizione = 9;
-            withBlock37.Image = ConfigurazioniSoftware.imlMenu.Images["ESCI"];
-            withBlock37.ImageAlign = ContentAlignment.TopCenter;
-            withBlock37.TextAlign = ContentAlignment.BottomCenter;
+            btnAnnulla.IndiceDescrizione = ConfigurazioniSoftware.Constants.StandardDescriptions.Annulla;
+            btnAnnulla.Image = ConfigurazioniSoftware.imlMenu.Images["ESCI"];
+            btnAnnulla.ImageAlign = ContentAlignment.TopCenter;
+            btnAnnulla.TextAlign = ContentAlignment.BottomCenter;
             Controls.Add(btnAnnulla);
-            var withBlock38 = btnInvia;
-            withBlock38.IndiceDescrizione = 35;
-            withBlock38.Image = ConfigurazioniSoftware.imlMenu.Images["MAIL"];
-            withBlock38.ImageAlign = ContentAlignment.TopCenter;
-            withBlock38.TextAlign = ContentAlignment.BottomCenter;
+            btnInvia.IndiceDescrizione = 35;
+            btnInvia.Image = ConfigurazioniSoftware.imlMenu.Images["MAIL"];
+            btnInvia.ImageAlign = ContentAlignment.TopCenter;
+            btnInvia.TextAlign = ContentAlignment.BottomCenter;
             Controls.Add(btnInvia);
-            var withBlock39 = btnRegistra;
-            withBlock39.IndiceDescrizione = 36;
-            withBlock39.Image = ConfigurazioniSoftware.imlMenu.Images["REGISTRA"];
-            withBlock39.ImageAlign = ContentAlignment.TopCenter;
-            withBlock39.TextAlign = ContentAlignment.BottomCenter;
+            btnRegistra.IndiceDescrizione = 36;
+            btnRegistra.Image = ConfigurazioniSoftware.imlMenu.Images["REGISTRA"];
+            btnRegistra.ImageAlign = ContentAlignment.TopCenter;
+            btnRegistra.TextAlign = ContentAlignment.BottomCenter;
             Controls.Add(btnRegistra);
             ConfiguraOggetti();
             Visible = true;
@@ -477,8 +437,7 @@ namespace Registrazione
                 }
             }
 
-            var withBlock = tlbBtnHelp;
-            withBlock.ToolTipText += " (" + ConfigurazioniSoftware.Constants.Key.Help.ToString() + ")";
+            tlbBtnHelp.ToolTipText += " (" + ConfigurazioniSoftware.Constants.Key.Help.ToString() + ")";
             panelPersonaFisica.Left = lblIndirizzo.Left;
             panelPersonaGiuridica.Left = panelPersonaFisica.Left;
             lblCodiceFiscaleAzienda.Left = (int)Math.Round(txtPartitaIva.Left + txtPartitaIva.Width + 15d * ConfigurazioniSoftware.Constants.Screen.Width_FattoreMoltiplicativo);
@@ -541,7 +500,7 @@ namespace Registrazione
         {
             if (txtCognome.Text.Trim().Length == 0 && txtRagioneSociale.Text.Trim().Length == 0)
             {
-                MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[104] + Environment.NewLine + ConfigurazioniSoftware.DescrizioniInLingua[105], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[104] + Environment.NewLine + ConfigurazioniSoftware.DescrizioniInLingua[105], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -550,7 +509,7 @@ namespace Registrazione
                 if (txtCodiceFiscale.Text.Trim().Length == 0 && Operators.CompareString(ConfigurazioniSoftware.CurrentOptions.LinguaUtente, "ITALIANO", false) == 0)
                 {
                     txtCodiceFiscale.Focus();
-                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[159], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[159], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
             }
@@ -559,7 +518,7 @@ namespace Registrazione
                 if (txtPartitaIva.Text.Trim().Length == 0 && Operators.CompareString(ConfigurazioniSoftware.CurrentOptions.LinguaUtente, "ITALIANO", false) == 0)
                 {
                     txtPartitaIva.Focus();
-                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[160], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[160], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
             }
@@ -573,37 +532,37 @@ namespace Registrazione
                     if (MyControl.IndiceMsg != 0 && MyControl.Text.Trim().Length == 0)
                     {
                         Cursor = Cursors.Default;
-                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[MyControl.IndiceMsg], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[MyControl.IndiceMsg], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         MyControl.Focus();
                         return;
                     }
                 }
             }
 
-            foreach (Control obj1 in panelPersonaFisica.Controls)
+            foreach (Control obj in panelPersonaFisica.Controls)
             {
-                if (obj1 is MyTextBox)
+                if (obj is MyTextBox)
                 {
-                    var MyControl = (MyTextBox)obj1;
+                    var MyControl = (MyTextBox)obj;
                     if (MyControl.IndiceMsg != 0 && MyControl.Text.Trim().Length == 0)
                     {
                         Cursor = Cursors.Default;
-                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[MyControl.IndiceMsg], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[MyControl.IndiceMsg], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         MyControl.Focus();
                         return;
                     }
                 }
             }
 
-            foreach (Control obj2 in panelPersonaGiuridica.Controls)
+            foreach (Control obj in panelPersonaGiuridica.Controls)
             {
-                if (obj2 is MyTextBox)
+                if (obj is MyTextBox)
                 {
-                    var MyControl = (MyTextBox)obj2;
+                    var MyControl = (MyTextBox)obj;
                     if (MyControl.IndiceMsg != 0 && MyControl.Text.Trim().Length == 0)
                     {
                         Cursor = Cursors.Default;
-                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[MyControl.IndiceMsg], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[MyControl.IndiceMsg], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         MyControl.Focus();
                         return;
                     }
@@ -653,7 +612,7 @@ namespace Registrazione
 
         private void GenerateFileRequest()
         {
-            if (MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[154] + Environment.NewLine + ConfigurazioniSoftware.DescrizioniInLingua[155], ConfigurazioniSoftware.DescrizioniInLingua[(int)ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
+            if (MessageBox.Show(ConfigurazioniSoftware.DescrizioniInLingua[154] + Environment.NewLine + ConfigurazioniSoftware.DescrizioniInLingua[155], ConfigurazioniSoftware.DescrizioniInLingua[ConfigurazioniSoftware.Constants.Messages.Attenzione], MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
             {
                 var fb = new FolderBrowserDialog();
                 fb.SelectedPath = System.IO.Directory.GetDirectoryRoot(ConfigurazioniSoftware.PercorsoFilesDB);
